@@ -140,9 +140,9 @@ public class BackButtonManager : MonoBehaviour {
 			return null;
 	}
 
-	public RunbotShopPopUp getShopMenu(){
+	public BravoShopPopUp getShopMenu(){
 		// FindObjectOfType returns an active component of that type, or null when none is loaded.
-		return FindObjectOfType<RunbotShopPopUp>();
+		return FindObjectOfType<BravoShopPopUp>();
 	}
 
 	public RunbotDailyRewards getDailyReward(){

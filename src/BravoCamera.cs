@@ -247,7 +247,7 @@ public abstract class BravoCamera : MonoBehaviour {
 		Go.to(this, _duration, new TweenConfig().vector3Prop("RotationOffset", _targetRotationOffset, false));
 	}
 	
-	public void Shake(float _intensity, bool _enableShakeRotation){
+	public void Shake(float _intensity, bool _enableShakeRotation = false){
 		// Ignored while a shake runs. Intensity drops 0.02 per LateUpdate, so 0.3 lasts 15 frames.
 		if(!shakeEnabled){
 			shakeIntensity = _intensity; 

@@ -33,7 +33,7 @@ public class CheckActiveBonus : MonoBehaviour {
 				
 					foreach (RunbotSaveGame.TIME_BONUS_TYPES bonusType in activeBonusList) 
 					{
-						if (bonusType == RunbotSaveGame.TIME_BONUS_TYPES.ExperiencePoints)
+						if (bonusType == RunbotSaveGame.TIME_BONUS_TYPES.XP)
 						{
 							
 						

@@ -60,7 +60,7 @@ public class CoinsQuantityUpdate : MonoBehaviour
 		
 		int number = 0;
 		
-		if(coinType == RunbotSaveGame.COIN_TYPES.BATTERY)
+		if(coinType == RunbotSaveGame.COIN_TYPES.Soft)
 		{
 		Blackboard.Instance.saveData.onBatteryBankChangedEvent += new RunbotSaveGame.BatteryBankChanged(UpdateText);
 			number = Blackboard.Instance.saveData.batteryCells;
@@ -95,7 +95,7 @@ public class CoinsQuantityUpdate : MonoBehaviour
 	{
 		Blackboard.Instance.onSceneISGoingToBeLoaded -= new Blackboard.SceneISGoingToBeLoaded(UnSubscribe);
 		
-		if(coinType == RunbotSaveGame.COIN_TYPES.BATTERY)
+		if(coinType == RunbotSaveGame.COIN_TYPES.Soft)
 			Blackboard.Instance.saveData.onBatteryBankChangedEvent -= new RunbotSaveGame.BatteryBankChanged(UpdateText);
 		else
 			Blackboard.Instance.saveData.onCoinsBankChangedEvent -= new RunbotSaveGame.BravoCoinsBankChanged(UpdateText);

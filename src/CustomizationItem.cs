@@ -156,7 +156,7 @@ public class CustomizationItem : MonoBehaviour {
         {
             Debug.Log("PreviewSkin animation is playing? " + customizationMenu.customizationChanger.animation.isPlaying);
             showingItem = true;
-            customizationMenu.HideRobot();
+            customizationMenu.HideRobot(true);
 
             if (element.type != SkinsManager.ElementType.CATEGORY)
             {

@@ -99,7 +99,7 @@ public class FacebookScores : MonoBehaviour
     /// _initializeRows rebuilds the visible rows; without it only profileList and the pictures are
     /// refreshed.
     /// </summary>
-    public void RequestScores(string _appId, bool _initializeRows, Action _callback)
+    public void RequestScores(string _appId, bool _initializeRows = true, Action _callback = null)
     {
         if (!BravoFacebookManager.AllInfoReady)
             return;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SPACE_UI;
-using P31Space.RunbotKit;
 
 public class GameMode : MonoBehaviour {
 	private const int NUMBER_OF_ARMORS = 5;

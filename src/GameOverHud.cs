@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MissionManagement;
 
 /// <summary>
 /// Drives the game-over result panels as a sliding pair: gameOverPanels[panelIndex - 1] sits on the
@@ -192,7 +191,7 @@ public class GameOverHud : MonoBehaviour
 
 	private void EnableRetry(InputManager.TouchCollision _collisionInfo)
 	{
-		GameMode.Instance.Retry();
+		GameMode.Instance.Retry(true);
 		this.gameObject.SetActive(false);
 	}
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MissionManagement;
-using EventHandling;
 
 /// <summary>
 /// Shows the three mission rows and the multiplier progress; it refreshes when any row has a new

@@ -676,7 +676,7 @@ public class MainMenu : MonoBehaviour
 
 	private void EveryPlayButton(InputManager.TouchCollision _collisionInfo)
 	{
-		if(QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.QUALITY_SETTING.VerySlow)
+		if(QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.Quality.Low)
 		{
 			Everyplay.Show();
 			BravoAnalytics.Instance.LogGAEvent("Everyplay:Open");

@@ -33,7 +33,7 @@ public class MetersToNextRecord : MonoBehaviour
 	private void Update () 
     {
         float newScore = 0;
-        if (GameMode.Instance.gameState == GameMode.GAME_STATE.INITIALIZING)
+        if (GameMode.Instance.gameState == GameMode.GAME_STATE.REFILLING)
         {
             newScore = Blackboard.Instance.saveData.bestRecord;
         }

@@ -147,7 +147,7 @@ public class Module : MonoBehaviour {
     /// </summary>
     /// <param name="_obstacles">If false, only flying items are generated.</param>
     /// <param name="_noRandomPreset">Preset to place in the module, if null then pick random.</param>
-    public void PlaceObstaclesAndItems(bool _obstacles, Preset _noRandomPreset)
+    public void PlaceObstaclesAndItems(bool _obstacles, Preset _noRandomPreset = null)
     {
         if (_obstacles)
         {
@@ -569,7 +569,7 @@ public class Module : MonoBehaviour {
                         cantSpawnMagnet = saveData.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.SystemMagneticField) == 0;
                         cantSpawnAutoShield = saveData.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield) == 0 || saveData.IsChargeAtFull(RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield);
                         cantSpawnJetpack = (Blackboard.Instance.saveData.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.SystemsJetpack) == 0 || GameObject.FindGameObjectWithTag("Player").GetComponent<RunbotPlayer>().currentState == RunbotPlayer.CHARACTER_STATES.Flying || cornerType != CORNER_TYPE.None
-                                                            || transitionZone != ModulesManager.ZONE.GROUND || moduleId == "ModuleC_onePath");
+                                                            || transitionZone != ModulesManager.ZONE.NONE || moduleId == "ModuleC_onePath");
                     }
 
                     // total cases to ignore the spawn
@@ -586,7 +586,7 @@ public class Module : MonoBehaviour {
                     {
                         spawnMagnet = null;
                     }
-                    else if (spawnMagnet.type == PowerUp.POWERUP_TYPE.Magnet && cantSpawnMagnet)
+                    else if (spawnMagnet.type == PowerUp.POWERUP_TYPE.Magnetic && cantSpawnMagnet)
                     {
                         spawnMagnet = null;
                     }

@@ -145,7 +145,7 @@ public class ModulesManager : MonoBehaviour {
 		return preset;
 	}
 	
-	public void EnableModule(Module _newInstancedModule, Module _currentModule, bool _generateObstacles, Preset _noRandomPreset = null)
+	public void EnableModule(Module _newInstancedModule, Module _currentModule, bool _generateObstacles = false, Preset _noRandomPreset = null)
 	{
 		if(_currentModule != null)
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Shows one newly unlocked upgrade per page, for ranks queued by RegisterRankNewUpgradeAvailible,

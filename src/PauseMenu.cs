@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SimpleJSON;
 
 /// <summary>
 /// Pause overlay; continuing runs a three-second real-time countdown before play resumes, while
@@ -99,7 +98,7 @@ public class PauseMenu : MonoBehaviour
             this.gameObject.SetActive(false);
             // Same inversion Update uses; it assumes timeScale still holds the pause value.
             Time.timeScale = 1 - Time.timeScale;
-            if (QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.QualitySetting.Medium)
+            if (QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.Quality.Medium)
                 Everyplay.StopRecording();
         }
     }
@@ -118,7 +117,7 @@ public class PauseMenu : MonoBehaviour
             GameObject.FindWithTag("Player").GetComponent<RunbotPlayer>().skipShootAction = true;
         }
         Close(false, false);
-        if (QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.QualitySetting.Medium)
+        if (QualitySettingsConfigurator.Instance.currentQualitySetting > QualitySettingsConfigurator.Quality.Medium)
             Everyplay.ResumeRecording();
     }
 

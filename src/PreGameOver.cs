@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Last chance before game over: a ten-second countdown that a coin revive, a rewarded video or the

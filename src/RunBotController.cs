@@ -1025,7 +1025,7 @@ public class RunBotController : MonoBehaviour
 	{
 		GameObject particleHit = PoolManager.Get(runbotPlayer.robotParticles.hitFloor.gameObject, _position + Vector3.up * 0.02f, runbotPlayer.robotParticles.hitFloor.transform.rotation);
 		
-		if(GameMode.Instance.gameState != GameMode.GAME_STATE.Tutorial)
+		if(!Blackboard.Instance.showTutorial)
 		{
 			runbotCamera.Shake(0.3f);
 		}
@@ -1050,7 +1050,7 @@ public class RunBotController : MonoBehaviour
 
 	public bool SafeCollisionAgainstState(ActionTypes.OBSTACLES _obstacle)
 	{
-		if(_obstacle == ActionTypes.OBSTACLES.JumpWithHands || _obstacle == ActionTypes.OBSTACLES.JumpHigh || _obstacle == ActionTypes.OBSTACLES.Tall)
+		if(_obstacle == ActionTypes.OBSTACLES.JumpWithHands || _obstacle == ActionTypes.OBSTACLES.JumpHigh || _obstacle == ActionTypes.OBSTACLES.JumpMedium)
 		{
 			// A jump counts as clearing these obstacles only with a non-zero AnimationChoosen
 			// variant, whether in the jump state or in a transition into it.

@@ -303,7 +303,7 @@ public class RunbotCamera : BravoCamera{
 			lookAtTarget = true;
 			smooth = 1f;
 			// Quality settings below MEDIUM get half the original far clip distance.
-			if((int)QualitySettingsConfigurator.Instance.currentQualitySetting < (int)QualitySettingsConfigurator.QUALITY_SETTINGS.MEDIUM){
+			if((int)QualitySettingsConfigurator.Instance.currentQualitySetting < (int)QualitySettingsConfigurator.Quality.Medium){
 				Camera.main.farClipPlane = farClipPlaneOriginalDistance * 0.5f;
 			}else{
 				Camera.main.farClipPlane = farClipPlaneOriginalDistance ;
@@ -417,7 +417,7 @@ public class RunbotCamera : BravoCamera{
 				break;
 		}
 		
-		if(GameMode.Instance.gameState != GameMode.GAME_STATE.Intro){
+		if(GameMode.Instance.gameState != GameMode.GAME_STATE.INTRO){
 			GameMode.Instance.ToggleIntroMode(false);
 		}
 		

@@ -827,7 +827,7 @@ public class RunbotPlayer : MonoBehaviour
 			ModulesManager modulesManager = FindObjectOfType (typeof(ModulesManager)) as ModulesManager;
 
 			bool transitionModule = false;
-			if (GameDirector.Instance.lastModule.transitionZone != Module.TRANSITION_ZONE.None) {
+			if (GameDirector.Instance.lastModule.transitionZone != ModulesManager.ZONE.NONE) {
 				transitionModule = true;
 			}
 
@@ -842,7 +842,7 @@ public class RunbotPlayer : MonoBehaviour
 			Module nextInstancedModule = modulesManager.GetInstantiatedModuleFromPool (nextModule);
 			modulesManager.EnableModule (nextInstancedModule, previousModule);
 			
-			if (previousModule.transitionZone != Module.TRANSITION_ZONE.None) {
+			if (previousModule.transitionZone != ModulesManager.ZONE.NONE) {
 				previousModule.gameObject.SetActive (true);
 				ChangeZoneTrigger changeZoneTrigger = previousModule.GetComponentInChildren<ChangeZoneTrigger> ();
 				if (changeZoneTrigger != null) {

@@ -1,6 +1,6 @@
 /*
  * Calls CloseAction on the shop pop-up on Escape, only in the MainMenu scene and only while an
- * active RunbotShopPopUp exists.
+ * active BravoShopPopUp exists.
  */
 using UnityEngine;
 

@@ -221,7 +221,7 @@ public class SkinsManager : MonoBehaviour {
     
     void Start()
     {
-        if(QualitySettingsConfigurator.Instance.currentQualitySetting == QualitySettingsConfigurator.QUALITY_SETTING.LOW)
+        if(QualitySettingsConfigurator.Instance.currentQualitySetting == QualitySettingsConfigurator.Quality.Low)
         {
             menuShader = lowQualityShader;
         }

@@ -47,7 +47,7 @@ public class TutorialManager : MonoBehaviour {
     /// <summary>
     /// Last frame's robot state, compared in Update to catch the change from Flying to Normal.
     /// </summary>
-    private RunbotPlayer.CHARACTER_STATES previousState = RunbotPlayer.CHARACTER_STATES.None;
+    private RunbotPlayer.CHARACTER_STATES previousState = RunbotPlayer.CHARACTER_STATES.Idle;
     /// <summary>
     /// Counts Update frames, not seconds, while the battery indicator is shown.
     /// </summary>
@@ -296,7 +296,7 @@ public class TutorialManager : MonoBehaviour {
 
         // Comparing against last frame's state makes this fire once, on the first frame after
         // flight ends; clearing showTutorial makes a later Start disable the tutorial.
-        if (previousState == RunbotPlayer.CHARACTER_STATES.Flying && runbotPlayer.currentState == RunbotPlayer.CHARACTER_STATES.Normal) {
+        if (previousState == RunbotPlayer.CHARACTER_STATES.Flying && runbotPlayer.currentState == RunbotPlayer.CHARACTER_STATES.Running) {
             Time.timeScale = 0.00001f;
             youPlay.transform.parent.gameObject.SetActive(true);
             youPlayState = true;
