@@ -25,7 +25,7 @@ public static class Program
 	}
 
 	/// <summary>The splash scene: the logos that fade and the MenuSplash that hands over.</summary>
-	static void BuildSplash()
+	public static void BuildSplash()
 	{
 		GameObject camera = new GameObject("Main Camera", typeof(Camera));
 		camera.tag = "MainCamera";

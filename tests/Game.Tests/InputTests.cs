@@ -1,0 +1,64 @@
+// Touches reach the control under them through the HUD camera's InputManager.
+using UnityEngine;
+using Xunit;
+
+public class InputTests : GameTest
+{
+	Camera hudCamera;
+	MeshButton button;
+	int taps, downs;
+
+	public InputTests()
+	{
+		hudCamera = Make("HudCamera", go => {
+			Camera c = go.AddComponent<Camera>();
+			c.orthographic = true;
+			go.AddComponent<InputManager>();
+			go.transform.position = new Vector3(0, 0, -10);
+		}).camera;
+		button = Make("PlayButton", go => {
+			go.AddComponent<MeshButton>();
+			go.transform.position = new Vector3(2, 1, 0);
+		}).GetComponent<MeshButton>();
+		button.onTouch += _ => taps++;
+		button.onTouchDown += _ => downs++;
+	}
+
+	void Mouse(Vector3 _world, bool _pressed)
+	{
+		Input.mousePosition = hudCamera.WorldToScreenPoint(_world);
+		Input.SetMouseButton(0, _pressed);
+		Loop.Step(Frame);
+	}
+
+	[Fact]
+	public void ATapOnAButtonRaisesItsHandlers()
+	{
+		Mouse(button.transform.position, true);
+		Assert.Equal(1, downs);
+		Mouse(button.transform.position, false);
+		Assert.Equal(1, taps);
+		Assert.Empty(button.touchesIds);
+	}
+
+	[Fact]
+	public void ATouchThatLeavesTheButtonOrMissesItRaisesNoTap()
+	{
+		Mouse(button.transform.position, true);
+		Mouse(new Vector3(-3, -3, 0), true);
+		Mouse(new Vector3(-3, -3, 0), false);
+		Mouse(new Vector3(-3, -3, 0), true);
+		Mouse(button.transform.position, false);
+		Assert.Equal(1, downs);
+		Assert.Equal(0, taps);
+	}
+
+	[Fact]
+	public void NothingIsReadWhileInputIsIgnored()
+	{
+		hudCamera.GetComponent<InputManager>().ignoreInput = true;
+		Mouse(button.transform.position, true);
+		Mouse(button.transform.position, false);
+		Assert.Equal(0, downs + taps);
+	}
+}
