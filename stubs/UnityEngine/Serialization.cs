@@ -111,6 +111,8 @@ namespace UnityEngine
 				return _map.TryGetValue(_value, out mapped) ? mapped : _value;
 			}
 			if (t.IsValueType && !_deep) return _value;
+			// The engine's own classes (curves, gradients) are copied whole.
+			if (IsEngineType(t)) _deep = true;
 			object done;
 			if (_map.TryGetValue(_value, out done)) return done;
 			if (_value is Array) {
