@@ -17,10 +17,12 @@ public static class Program
 		bool handedOver = Loop.RunUntil(() => Application.loadedLevelName != "MenuSplash", 30f, FrameTime);
 		Loop.Run(1f, FrameTime);
 
-		string saveFile = Path.Combine(Application.persistentDataPath, Environment.UserName + ".json");
 		Console.WriteLine("[Player] scene now: " + Application.loadedLevelName + " after " + Time.time.ToString("0.0") + " s");
-		Console.WriteLine("[Player] save file: " + saveFile + (File.Exists(saveFile) ? " (written)" : " (not written yet: the game saves once the tutorial is over)"));
+		string dataPath = Application.persistentDataPath;
+		string saveFile = Path.Combine(dataPath, Environment.UserName + ".json");
 		Loop.Quit();
+		foreach (string file in Directory.GetFiles(dataPath)) Console.WriteLine("[Player] written: " + file);
+		if (!File.Exists(saveFile)) Console.WriteLine("[Player] the save " + saveFile + " is written by SaveGame once the tutorial is over");
 		return handedOver ? 0 : 1;
 	}
 

@@ -32,13 +32,38 @@ public class InputTests : GameTest
 	}
 
 	[Fact]
-	public void ATapOnAButtonRaisesItsHandlers()
+	public void ATapOnAButtonRaisesItsHandlersAndPlaysItsClick()
 	{
+		button.buttonClickSound = new AudioClip { name = "Click" };
+		SoundManager.Instance.SetVolume(0.5f);
 		Mouse(button.transform.position, true);
 		Assert.Equal(1, downs);
 		Mouse(button.transform.position, false);
 		Assert.Equal(1, taps);
 		Assert.Empty(button.touchesIds);
+		AudioSource[] clicks = System.Array.FindAll(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip == button.buttonClickSound);
+		Assert.Equal(2, clicks.Length);
+		Assert.All(clicks, a => Assert.Equal(0.5f, a.volume));
+	}
+
+	[Fact]
+	public void ADragTurnsTheOrbitCameraAroundItsTarget()
+	{
+		Transform robot = new GameObject("Robot").transform;
+		OrbitalCamera orbit = Make("MenuCamera", go => {
+			go.transform.position = new Vector3(0, 0, -12);
+			go.AddComponent<OrbitalCamera>().target = robot;
+		}).GetComponent<OrbitalCamera>();
+		Loop.Step(Frame);
+		Vector3 before = orbit.transform.position;
+		for (int i = 0; i <= 10; i++) {
+			Input.mousePosition = new Vector3(600 + i * 20, 300, 0);
+			Input.SetMouseButton(0, true);
+			Loop.Step(Frame);
+		}
+		Vector3 after = orbit.transform.position;
+		Assert.True(Vector3.Angle(before, after) > 5f);
+		Assert.Equal(before.magnitude, after.magnitude, 3);
 	}
 
 	[Fact]
