@@ -305,7 +305,6 @@ namespace UnityEngine
 		internal static void ScheduleDestroy(Object _obj, float _delay)
 		{
 			destroyQueue.Add(new KeyValuePair<Object, float>(_obj, Time.time + _delay));
-			if (!inFrame && _delay <= 0) RunDestroyQueue();
 		}
 
 		static void RunDestroyQueue()
