@@ -50,7 +50,6 @@ public class Go : MonoBehaviour
 		if (instance == null)
 		{
 			GameObject owner = new GameObject("GoKit");
-			owner.hideFlags = HideFlags.HideInHierarchy;
 			DontDestroyOnLoad(owner);
 			instance = owner.AddComponent<Go>();
 			instance.lastRealtime = Time.realtimeSinceStartup;

@@ -27,11 +27,6 @@ namespace UnityEngine
 		public GUIStyle box { get; set; } = new GUIStyle();
 	}
 
-	public class GUIContent
-	{
-		public string text { get; set; }
-		public GUIContent(string _text) { text = _text; }
-	}
 
 	public class GUILayoutOption { }
 
@@ -43,18 +38,11 @@ namespace UnityEngine
 		public static int depth { get; set; }
 		public static bool enabled { get; set; } = true;
 		public static bool Button(Rect _position, string _text) { return false; }
-		public static bool Button(Rect _position, string _text, GUIStyle _style) { return false; }
-		public static bool Button(Rect _position, Texture _image) { return false; }
 		public static void Label(Rect _position, string _text) { }
-		public static void Label(Rect _position, string _text, GUIStyle _style) { }
 		public static void Box(Rect _position, string _text) { }
-		public static void DrawTexture(Rect _position, Texture _image) { }
 		public static string TextArea(Rect _position, string _text) { return _text; }
 		public static string TextArea(Rect _position, string _text, GUIStyle _style) { return _text; }
-		public static string TextField(Rect _position, string _text) { return _text; }
 		public static float VerticalSlider(Rect _position, float _value, float _top, float _bottom) { return _value; }
-		public static float HorizontalSlider(Rect _position, float _value, float _left, float _right) { return _value; }
-		public static bool Toggle(Rect _position, bool _value, string _text) { return _value; }
 		public static Vector2 BeginScrollView(Rect _position, Vector2 _scroll, Rect _view) { return _scroll; }
 		public static void EndScrollView() { }
 	}
@@ -63,23 +51,16 @@ namespace UnityEngine
 	{
 		public static void BeginHorizontal(params GUILayoutOption[] _options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] _options) { }
-		public static void EndVertical() { }
-		public static void BeginArea(Rect _screenRect) { }
-		public static void EndArea() { }
 		public static void Space(float _pixels) { }
-		public static void FlexibleSpace() { }
 		public static bool Button(string _text, params GUILayoutOption[] _options) { return false; }
 		public static void Label(string _text, params GUILayoutOption[] _options) { }
 		public static void Label(Texture _image, params GUILayoutOption[] _options) { }
-		public static void Label(string _text, GUIStyle _style, params GUILayoutOption[] _options) { }
 		public static bool Toggle(bool _value, string _text, params GUILayoutOption[] _options) { return _value; }
 		public static GUILayoutOption Width(float _width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float _height) { return new GUILayoutOption(); }
 	}
 
-	public class GUIElement : Behaviour { }
-	public class GUIText : GUIElement
+	public class GUIText : Behaviour
 	{
 		public string text { get; set; } = "";
 		public Material material { get; set; } = new Material();
@@ -88,13 +69,11 @@ namespace UnityEngine
 		public int fontSize { get; set; }
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
-		public Vector2 pixelOffset { get; set; }
 	}
-	public class GUITexture : GUIElement
+	public class GUITexture : Behaviour
 	{
 		public Color color { get; set; } = Color.white;
 		public Texture texture { get; set; }
-		public Rect pixelInset { get; set; }
 	}
 
 	public class TextMesh : Component
@@ -106,7 +85,6 @@ namespace UnityEngine
 		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
 		public float lineSpacing { get; set; } = 1f;
-		public float offsetZ { get; set; }
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
 	}
@@ -118,9 +96,7 @@ namespace UnityEngine
 		public static void DrawCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawWireCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawSphere(Vector3 _center, float _radius) { }
-		public static void DrawWireSphere(Vector3 _center, float _radius) { }
 		public static void DrawLine(Vector3 _from, Vector3 _to) { }
 		public static void DrawRay(Vector3 _from, Vector3 _direction) { }
-		public static void DrawIcon(Vector3 _center, string _name) { }
 	}
 }

@@ -51,13 +51,6 @@ namespace UnityEngine
 			activeSelfFlag = _value;
 			if (!wasActive && activeInHierarchy) Loop.Activate(this);
 		}
-		[Obsolete("Use SetActive")]
-		public void SetActiveRecursively(bool _value)
-		{
-			if (activeInHierarchy && !_value) Loop.Deactivate(this);
-			foreach (Transform t in transform.AllDescendants()) t.gameObject.activeSelfFlag = _value;
-			if (activeInHierarchy) Loop.Activate(this);
-		}
 
 		#region Components
 		public Component AddComponent(Type _type)
@@ -157,13 +150,11 @@ namespace UnityEngine
 		}
 		public static GameObject FindWithTag(string _tag) { return FindGameObjectWithTag(_tag); }
 		public static GameObject FindGameObjectWithTag(string _tag) { return Loop.SceneObjects().FirstOrDefault(g => g.tag == _tag && g.activeInHierarchy); }
-		public static GameObject[] FindGameObjectsWithTag(string _tag) { return Loop.SceneObjects().Where(g => g.tag == _tag && g.activeInHierarchy).ToArray(); }
 		#endregion
 
 		#region Messages
 		public void SendMessage(string _methodName) { SendMessage(_methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string _methodName, object _value) { SendMessage(_methodName, _value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string _methodName, SendMessageOptions _options) { SendMessage(_methodName, null, _options); }
 		public void SendMessage(string _methodName, object _value, SendMessageOptions _options)
 		{
 			if (!activeInHierarchy) return;
@@ -174,14 +165,6 @@ namespace UnityEngine
 			if (!received && _options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("SendMessage " + _methodName + " has no receiver!");
 			}
-		}
-		public void SendMessageUpwards(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in transform.AllDescendants()) t.gameObject.SendMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
 		}
 		#endregion
 
@@ -201,15 +184,9 @@ namespace UnityEngine
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public bool CompareTag(string _tag) { return owner.CompareTag(_tag); }
 
-		public Component GetComponent(Type _type) { return owner.GetComponent(_type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-		public Component GetComponent(string _type) { return owner.GetComponent(_type); }
-		public Component[] GetComponents(Type _type) { return owner.GetComponents(_type); }
 		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type _type) { return owner.GetComponentInChildren(_type); }
 		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type _type) { return owner.GetComponentsInChildren(_type); }
-		public Component[] GetComponentsInChildren(Type _type, bool _includeInactive) { return owner.GetComponentsInChildren(_type, _includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(_includeInactive); }
 		public T GetComponentInParent<T>() where T : Component { return owner.GetComponentInParent<T>(); }
@@ -225,12 +202,6 @@ namespace UnityEngine
 		public GUITexture guiTexture { get { return owner.guiTexture; } }
 		public Light light { get { return owner.light; } }
 
-		public void SendMessage(string _methodName) { owner.SendMessage(_methodName); }
-		public void SendMessage(string _methodName, object _value) { owner.SendMessage(_methodName, _value); }
-		public void SendMessage(string _methodName, SendMessageOptions _options) { owner.SendMessage(_methodName, _options); }
-		public void SendMessage(string _methodName, object _value, SendMessageOptions _options) { owner.SendMessage(_methodName, _value, _options); }
-		public void SendMessageUpwards(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(_methodName, _value, _options); }
-		public void BroadcastMessage(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(_methodName, _value, _options); }
 	}
 
 	public class Behaviour : Component
@@ -249,6 +220,5 @@ namespace UnityEngine
 				else Loop.Disable(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && owner.activeInHierarchy; } }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -29,8 +28,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 
 		#region Set by the host
 		public static void SetKey(KeyCode _key, bool _pressed) { if (_pressed) keys.Add(_key); else keys.Remove(_key); }
@@ -45,15 +42,12 @@ namespace UnityEngine
 		public static bool GetMouseButton(int _button) { return buttonsFrame[_button]; }
 		public static bool GetMouseButtonDown(int _button) { return buttonsFrame[_button] && !buttonsLastFrame[_button]; }
 		public static bool GetMouseButtonUp(int _button) { return !buttonsFrame[_button] && buttonsLastFrame[_button]; }
-		public static bool anyKey { get { return keysFrame.Count > 0 || buttonsFrame.Any(b => b); } }
-		public static bool anyKeyDown { get { return keysFrame.Except(keysLastFrame).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
 
 		public static int touchCount { get { return frameTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Touch GetTouch(int _index) { return frameTouches[_index]; }
 		static Touch[] frameTouches = new Touch[0];
 
-		public static float GetAxis(string _axisName) { return 0f; }
 
 		internal static void BeginFrame()
 		{

@@ -11,9 +11,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int samples { get { return (int)(length * frequency); } }
-		public int frequency { get { return 44100; } }
-		public int channels { get { return 1; } }
 	}
 
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
@@ -30,12 +27,8 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
-		public float panLevel { get; set; } = 1f;
-		public float spatialBlend { get; set; }
 		public int priority { get; set; } = 128;
 		public AudioRolloffMode rolloffMode { get; set; }
-		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
 
 		/// <summary>Plays until the clip's length has passed (at its pitch), or for ever when looping.</summary>
 		public bool isPlaying {
@@ -49,33 +42,21 @@ namespace UnityEngine
 		}
 		public float time { get { return isPlaying ? Time.time - startTime : 0f; } set { startTime = Time.time - value; } }
 		public void Play() { playing = true; startTime = Time.time; }
-		public void Play(ulong _delay) { Play(); }
 		public void PlayDelayed(float _delay) { playing = true; startTime = Time.time + _delay; }
-		public void PlayOneShot(AudioClip _clip) { }
-		public void PlayOneShot(AudioClip _clip, float _volumeScale) { }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
-		public static void PlayClipAtPoint(AudioClip _clip, Vector3 _position) { }
-		public static void PlayClipAtPoint(AudioClip _clip, Vector3 _position, float _volume) { }
 		void Awake() { if (playOnAwake && clip != null) Play(); }
 	}
 
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
-	}
 
 	#region Animation
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 	}
 
@@ -90,12 +71,8 @@ namespace UnityEngine
 		public float weight { get; set; }
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 		public float length { get { return clipValue != null ? clipValue.length : 0f; } }
 		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-		public float normalizedSpeed { get { return length > 0 ? speed / length : 0f; } set { speed = value * length; } }
-		public void AddMixingTransform(Transform _mix) { }
-		public void AddMixingTransform(Transform _mix, bool _recursive) { }
 	}
 
 	/// <summary>Plays named clips: an enabled state's time runs with the frame clock; a clip that does not loop stops at its end.</summary>
@@ -108,11 +85,9 @@ namespace UnityEngine
 		public AnimationClip[] clips { get { return states.Select(s => s.clip).ToArray(); } set { states.Clear(); foreach (AnimationClip c in value) if (c != null) AddClip(c, c.name); } }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 
 		public AnimationState this[string _name] { get { return states.FirstOrDefault(s => s.name == _name); } }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
 		public AnimationClip GetClip(string _name) { AnimationState s = this[_name]; return s != null ? s.clip : null; }
 		public void AddClip(AnimationClip _clip, string _name)
 		{
@@ -131,7 +106,6 @@ namespace UnityEngine
 			return s;
 		}
 		public bool Play() { AnimationState s = DefaultState(); return s != null && Play(s.name); }
-		public bool Play(PlayMode _mode) { return Play(); }
 		public bool Play(string _name) { return Play(_name, PlayMode.StopSameLayer); }
 		public bool Play(string _name, PlayMode _mode)
 		{
@@ -141,9 +115,6 @@ namespace UnityEngine
 			s.enabled = true; s.time = 0f; s.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string _name) { Play(_name); }
-		public void CrossFade(string _name, float _fadeLength) { Play(_name); }
-		public void CrossFade(string _name, float _fadeLength, PlayMode _mode) { Play(_name, _mode); }
 		public void Blend(string _name, float _targetWeight = 1f, float _fadeLength = 0.3f) { AnimationState s = this[_name]; if (s != null) { s.enabled = true; s.weight = _targetWeight; } }
 		public AnimationState PlayQueued(string _name) { return PlayQueued(_name, QueueMode.CompleteOthers); }
 		public AnimationState PlayQueued(string _name, QueueMode _queue)
@@ -153,9 +124,6 @@ namespace UnityEngine
 			return this[_name];
 		}
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } queued.Clear(); }
-		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) { s.enabled = false; s.time = 0; } }
-		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
-		public void Rewind(string _name) { AnimationState s = this[_name]; if (s != null) s.time = 0; }
 		public void Sample() { }
 
 		void Awake() { if (clip != null) DefaultState(); }
@@ -178,8 +146,6 @@ namespace UnityEngine
 		public int nameHash { get; set; }
 		public float normalizedTime { get; set; }
 		public float length { get; set; }
-		public bool IsName(string _name) { return nameHash == Animator.StringToHash(_name); }
-		public bool IsTag(string _tag) { return false; }
 	}
 	public struct AnimatorTransitionInfo
 	{
@@ -194,8 +160,6 @@ namespace UnityEngine
 		public float rotationWeight { get; set; }
 		public MatchTargetWeightMask(Vector3 _positionXYZWeight, float _rotationWeight) { positionXYZWeight = _positionXYZWeight; rotationWeight = _rotationWeight; }
 	}
-	public class RuntimeAnimatorController : Object { }
-	public class Avatar : Object { }
 
 	/// <summary>Keeps its parameters; the state it reports is the one named by the host, none by default.</summary>
 	public class Animator : Behaviour
@@ -206,11 +170,7 @@ namespace UnityEngine
 		public bool applyRootMotion { get; set; }
 		public int layerCount { get; set; } = 1;
 		public bool isMatchingTarget { get; private set; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public Avatar avatar { get; set; }
-		public bool isHuman { get { return true; } }
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
-		public Quaternion deltaRotation { get { return Quaternion.identity; } }
 		public AnimatorStateInfo currentState;
 
 		public static int StringToHash(string _name)
@@ -223,44 +183,25 @@ namespace UnityEngine
 		}
 		T Get<T>(int _id) { object v; return parameters.TryGetValue(_id, out v) && v is T ? (T)v : default(T); }
 		public bool GetBool(string _name) { return Get<bool>(StringToHash(_name)); }
-		public bool GetBool(int _id) { return Get<bool>(_id); }
 		public void SetBool(string _name, bool _value) { parameters[StringToHash(_name)] = _value; }
-		public void SetBool(int _id, bool _value) { parameters[_id] = _value; }
 		public float GetFloat(string _name) { return Get<float>(StringToHash(_name)); }
-		public float GetFloat(int _id) { return Get<float>(_id); }
 		public void SetFloat(string _name, float _value) { parameters[StringToHash(_name)] = _value; }
 		public void SetFloat(int _id, float _value) { parameters[_id] = _value; }
-		public void SetFloat(string _name, float _value, float _dampTime, float _deltaTime) { SetFloat(_name, _value); }
-		public void SetFloat(int _id, float _value, float _dampTime, float _deltaTime) { SetFloat(_id, _value); }
-		public int GetInteger(string _name) { return Get<int>(StringToHash(_name)); }
-		public void SetInteger(string _name, int _value) { parameters[StringToHash(_name)] = _value; }
-		public void SetTrigger(string _name) { parameters[StringToHash(_name)] = true; }
-		public void ResetTrigger(string _name) { parameters.Remove(StringToHash(_name)); }
 		public void SetLayerWeight(int _layer, float _weight) { layerWeights[_layer] = _weight; }
-		public float GetLayerWeight(int _layer) { float w; return layerWeights.TryGetValue(_layer, out w) ? w : (_layer == 0 ? 1f : 0f); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int _layer) { return currentState; }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int _layer) { return new AnimatorStateInfo(); }
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int _layer) { return new AnimatorTransitionInfo(); }
 		public bool IsInTransition(int _layer) { return false; }
 		public void Play(string _stateName, int _layer = -1, float _normalizedTime = 0f) { currentState = new AnimatorStateInfo { nameHash = StringToHash(_stateName), normalizedTime = _normalizedTime }; }
-		public void CrossFade(string _stateName, float _duration, int _layer = -1, float _normalizedTime = 0f) { Play(_stateName, _layer, _normalizedTime); }
-		public void MatchTarget(Vector3 _matchPosition, Quaternion _matchRotation, AvatarTarget _targetBodyPart, MatchTargetWeightMask _weightMask, float _startNormalizedTime) { MatchTarget(_matchPosition, _matchRotation, _targetBodyPart, _weightMask, _startNormalizedTime, 1f); }
 		public void MatchTarget(Vector3 _matchPosition, Quaternion _matchRotation, AvatarTarget _targetBodyPart, MatchTargetWeightMask _weightMask, float _startNormalizedTime, float _targetNormalizedTime) { isMatchingTarget = true; }
-		public void InterruptMatchTarget() { isMatchingTarget = false; }
 		public void InterruptMatchTarget(bool _completeMatch) { isMatchingTarget = false; }
 		public void SetIKPosition(AvatarIKGoal _goal, Vector3 _goalPosition) { }
 		public void SetIKPositionWeight(AvatarIKGoal _goal, float _value) { }
 		public void SetIKRotation(AvatarIKGoal _goal, Quaternion _goalRotation) { }
 		public void SetIKRotationWeight(AvatarIKGoal _goal, float _value) { }
 		public void SetLookAtPosition(Vector3 _lookAtPosition) { }
-		public void SetLookAtWeight(float _weight) { }
-		public void SetLookAtWeight(float _weight, float _bodyWeight) { }
-		public void SetLookAtWeight(float _weight, float _bodyWeight, float _headWeight) { }
-		public void SetLookAtWeight(float _weight, float _bodyWeight, float _headWeight, float _eyesWeight) { }
 		public void SetLookAtWeight(float _weight, float _bodyWeight, float _headWeight, float _eyesWeight, float _clampWeight) { }
-		public Transform GetBoneTransform(HumanBodyBones _bone) { return null; }
 	}
-	public enum HumanBodyBones { Hips = 0, LeftFoot = 5, RightFoot = 6, Head = 10, LeftHand = 17, RightHand = 18 }
 	#endregion
 
 	#region Curves
@@ -280,8 +221,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		List<Keyframe> keyList = new List<Keyframe>();
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] _keys) { keys = _keys; }
 		public Keyframe[] keys { get { return keyList.ToArray(); } set { keyList = value.OrderBy(k => k.time).ToList(); } }
@@ -294,10 +233,6 @@ namespace UnityEngine
 			keyList = keyList.OrderBy(k => k.time).ToList();
 			return keyList.IndexOf(_key);
 		}
-		public int AddKey(float _time, float _value) { return AddKey(new Keyframe(_time, _value)); }
-		public void RemoveKey(int _index) { keyList.RemoveAt(_index); }
-		public int MoveKey(int _index, Keyframe _key) { keyList.RemoveAt(_index); return AddKey(_key); }
-		public void SmoothTangents(int _index, float _weight) { }
 		public float Evaluate(float _time)
 		{
 			if (keyList.Count == 0) return 0f;
@@ -311,15 +246,6 @@ namespace UnityEngine
 			float t = (_time - a.time) / dt;
 			float t2 = t * t, t3 = t2 * t;
 			return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * a.outTangent * dt + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * b.inTangent * dt;
-		}
-		public static AnimationCurve Linear(float _timeStart, float _valueStart, float _timeEnd, float _valueEnd)
-		{
-			float tangent = (_valueEnd - _valueStart) / (_timeEnd - _timeStart);
-			return new AnimationCurve(new Keyframe(_timeStart, _valueStart, 0, tangent), new Keyframe(_timeEnd, _valueEnd, tangent, 0));
-		}
-		public static AnimationCurve EaseInOut(float _timeStart, float _valueStart, float _timeEnd, float _valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(_timeStart, _valueStart), new Keyframe(_timeEnd, _valueEnd));
 		}
 	}
 
@@ -338,7 +264,6 @@ namespace UnityEngine
 	{
 		public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
 		public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-		public void SetKeys(GradientColorKey[] _colorKeys, GradientAlphaKey[] _alphaKeys) { colorKeys = _colorKeys; alphaKeys = _alphaKeys; }
 		public Color Evaluate(float _time)
 		{
 			Color c = Blend(colorKeys.Select(k => new KeyValuePair<float, Color>(k.time, k.color)).ToArray(), _time);
@@ -367,33 +292,24 @@ namespace UnityEngine
 		float stoppedAt = -1f;
 		public int particleCount { get; private set; }
 		public float emissionRate { get; set; } = 10f;
-		public bool enableEmission { get; set; } = true;
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 		public float duration { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
-		public float playbackSpeed { get; set; } = 1f;
 		public float time { get; set; }
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public bool isPaused { get { return false; } }
 
 		IEnumerable<ParticleSystem> Systems(bool _withChildren) { return _withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 		public void Play() { Play(true); }
 		public void Play(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) { p.playing = true; p.stoppedAt = -1f; } }
 		public void Stop() { Stop(true); }
 		public void Stop(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) { if (p.playing) p.stoppedAt = Time.time; p.playing = false; } }
-		public void Pause() { playing = false; }
 		public void Clear() { Clear(true); }
 		public void Clear(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) p.particleCount = 0; }
 		public void Emit(int _count) { particleCount += _count; stoppedAt = playing ? -1f : Time.time; }
-		public void Simulate(float _t) { Simulate(_t, true, true); }
 		public void Simulate(float _t, bool _withChildren) { Simulate(_t, _withChildren, true); }
 		public void Simulate(float _t, bool _withChildren, bool _restart) { foreach (ParticleSystem p in Systems(_withChildren)) { p.time = _t; p.playing = false; } }
-		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool _withChildren)
 		{
 			foreach (ParticleSystem p in Systems(_withChildren)) {

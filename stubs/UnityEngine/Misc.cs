@@ -18,7 +18,6 @@ namespace UnityEngine
 			return o;
 		}
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(string _className) { return CreateInstance(Loop.FindType(_className)); }
 		internal void Created()
 		{
 			MethodCall("Awake");
@@ -43,16 +42,7 @@ namespace UnityEngine
 	#region Attributes
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string _tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string _header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float _min, float _max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int _lines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int _min, int _max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float _height) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string _menuName) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string _name) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -84,8 +74,6 @@ namespace UnityEngine
 		static void Set(string _key, object _value) { Store[_key] = JsonSerializer.SerializeToElement(_value); }
 
 		public static bool HasKey(string _key) { return Store.ContainsKey(_key); }
-		public static void DeleteKey(string _key) { Store.Remove(_key); }
-		public static void DeleteAll() { Store.Clear(); }
 		public static void SetInt(string _key, int _value) { Set(_key, _value); }
 		public static void SetFloat(string _key, float _value) { Set(_key, _value); }
 		public static void SetString(string _key, string _value) { Set(_key, _value ?? ""); }
@@ -95,7 +83,6 @@ namespace UnityEngine
 			JsonElement v;
 			return Store.TryGetValue(_key, out v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : _default;
 		}
-		public static float GetFloat(string _key) { return GetFloat(_key, 0f); }
 		public static float GetFloat(string _key, float _default)
 		{
 			JsonElement v;
@@ -121,14 +108,12 @@ namespace UnityEngine
 	{
 		protected readonly string className;
 		public AndroidJavaObject(string _className, params object[] _args) { className = _className; Debug.Log("[Android] new " + _className); }
-		public void Call(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); }
 		public T Call<T>(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); return Default<T>(_method); }
 		public void CallStatic(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); }
 		public T CallStatic<T>(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); return Default<T>(_method); }
 		public T Get<T>(string _field) { return Default<T>(_field); }
 		public T GetStatic<T>(string _field) { return Default<T>(_field); }
 		public void Set<T>(string _field, T _value) { }
-		public void SetStatic<T>(string _field, T _value) { }
 		public void Dispose() { }
 		static T Default<T>(string _name)
 		{

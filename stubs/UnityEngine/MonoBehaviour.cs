@@ -15,7 +15,6 @@ namespace UnityEngine
 		public WaitForSeconds(float _seconds) { seconds = _seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -40,7 +39,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<Loop.InvokeTimer> invokes = new List<Loop.InvokeTimer>();
 		internal bool started;
-		public bool useGUILayout { get; set; }
 
 		public static void print(object _message) { Debug.Log(_message); }
 
@@ -71,22 +69,16 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, args), _methodName);
 		}
 		public void StopCoroutine(string _methodName) { foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == _methodName) Loop.Stop(c); }
-		public void StopCoroutine(IEnumerator _routine) { foreach (Coroutine c in coroutines.ToArray()) if (c.routine == _routine) Loop.Stop(c); }
-		public void StopCoroutine(Coroutine _routine) { if (_routine != null) Loop.Stop(_routine); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) Loop.Stop(c); }
 		#endregion
 
 		#region Invoke
 		public void Invoke(string _methodName, float _time) { AddInvoke(_methodName, _time, -1f); }
-		public void InvokeRepeating(string _methodName, float _time, float _repeatRate) { AddInvoke(_methodName, _time, _repeatRate); }
 		void AddInvoke(string _methodName, float _time, float _repeatRate)
 		{
 			invokes.Add(new Loop.InvokeTimer { methodName = _methodName, at = Time.time + _time, repeatRate = _repeatRate });
 		}
-		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke(string _methodName) { invokes.RemoveAll(i => i.methodName == _methodName); }
-		public bool IsInvoking() { return invokes.Count > 0; }
-		public bool IsInvoking(string _methodName) { return invokes.Exists(i => i.methodName == _methodName); }
 		#endregion
 	}
 

@@ -15,7 +15,6 @@ namespace UnityEngine
 		string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return instanceId; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object _other) { return this == (_other as Object); }
@@ -63,7 +62,6 @@ namespace UnityEngine
 			if (IsNull(_original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			return Serialization.Clone(_original, _position, _rotation);
 		}
-		public static T Instantiate<T>(T _original) where T : Object { return (T)Instantiate((Object)_original); }
 
 		/// <summary>Copy of a plain asset (material, mesh, scriptable object...).</summary>
 		internal virtual Object CloneAsset()
@@ -95,6 +93,4 @@ namespace UnityEngine
 		#endregion
 	}
 
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

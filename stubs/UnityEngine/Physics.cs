@@ -12,9 +12,6 @@ namespace UnityEngine
 	{
 		bool enabledFlag = true;
 		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-		public bool isTrigger { get; set; }
-		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		/// <summary>The world box around the collider.</summary>
@@ -42,11 +39,6 @@ namespace UnityEngine
 			if (!enabled || !Intersect(_ray, out d) || d > _distance) return false;
 			_hit = Physics.MakeHit(this, _ray, d);
 			return true;
-		}
-		public Vector3 ClosestPointOnBounds(Vector3 _position)
-		{
-			Bounds b = bounds;
-			return new Vector3(Mathf.Clamp(_position.x, b.min.x, b.max.x), Mathf.Clamp(_position.y, b.min.y, b.max.y), Mathf.Clamp(_position.z, b.min.z, b.max.z));
 		}
 	}
 
@@ -101,31 +93,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
-		internal override Bounds LocalBounds() { return sharedMesh != null ? sharedMesh.bounds : base.LocalBounds(); }
-	}
 
-	public class CharacterController : Collider
-	{
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public Vector3 center { get; set; }
-		public bool isGrounded { get; set; }
-	}
 
-	public class PhysicMaterial : Object
-	{
-		public float bounciness { get; set; }
-		public float dynamicFriction { get; set; }
-		public float staticFriction { get; set; }
-	}
 
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
 	/// <summary>Rigidbody as data: forces change the velocity, nothing moves it.</summary>
 	public class Rigidbody : Component
@@ -134,16 +105,10 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
-		public bool freezeRotation { get; set; }
-		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 _position) { transform.position = _position; }
-		public void MoveRotation(Quaternion _rotation) { transform.rotation = _rotation; }
 		public void AddForce(Vector3 _force) { AddForce(_force, ForceMode.Force); }
 		public void AddForce(Vector3 _force, ForceMode _mode)
 		{
@@ -155,37 +120,21 @@ namespace UnityEngine
 				default: velocity += _force; break;
 			}
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 _force) { AddForce(transform.TransformDirection(_force)); }
 		public void AddRelativeForce(Vector3 _force, ForceMode _mode) { AddForce(transform.TransformDirection(_force), _mode); }
-		public void AddTorque(Vector3 _torque) { }
-		public void AddTorque(Vector3 _torque, ForceMode _mode) { }
 		public void AddExplosionForce(float _force, Vector3 _position, float _radius) { AddExplosionForce(_force, _position, _radius, 0f, ForceMode.Force); }
-		public void AddExplosionForce(float _force, Vector3 _position, float _radius, float _upwardsModifier) { AddExplosionForce(_force, _position, _radius, _upwardsModifier, ForceMode.Force); }
 		public void AddExplosionForce(float _force, Vector3 _position, float _radius, float _upwardsModifier, ForceMode _mode)
 		{
 			Vector3 d = transform.position - (_position - Vector3.up * _upwardsModifier);
 			float falloff = _radius > 0 ? 1f - Mathf.Clamp01(d.magnitude / _radius) : 1f;
 			AddForce(d.normalized * _force * falloff, _mode);
 		}
-		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
 	}
 
-	public struct ContactPoint
-	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
-	}
 
 	/// <summary>What a collision message carries; the host fills it when it sends one.</summary>
 	public class Collision
 	{
 		public Collider collider { get; set; }
-		public Vector3 relativeVelocity { get; set; }
-		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
@@ -199,7 +148,6 @@ namespace UnityEngine
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Vector2 textureCoord { get { return Vector2.zero; } }
 	}
 
 	public struct LayerMask
@@ -217,14 +165,12 @@ namespace UnityEngine
 			layerNames.Add(_name);
 			return layerNames.Count - 1;
 		}
-		public static string LayerToName(int _layer) { return _layer >= 0 && _layer < layerNames.Count ? layerNames[_layer] : ""; }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
 		public const int AllLayers = ~0;
-		public const int IgnoreRaycastLayer = 4;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
 		static IEnumerable<Collider> Colliders(int _layerMask)
@@ -289,7 +235,5 @@ namespace UnityEngine
 			return Colliders(_layerMask).Where(c => c.Overlaps(_position, _radius)).ToArray();
 		}
 
-		public static void IgnoreCollision(Collider a, Collider b, bool _ignore = true) { }
-		public static void IgnoreLayerCollision(int a, int b, bool _ignore = true) { }
 	}
 }

@@ -11,17 +11,13 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
-		public int maximumLOD { get; set; } = int.MaxValue;
-		public bool isSupported { get { return true; } }
 		public static Shader Find(string _name) { return new Shader { name = _name }; }
-		public static int PropertyToID(string _name) { return _name.GetHashCode(); }
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; }
 
 		public Material(Material _source)
 		{
@@ -37,8 +33,6 @@ namespace UnityEngine
 		public bool HasProperty(string _name) { return properties.ContainsKey(_name) || _name == "_Color" || _name == "_MainTex"; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return Get("_MainTex_Offset", Vector2.zero); } set { properties["_MainTex_Offset"] = value; } }
-		public Vector2 mainTextureScale { get { return Get("_MainTex_Scale", Vector2.one); } set { properties["_MainTex_Scale"] = value; } }
 		public Color GetColor(string _name) { return Get(_name, Color.white); }
 		public void SetColor(string _name, Color _value) { properties[_name] = _value; }
 		public float GetFloat(string _name) { return Get(_name, 0f); }
@@ -47,13 +41,7 @@ namespace UnityEngine
 		public void SetInt(string _name, int _value) { properties[_name] = (float)_value; }
 		public Texture GetTexture(string _name) { return Get<Texture>(_name, null); }
 		public void SetTexture(string _name, Texture _value) { properties[_name] = _value; }
-		public Vector4 GetVector(string _name) { return Get(_name, new Vector4()); }
 		public void SetVector(string _name, Vector4 _value) { properties[_name] = _value; }
-		public Vector2 GetTextureOffset(string _name) { return Get(_name + "_Offset", Vector2.zero); }
-		public void SetTextureOffset(string _name, Vector2 _value) { properties[_name + "_Offset"] = _value; }
-		public Vector2 GetTextureScale(string _name) { return Get(_name + "_Scale", Vector2.one); }
-		public void SetTextureScale(string _name, Vector2 _value) { properties[_name + "_Scale"] = _value; }
-		public void CopyPropertiesFromMaterial(Material _source) { foreach (var p in _source.properties) properties[p.Key] = p.Value; }
 		internal override Object CloneAsset() { return new Material(this); }
 	}
 
@@ -61,25 +49,18 @@ namespace UnityEngine
 	{
 		public bool isProcessing { get { return false; } }
 		public void RebuildTextures() { }
-		public void RebuildTexturesImmediately() { }
 		public void SetProceduralFloat(string _name, float _value) { SetFloat(_name, _value); }
-		public float GetProceduralFloat(string _name) { return GetFloat(_name); }
 		public void SetProceduralEnum(string _name, int _value) { SetFloat(_name, _value); }
 		public void SetProceduralTexture(string _name, Texture2D _value) { SetTexture(_name, _value); }
 		public Texture GetProceduralTexture(string _name) { return GetTexture(_name); }
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; } = 2;
 		public virtual int height { get; set; } = 2;
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	/// <summary>A blank texture: pixels are kept but never drawn; EncodeToPNG writes a real PNG of them.</summary>
@@ -93,11 +74,7 @@ namespace UnityEngine
 			width = Math.Max(1, _width); height = Math.Max(1, _height); format = _format;
 			pixels = new Color[width * height];
 		}
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color _color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = _color; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] _colors) { Array.Copy(_colors, pixels, Math.Min(_colors.Length, pixels.Length)); }
-		public void Apply() { }
 		public void Apply(bool _updateMipmaps) { }
 		public bool Resize(int _width, int _height) { width = _width; height = _height; pixels = new Color[width * height]; return true; }
 		/// <summary>Reads the screen: the stand-in draws nothing, so the pixels read are blank.</summary>
@@ -106,7 +83,6 @@ namespace UnityEngine
 		{
 			for (int y = 0; y < (int)_source.height; y++) for (int x = 0; x < (int)_source.width; x++) SetPixel(_destX + x, _destY + y, Color.black);
 		}
-		public bool LoadImage(byte[] _data) { return _data != null && _data.Length > 0; }
 
 		public byte[] EncodeToPNG()
 		{
@@ -159,7 +135,6 @@ namespace UnityEngine
 		public RenderTexture(int _width, int _height, int _depth) { width = _width; height = _height; depth = _depth; }
 		public bool Create() { return true; }
 		public void Release() { }
-		public bool IsCreated() { return true; }
 	}
 
 	public class Mesh : Object
@@ -169,18 +144,9 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public int[] triangles { get; set; } = new int[0];
-		public int vertexCount { get { return vertices.Length; } }
 		Bounds meshBounds = new Bounds(Vector3.zero, Vector3.one);
 		public Bounds bounds { get { return meshBounds; } set { meshBounds = value; } }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { meshBounds = new Bounds(); return; }
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			meshBounds = b;
-		}
-		public void RecalculateNormals() { }
 		internal override Object CloneAsset()
 		{
 			Mesh m = new Mesh { name = name, vertices = (Vector3[])vertices.Clone(), normals = (Vector3[])normals.Clone(), uv = (Vector2[])uv.Clone(), colors = (Color[])colors.Clone(), triangles = (int[])triangles.Clone() };
@@ -205,11 +171,6 @@ namespace UnityEngine
 		Material[] sharedMaterialList = new Material[0];
 		bool instanced;
 		public bool enabled { get; set; } = true;
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public int sortingOrder { get; set; }
-		public int lightmapIndex { get; set; }
 
 		public Material sharedMaterial {
 			get { return sharedMaterialList.Length > 0 ? sharedMaterialList[0] : null; }
@@ -249,9 +210,7 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
 	}
-	public class ParticleRenderer : Renderer { }
 	public class TrailRenderer : Renderer
 	{
 		public float time { get; set; } = 5f;
@@ -261,12 +220,10 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] positions = new Vector3[2];
-		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; private set; } = 1f;
 		public float endWidth { get; private set; } = 1f;
 		public Color startColor { get; private set; } = Color.white;
 		public Color endColor { get; private set; } = Color.white;
-		public int positionCount { get { return positions.Length; } }
 		public void SetVertexCount(int _count) { Array.Resize(ref positions, Math.Max(0, _count)); }
 		public void SetPosition(int _index, Vector3 _position) { positions[_index] = _position; }
 		public Vector3 GetPosition(int _index) { return positions[_index]; }
@@ -274,22 +231,16 @@ namespace UnityEngine
 		public void SetColors(Color _start, Color _end) { startColor = _start; endColor = _end; }
 	}
 
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-	public enum LightShadows { None, Hard, Soft }
 	public class Light : Behaviour
 	{
-		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public LightShadows shadows { get; set; }
 		public int cullingMask { get; set; } = -1;
 	}
 	public class LensFlare : Behaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public float brightness { get; set; } = 1f;
 	}
 	public class Projector : Behaviour
 	{
@@ -297,14 +248,12 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 10f;
 		public float farClipPlane { get; set; } = 100f;
 		public float nearClipPlane { get; set; } = 0.1f;
-		public int ignoreLayers { get; set; }
 	}
 	public class Skybox : Behaviour
 	{
 		public Material material { get; set; }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -316,11 +265,9 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		/// <summary>The viewport in normalized coordinates (0..1 of the screen).</summary>
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public RenderTexture targetTexture { get; set; }
-		public bool hdr { get; set; }
 
 		public static Camera main {
 			get {
@@ -328,7 +275,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera[] allCameras { get { return Array.FindAll(Object.FindObjectsOfType<Camera>(), c => c.enabled); } }
 		public static Camera current { get { return main; } }
 
 		public int pixelWidth { get { return Math.Max(1, (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width))); } }
@@ -338,7 +284,6 @@ namespace UnityEngine
 
 		public void Render() { }
 		public void SetTargetBuffers(RenderBuffer _color, RenderBuffer _depth) { }
-		public void ResetAspect() { }
 
 		#region Projection
 		public Vector3 ScreenToViewportPoint(Vector3 _p) { Rect r = pixelRect; return new Vector3((_p.x - r.x) / r.width, (_p.y - r.y) / r.height, _p.z); }
@@ -382,5 +327,4 @@ namespace UnityEngine
 		public Material material { get; set; } = new Material();
 	}
 
-	public class Sprite : Object { }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public static Object Load(string _path) { return Load(_path, typeof(Object)); }
-		public static T Load<T>(string _path) where T : Object { return (T)Load(_path, typeof(T)); }
 		public static Object Load(string _path, Type _type)
 		{
 			string dir = Path.Combine(Root, Path.GetDirectoryName(_path) ?? "");
@@ -43,7 +42,6 @@ namespace UnityEngine
 		}
 
 		public static Object[] LoadAll(string _path) { return LoadAll(_path, typeof(Object)); }
-		public static T[] LoadAll<T>(string _path) where T : Object { return LoadAll(_path, typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] LoadAll(string _path, Type _type)
 		{
 			string dir = Path.Combine(Root, _path);
@@ -63,7 +61,6 @@ namespace UnityEngine
 		{
 			foreach (var p in cache.Where(p => p.Value == _asset).ToList()) cache.Remove(p.Key);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 		internal static void ClearCache() { cache.Clear(); }
 
 		/// <summary>The asset in the file, as the asked type, loaded once.</summary>
@@ -142,7 +139,6 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public Object mainAsset { get { return Load("MainAsset"); } }
 		public bool Contains(string _name) { return entries.ContainsKey(_name); }
 		public Object Load(string _name) { return Load(_name, typeof(Object)); }
 		public Object Load(string _name, Type _type)
@@ -165,8 +161,6 @@ namespace UnityEngine
 			if (o != null) loaded[key] = o;
 			return o;
 		}
-		public Object[] LoadAll() { return entries.Keys.Select(k => Load(k)).Where(o => o != null).ToArray(); }
-		public Object[] LoadAll(Type _type) { return entries.Keys.Select(k => Load(k, _type)).Where(o => o != null).ToArray(); }
 		public void Unload(bool _unloadAllLoadedObjects)
 		{
 			if (_unloadAllLoadedObjects) foreach (Object o in loaded.Values) Object.DestroyImmediate(o);
@@ -175,14 +169,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WWWForm
-	{
-		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		public void AddField(string _name, string _value) { fields.Add(new KeyValuePair<string, string>(_name, _value)); }
-		public void AddField(string _name, int _value) { AddField(_name, _value.ToString()); }
-		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-	}
 
 	/// <summary>A GET (or a POST when data is given) over HttpClient, or a read of a local file; done when the task ends.</summary>
 	public sealed class WWW : IDisposable
@@ -193,7 +179,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 
 		public WWW(string _url) : this(_url, (byte[])null, null) { }
-		public WWW(string _url, WWWForm _form) : this(_url, _form.data, _form.headers) { }
 		public WWW(string _url, byte[] _postData) : this(_url, _postData, null) { }
 		public WWW(string _url, byte[] _postData, Dictionary<string, string> _headers)
 		{
@@ -222,7 +207,6 @@ namespace UnityEngine
 		}
 
 		public static WWW LoadFromCacheOrDownload(string _url, int _version) { return new WWW(_url); }
-		public static string EscapeURL(string _s) { return Uri.EscapeDataString(_s); }
 
 		public bool isDone { get { return task.IsCompleted; } }
 		public float progress { get { return task.IsCompleted ? 1f : 0f; } }

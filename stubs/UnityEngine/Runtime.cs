@@ -13,11 +13,9 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333f;
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		internal static float levelLoadTime;
 
 		internal static void Advance(float _unscaled)
@@ -54,15 +52,12 @@ namespace UnityEngine
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string version { get { return "1.0"; } }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "game-cache"); } }
 		public static string persistentDataPath {
 			get {
 				string path = Environment.GetEnvironmentVariable(PersistentDataPathVariable);
@@ -106,18 +101,12 @@ namespace UnityEngine
 			if (Application.logCallback != null) Application.logCallback(text, "", _type);
 		}
 		public static void Log(object _message) { Write(LogType.Log, _message); }
-		public static void Log(object _message, Object _context) { Write(LogType.Log, _message); }
 		public static void LogWarning(object _message) { Write(LogType.Warning, _message); }
 		public static void LogWarning(object _message, Object _context) { Write(LogType.Warning, _message); }
 		public static void LogError(object _message) { Write(LogType.Error, _message); }
-		public static void LogError(object _message, Object _context) { Write(LogType.Error, _message); }
 		public static void LogException(Exception _exception) { Write(LogType.Exception, _exception); }
 		public static void LogException(Exception _exception, Object _context) { Write(LogType.Exception, _exception); }
-		public static void DrawLine(Vector3 _start, Vector3 _end) { }
 		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color) { }
-		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color, float _duration) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color) { }
 		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color, float _duration) { }
 		public static void Break() { }
 	}
@@ -127,24 +116,13 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 320f;
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int _width, int _height, bool _fullscreen) { width = _width; height = _height; }
 	}
 
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Stand-in device"; } }
 		public static string deviceName { get { return "stand-in"; } }
-		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static int systemMemorySize { get { return 2048; } }
 		public static int graphicsMemorySize { get { return 512; } }
 		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
 		public static string graphicsDeviceVendor { get { return "Stand-in"; } }
@@ -152,8 +130,6 @@ namespace UnityEngine
 		public static int graphicsDeviceVendorID { get { return 0; } }
 		public static int graphicsPixelFillrate { get { return 2000; } }
 		public static int graphicsShaderLevel { get { return 30; } }
-		public static bool supportsImageEffects { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
 	}
 
 	public static class QualitySettings
@@ -162,18 +138,11 @@ namespace UnityEngine
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int antiAliasing { get; set; }
 		public static void SetQualityLevel(int _index) { level = _index; }
-		public static void SetQualityLevel(int _index, bool _applyExpensiveChanges) { level = _index; }
-		public static int GetQualityLevel() { return level; }
 	}
 
 	public static class RenderSettings
 	{
 		public static bool fog { get; set; }
-		public static Color fogColor { get; set; }
-		public static float fogDensity { get; set; }
-		public static float fogStartDistance { get; set; }
-		public static float fogEndDistance { get; set; }
-		public static Color ambientLight { get; set; }
 		public static Material skybox { get; set; }
 	}
 
@@ -198,11 +167,6 @@ namespace UnityEngine
 	public static class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool CleanCache() { return true; }
 	}
 
-	public static class Handheld
-	{
-		public static void Vibrate() { }
-	}
 }

@@ -249,7 +249,7 @@ namespace UnityEngine
 			}
 		}
 
-		static readonly Type[] artTypes = { typeof(Material), typeof(Texture), typeof(AudioClip), typeof(Mesh), typeof(Shader), typeof(Font), typeof(AnimationClip), typeof(PhysicMaterial), typeof(GUISkin), typeof(Sprite), typeof(RuntimeAnimatorController), typeof(Avatar) };
+		static readonly Type[] artTypes = { typeof(Material), typeof(Texture), typeof(AudioClip), typeof(Mesh), typeof(Shader), typeof(Font), typeof(AnimationClip), typeof(GUISkin) };
 		internal static bool IsArt(Type _t) { return artTypes.Any(a => a.IsAssignableFrom(_t)); }
 
 		/// <summary>A blank asset of the asked type standing in for missing art.</summary>

@@ -23,7 +23,6 @@ namespace UnityEngine
 
 		#region Hierarchy
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
-		public void SetParent(Transform _parent) { SetParent(_parent, true); }
 		public void SetParent(Transform _parent, bool _worldPositionStays)
 		{
 			if (_parent == parentTransform) return;
@@ -50,9 +49,6 @@ namespace UnityEngine
 		[Obsolete] public int GetChildCount() { return children.Count; }
 		public Transform GetChild(int _index) { return children[_index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform _parent) { for (Transform t = this; t != null; t = t.parentTransform) if (t == _parent) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
-		public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : 0; }
 
 		/// <summary>Finds a child by name, or by a path such as "Child/Grandchild".</summary>
 		public Transform Find(string _name)
@@ -105,7 +101,6 @@ namespace UnityEngine
 			Vector3 p = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, _p);
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 _p)
 		{
 			Vector3 p = parentTransform == null ? _p : parentTransform.InverseTransformPoint(_p);
@@ -113,10 +108,7 @@ namespace UnityEngine
 			return new Vector3(Div(local.x, localScaleValue.x), Div(local.y, localScaleValue.y), Div(local.z, localScaleValue.z));
 		}
 		public Vector3 TransformDirection(Vector3 _d) { return rotation * _d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection(Vector3 _d) { return Quaternion.Inverse(rotation) * _d; }
-		public Vector3 TransformVector(Vector3 _v) { return TransformPoint(_v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 _v) { return InverseTransformPoint(_v) - InverseTransformPoint(Vector3.zero); }
 		#endregion
 
 		#region Moving
@@ -125,9 +117,6 @@ namespace UnityEngine
 		{
 			position += _relativeTo == Space.World ? _translation : TransformDirection(_translation);
 		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space _relativeTo) { Translate(new Vector3(x, y, z), _relativeTo); }
-		public void Translate(Vector3 _translation, Transform _relativeTo) { position += _relativeTo != null ? _relativeTo.TransformDirection(_translation) : _translation; }
 
 		public void Rotate(Vector3 _eulerAngles) { Rotate(_eulerAngles, Space.Self); }
 		public void Rotate(Vector3 _eulerAngles, Space _relativeTo)
@@ -136,8 +125,6 @@ namespace UnityEngine
 			if (_relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space _relativeTo) { Rotate(new Vector3(x, y, z), _relativeTo); }
 		public void Rotate(Vector3 _axis, float _angle) { Rotate(_axis, _angle, Space.Self); }
 		public void Rotate(Vector3 _axis, float _angle, Space _relativeTo)
 		{
