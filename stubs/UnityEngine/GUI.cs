@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static bool enabled { get; set; } = true;
 		public static bool Button(Rect _position, string _text) { return false; }
 		public static void Label(Rect _position, string _text) { }
-		public static void Box(Rect _position, string _text) { }
 		public static string TextArea(Rect _position, string _text) { return _text; }
 		public static string TextArea(Rect _position, string _text, GUIStyle _style) { return _text; }
 		public static float VerticalSlider(Rect _position, float _value, float _top, float _bottom) { return _value; }
@@ -82,7 +81,6 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 		public Font font { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
 		public float lineSpacing { get; set; } = 1f;
 		public TextAnchor anchor { get; set; }
@@ -97,6 +95,5 @@ namespace UnityEngine
 		public static void DrawWireCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawSphere(Vector3 _center, float _radius) { }
 		public static void DrawLine(Vector3 _from, Vector3 _to) { }
-		public static void DrawRay(Vector3 _from, Vector3 _direction) { }
 	}
 }

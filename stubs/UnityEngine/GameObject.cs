@@ -199,8 +199,6 @@ namespace UnityEngine
 		public Animation animation { get { return owner.animation; } }
 		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 		public GUIText guiText { get { return owner.guiText; } }
-		public GUITexture guiTexture { get { return owner.guiTexture; } }
-		public Light light { get { return owner.light; } }
 
 	}
 

@@ -44,7 +44,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int _button) { return !buttonsFrame[_button] && buttonsLastFrame[_button]; }
 
 		public static int touchCount { get { return frameTouches.Length; } }
-		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Touch GetTouch(int _index) { return frameTouches[_index]; }
 		static Touch[] frameTouches = new Touch[0];
 

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
@@ -42,7 +41,6 @@ namespace UnityEngine
 		}
 		public float time { get { return isPlaying ? Time.time - startTime : 0f; } set { startTime = Time.time - value; } }
 		public void Play() { playing = true; startTime = Time.time; }
-		public void PlayDelayed(float _delay) { playing = true; startTime = Time.time + _delay; }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
 		void Awake() { if (playOnAwake && clip != null) Play(); }
@@ -95,7 +93,6 @@ namespace UnityEngine
 			states.Add(new AnimationState { clipValue = _clip, name = _name, wrapMode = _clip.wrapMode, weight = 1f });
 		}
 		public void RemoveClip(string _name) { states.RemoveAll(s => s.name == _name); }
-		public bool IsPlaying(string _name) { AnimationState s = this[_name]; return s != null && s.enabled; }
 		public bool isPlaying { get { return states.Any(s => s.enabled); } }
 
 		AnimationState DefaultState()
@@ -115,7 +112,6 @@ namespace UnityEngine
 			s.enabled = true; s.time = 0f; s.weight = 1f;
 			return true;
 		}
-		public void Blend(string _name, float _targetWeight = 1f, float _fadeLength = 0.3f) { AnimationState s = this[_name]; if (s != null) { s.enabled = true; s.weight = _targetWeight; } }
 		public AnimationState PlayQueued(string _name) { return PlayQueued(_name, QueueMode.CompleteOthers); }
 		public AnimationState PlayQueued(string _name, QueueMode _queue)
 		{

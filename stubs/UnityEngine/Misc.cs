@@ -108,7 +108,6 @@ namespace UnityEngine
 	{
 		protected readonly string className;
 		public AndroidJavaObject(string _className, params object[] _args) { className = _className; Debug.Log("[Android] new " + _className); }
-		public T Call<T>(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); return Default<T>(_method); }
 		public void CallStatic(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); }
 		public T CallStatic<T>(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); return Default<T>(_method); }
 		public T Get<T>(string _field) { return Default<T>(_field); }

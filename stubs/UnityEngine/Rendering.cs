@@ -75,8 +75,6 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 		public void SetPixel(int x, int y, Color _color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = _color; }
-		public void Apply(bool _updateMipmaps) { }
-		public bool Resize(int _width, int _height) { width = _width; height = _height; pixels = new Color[width * height]; return true; }
 		/// <summary>Reads the screen: the stand-in draws nothing, so the pixels read are blank.</summary>
 		public void ReadPixels(Rect _source, int _destX, int _destY) { ReadPixels(_source, _destX, _destY, true); }
 		public void ReadPixels(Rect _source, int _destX, int _destY, bool _recalculateMipMaps)
@@ -133,8 +131,6 @@ namespace UnityEngine
 		public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
 		public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
 		public RenderTexture(int _width, int _height, int _depth) { width = _width; height = _height; depth = _depth; }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Mesh : Object
@@ -182,7 +178,6 @@ namespace UnityEngine
 			get { Instance(); return sharedMaterial; }
 			set { sharedMaterial = value; instanced = true; }
 		}
-		public Material[] materials { get { Instance(); return sharedMaterials; } set { sharedMaterials = value; instanced = true; } }
 		void Instance()
 		{
 			if (instanced) return;

@@ -80,7 +80,6 @@ namespace UnityEngine
 			Loop.QuitRequested = true;
 		}
 		public static void RegisterLogCallback(LogCallback _handler) { logCallback = _handler; }
-		public static void OpenURL(string _url) { Debug.Log("[Engine] OpenURL " + _url); }
 		public static void CaptureScreenshot(string _fileName, int _superSize) { CaptureScreenshot(_fileName); }
 		public static void CaptureScreenshot(string _fileName)
 		{
@@ -107,8 +106,6 @@ namespace UnityEngine
 		public static void LogException(Exception _exception) { Write(LogType.Exception, _exception); }
 		public static void LogException(Exception _exception, Object _context) { Write(LogType.Exception, _exception); }
 		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color, float _duration) { }
-		public static void Break() { }
 	}
 
 	public static class Screen
