@@ -1,8 +1,9 @@
 /*
  * The one way the game changes scene. Before the load it tells the kept Blackboard, so the objects
- * listening to the kept save can let go of it. Once the new scene is in place it raises
- * OnSceneLoaded and then calls the caller's own callback, if one was given. The first load makes a
- * kept object that hears the engine's OnLevelWasLoaded message.
+ * listening to the kept save can let go of it. The loading screen (the SceneTransition prefab in
+ * Resources) enters, the scene loads behind it, and once the new scene is in place OnSceneLoaded is
+ * raised, the caller's own callback runs and the loading screen exits. The first load makes a kept
+ * object that hears the engine's OnLevelWasLoaded message.
  */
 using System;
 using UnityEngine;
@@ -14,6 +15,7 @@ public class SceneLoader : MonoBehaviour
 	private static SceneLoader instance;
 
 	private Action pendingCallback;
+	private SceneTransition transition;
 
 	/// <summary>
 	/// Every caller passes false for _option and nothing tells what true would mean, so it changes
@@ -36,7 +38,12 @@ public class SceneLoader : MonoBehaviour
 		}
 
 		instance.pendingCallback = _onSceneLoaded;
-		Application.LoadLevel(_sceneName);
+
+		// A new loading screen each load: it fades in from its Awake and out in Exit.
+		GameObject transitionObject = (GameObject)Instantiate(Resources.Load("SceneTransition"));
+		DontDestroyOnLoad(transitionObject);
+		instance.transition = transitionObject.GetComponent<SceneTransition>();
+		instance.StartCoroutine(instance.transition.Enter(() => Application.LoadLevel(_sceneName)));
 	}
 
 	private void OnLevelWasLoaded(int _level)
@@ -52,6 +59,13 @@ public class SceneLoader : MonoBehaviour
 		if (callback != null)
 		{
 			callback();
+		}
+
+		if (transition != null)
+		{
+			SceneTransition finished = transition;
+			transition = null;
+			StartCoroutine(finished.Exit(() => Destroy(finished.gameObject)));
 		}
 	}
 }

@@ -1,5 +1,5 @@
-// Scene changes go through SceneLoader: the kept Blackboard hears of it first, then the new scene is
-// in place when OnSceneLoaded is raised.
+// Scene changes go through SceneLoader: the kept Blackboard hears of it first, the loading screen
+// covers the load, and the new scene is in place when OnSceneLoaded is raised.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -7,7 +7,7 @@ using Xunit;
 public class SceneTests : GameTest
 {
 	[Fact]
-	public void LoadingASceneWarnsTheBlackboardThenRaisesOnSceneLoaded()
+	public void LoadingASceneWarnsTheBlackboardShowsTheLoadingScreenThenRaisesOnSceneLoaded()
 	{
 		List<string> heard = new List<string>();
 		Loop.RegisterScene("MainMenu", () => new GameObject("MainMenu"));
@@ -18,6 +18,9 @@ public class SceneTests : GameTest
 		try {
 			SceneLoader.LoadScene("MainMenu");
 			Loop.Step(Frame);
+			Assert.NotNull(Object.FindObjectOfType<RunbotSceneTransition>());
+			Assert.Equal(new[] { "going:" }, heard);
+			Assert.True(Loop.RunUntil(() => Application.loadedLevelName == "MainMenu", 2f, Frame));
 		}
 		finally {
 			SceneLoader.OnSceneLoaded -= loaded;
@@ -25,5 +28,6 @@ public class SceneTests : GameTest
 		Assert.Equal(new[] { "going:", "loaded:MainMenu:True" }, heard);
 		Assert.True(old == null);
 		Assert.True(Blackboard.Instance != null);
+		Assert.True(Loop.RunUntil(() => Object.FindObjectOfType<RunbotSceneTransition>() == null, 2f, Frame));
 	}
 }
