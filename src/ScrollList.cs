@@ -718,7 +718,7 @@ public class ScrollList : UIControl
     }
 
     /// <summary>
-    /// Sets the target only. Update eases toward it. The offset is scaled by the signed axis, so
+    /// Sets the target only. Update eases toward it. The offset is kept on the scroll axis only, so
     /// the target relies on the parent's axes matching world axes.
     /// </summary>
     private void Snap(int _elementIndex)
@@ -726,7 +726,7 @@ public class ScrollList : UIControl
         GameObject elementToSnap = scrollableElements[_elementIndex];
         scrollState = ScrollStates.SNAPPING;
         Vector3 diff = snapPosition.position - elementToSnap.transform.position;
-        diff.Scale(scrollListAxis);
+        diff.Scale(new Vector3(Mathf.Abs(scrollListAxis.x), Mathf.Abs(scrollListAxis.y), Mathf.Abs(scrollListAxis.z)));
         snappedPosition = scrollableRoot.localPosition + diff;
     }
 
