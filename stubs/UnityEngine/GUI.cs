@@ -1,5 +1,6 @@
-// Engine stand-in: the immediate-mode GUI, text and gizmo types as data holders. Nothing is drawn
-// and no OnGUI pass runs, so no GUI button is ever pressed.
+// Engine stand-in: the immediate-mode GUI, text and gizmo types as data holders. Nothing is drawn;
+// OnGUI runs after LateUpdate, no GUI button is ever pressed, and a vertical slider follows the
+// held left mouse button.
 using System;
 
 namespace UnityEngine
@@ -41,7 +42,14 @@ namespace UnityEngine
 		public static void Label(Rect _position, string _text) { }
 		public static string TextArea(Rect _position, string _text) { return _text; }
 		public static string TextArea(Rect _position, string _text, GUIStyle _style) { return _text; }
-		public static float VerticalSlider(Rect _position, float _value, float _top, float _bottom) { return _value; }
+		/// <summary>The value at the height of the held mouse while it is over the slider (GUI space: y down from the top).</summary>
+		public static float VerticalSlider(Rect _position, float _value, float _top, float _bottom)
+		{
+			Vector3 m = Input.mousePosition;
+			float y = Screen.height - m.y;
+			if (!Input.GetMouseButton(0) || m.x < _position.x || m.x > _position.x + _position.width || y < _position.y || y > _position.y + _position.height) return _value;
+			return Mathf.Lerp(_top, _bottom, (y - _position.y) / _position.height);
+		}
 		public static Vector2 BeginScrollView(Rect _position, Vector2 _scroll, Rect _view) { return _scroll; }
 		public static void EndScrollView() { }
 	}

@@ -1,5 +1,5 @@
 // Engine stand-in, not an engine API: the frame loop that the host (the Player, the tests) drives.
-// It keeps the scene's objects, sends Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy,
+// It keeps the scene's objects, sends Awake/OnEnable/Start/Update/LateUpdate/OnGUI/OnDisable/OnDestroy,
 // steps coroutines and Invoke timers, destroys objects at the end of the frame and loads scenes.
 using System;
 using System.Collections;
@@ -35,6 +35,13 @@ namespace UnityEngine
 		{
 			if (!sceneNames.Contains(_name)) sceneNames.Add(_name);
 			sceneBuilders[_name] = _build;
+		}
+		/// <summary>Lets the host make a prefab that a scene's field names: what _build makes lies outside the scene until Instantiate copies it.</summary>
+		public static T MakePrefab<T>(Func<T> _build)
+		{
+			creatingAssets = true;
+			try { return _build(); }
+			finally { creatingAssets = false; }
 		}
 		internal static string SceneName(int _index) { return _index >= 0 && _index < sceneNames.Count ? sceneNames[_index] : null; }
 		internal static int SceneIndex(string _name) { return sceneNames.IndexOf(_name); }
@@ -79,6 +86,7 @@ namespace UnityEngine
 				RunInvokes();
 				RunCoroutines(false);
 				foreach (Behaviour b in Live()) Call(b, "LateUpdate");
+				foreach (Behaviour b in Live()) Call(b, "OnGUI");
 				RunCoroutines(true);
 				RunDestroyQueue();
 			}

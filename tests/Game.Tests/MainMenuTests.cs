@@ -2,6 +2,7 @@
 // scene holds them, driven through the HUD camera's InputManager.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,8 @@ public class MainMenuTests : GameTest
 
 	public MainMenuTests()
 	{
+		foreach (string scene in new[] { "MainMenu", "Game", "GameNight" }) Loop.RegisterScene(scene, () => { });
+		Application.LoadLevel("MainMenu");
 		hud = Make("HudCamera", go => {
 			go.AddComponent<Camera>().orthographic = true;
 			go.AddComponent<InputManager>();
@@ -198,4 +201,172 @@ public class MainMenuTests : GameTest
 		Assert.Equal(0f, elements[0].transform.position.y, 0);
 	}
 	#endregion
+
+	#region Main menu
+	/// <summary>
+	/// The objects of the MainMenu scene that the menu reaches: every button a control of its own,
+	/// empty objects for the parents and cut-scene props, the tagged robot and its turntable.
+	/// </summary>
+	MainMenu MakeMenu()
+	{
+		new GameObject("SkinsManager").AddComponent<SkinsManager>();
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		GameObject robot = Make("Robot", go => { go.tag = "Player"; go.AddComponent<Animator>(); });
+		Make("Turntable", go => { RotateObject r = go.AddComponent<RotateObject>(); r.cameraViewer = hud; r.objectsToRotate = new[] { robot.transform }; });
+		MainMenu menu = null;
+		Make("MainMenu", go => {
+			menu = go.AddComponent<MainMenu>();
+			go.AddComponent<AudioSource>();
+			float x = -7.5f;
+			foreach (FieldInfo f in typeof(MainMenu).GetFields()) {
+				if (f.FieldType == typeof(SpriteBorderButton)) f.SetValue(menu, Control<exSpriteBorder>(f.Name, x += 1.2f, (b, a) => {
+					b.AddComponent<SpriteBorderButton>();
+					GameObject label = new GameObject("Label", typeof(TextMesh), typeof(BravoTextMesh));
+					label.transform.parent = b.transform;
+				}).GetComponent<SpriteBorderButton>());
+				else if (f.FieldType == typeof(SpriteButton)) f.SetValue(menu, Control<exSprite>(f.Name, x += 1.2f, (b, a) => b.AddComponent<SpriteButton>()).GetComponent<SpriteButton>());
+				else if (f.FieldType == typeof(GameObject)) f.SetValue(menu, new GameObject(f.Name));
+				else if (f.FieldType.IsArray) f.SetValue(menu, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			}
+			menu.hideCustomizationButton = true;
+			menu.hudCamera = hud;
+			menu.facebookParent = new GameObject("Facebook").transform;
+			menu.cellingLight = go.AddComponent<Light>();
+			menu.camera3D.AddComponent<Animation>().AddClip(new AnimationClip(), "ShakeExplosion");
+		});
+		Blackboard.Instance.showTutorial = Blackboard.Instance.firstTime = false;
+		Loop.Run(2f, Frame);
+		return menu;
+	}
+
+	static string Label(Component _button) { return _button.GetComponentInChildren<BravoTextMesh>().GetKey(); }
+
+	void Tap(Component _control)
+	{
+		Touch(_control.transform.position, true);
+		Touch(_control.transform.position, false);
+	}
+
+	[Fact]
+	public void PlayCountsTheGameRunsTheCutSceneSavesAndLoadsALevel()
+	{
+		MainMenu menu = MakeMenu();
+		Blackboard.Instance.hardcodeDifficultyEnabled = true;
+
+		Tap(menu.playButton);
+		Assert.Equal(1, Blackboard.Instance.saveData.timesPlayed);
+		Assert.Equal(1, Blackboard.Instance.saveData.hardcoreCounter);
+		Assert.True(hud.GetComponent<InputManager>().ignoreInput);
+		float start = Time.time;
+		Assert.True(Loop.RunUntil(() => Application.loadedLevelName != "MainMenu", 8f, Frame));
+		Assert.InRange(Time.time - start, 4.3f, 6f);
+		Assert.Contains(Application.loadedLevelName, new[] { "Game", "GameNight" });
+		Assert.Equal(1, new DataStore<RunbotSaveGame>().Retrieve(Environment.UserName).timesPlayed);
+	}
+
+	[Fact]
+	public void ATapDuringTheCutSceneSkipsItAndLoadsALevelWithoutSaving()
+	{
+		MainMenu menu = MakeMenu();
+		Tap(menu.playButton);
+		Loop.Run(1f, Frame);
+		Touch(Vector3.zero, true);
+		Assert.True(Loop.RunUntil(() => Application.loadedLevelName != "MainMenu", 1.5f, Frame));
+		Assert.Null(new DataStore<RunbotSaveGame>().Retrieve(Environment.UserName));
+	}
+
+	[Fact]
+	public void TheOptionsTurnInTheirButtonsToggleSoundAndMusicAndOpenTheCredits()
+	{
+		MainMenu menu = MakeMenu();
+		menu.creditsPrefab = Loop.MakePrefab(() => {
+			GameObject credits = new GameObject("Credits");
+			GameObject view = new GameObject("CreditsCamera", typeof(Camera), typeof(InputManager));
+			view.camera.orthographic = true;
+			view.transform.parent = credits.transform;
+			view.transform.localPosition = new Vector3(0, 0, -10);
+			CreditsGenerator c = credits.AddComponent<CreditsGenerator>();
+			c.cameraRender = view.camera;
+			c.scrollElements = new GameObject("Scroll").transform;
+			c.scrollElements.parent = credits.transform;
+			c.initialListElement = new GameObject("Title", typeof(MeshRenderer)).renderer;
+			c.lastListElement = new GameObject("End", typeof(MeshRenderer)).renderer;
+			c.initialListElement.transform.parent = c.lastListElement.transform.parent = c.scrollElements;
+			c.lastListElement.transform.localPosition = new Vector3(0, -20, 0);
+			c.backButton = Control<exSpriteBorder>("Back", 6, (go, atlas) => go.AddComponent<SpriteBorderButton>()).GetComponent<SpriteBorderButton>();
+			c.backButton.transform.parent = credits.transform;
+			c.backButton.transform.position = new Vector3(6, -3, 0);
+			c.backgroundRenderer = credits.AddComponent<MeshRenderer>();
+			return credits;
+		});
+
+		Tap(menu.optionsButton);
+		Loop.Run(2f, Frame);
+		Assert.Equal(0f, menu.soundButton.transform.eulerAngles.y, 1);
+		Assert.False(menu.playButton.gameObject.activeSelf);
+		Assert.Equal("SOUND_ON", Label(menu.soundButton));
+		Tap(menu.soundButton);
+		Tap(menu.musicButton);
+		Assert.Equal(0f, Blackboard.Instance.saveData.soundVolume);
+		Assert.Equal(0f, Blackboard.Instance.saveData.musicVolume);
+		Assert.Equal("SOUND_OFF", Label(menu.soundButton));
+		Assert.Equal("MUSIC_OFF", Label(menu.musicButton));
+
+		Tap(menu.creditsButton);
+		CreditsGenerator shown = UnityEngine.Object.FindObjectOfType<CreditsGenerator>();
+		Assert.True(hud.GetComponent<InputManager>().ignoreInput);
+		float y = shown.scrollElements.position.y;
+		Loop.Run(1f, Frame);
+		Assert.True(shown.scrollElements.position.y > y);
+		Tap(shown.backButton);
+		Assert.False(hud.GetComponent<InputManager>().ignoreInput);
+		Assert.True(shown == null);
+
+		Tap(menu.backButton);
+		Loop.Run(2f, Frame);
+		Assert.True(menu.playButton.gameObject.activeSelf);
+		Assert.False(menu.soundButton.gameObject.activeSelf);
+		Assert.Equal(0f, menu.playButton.transform.eulerAngles.y, 1);
+	}
+
+	void Escape()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Escape, false);
+		Loop.Step(Frame);
+	}
+
+	[Fact]
+	public void EscapeLeavesTheOptionsAndOnTheMenuQuitsAtTheSecondPress()
+	{
+		MainMenu menu = MakeMenu();
+		BackButtonManager back = BackButtonManager.Instance;
+		Tap(menu.optionsButton);
+		Assert.Same(back.optionsMainMenuState, back.Fsm.GetCurrentState());
+		Escape();
+		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
+		Escape();
+		Assert.False(Loop.QuitRequested);
+		Escape();
+		Assert.True(Loop.QuitRequested);
+	}
+	#endregion
+
+	/// <summary>The slider is drawn from 90 px below the top, 640 px high: 250 px down it reads 1.5 of the distance.</summary>
+	[Fact]
+	public void TheModelViewerSliderSetsTheOrbitDistance()
+	{
+		Transform robot = new GameObject("Robot").transform;
+		OrbitalCamera orbit = Make("MenuCamera", go => {
+			go.AddComponent<OrbitalCamera>().target = robot;
+			go.AddComponent<ModelViewer>();
+		}).GetComponent<OrbitalCamera>();
+		Loop.Step(Frame);
+		Input.mousePosition = new Vector3(100, Screen.height - 250, 0);
+		Input.SetMouseButton(0, true);
+		Loop.Step(Frame);
+		Loop.Step(Frame);
+		Assert.Equal(15f, Vector3.Distance(orbit.transform.position, robot.position), 3);
+	}
 }
