@@ -169,9 +169,9 @@ public class FacebookScores : MonoBehaviour
                     {
                         userScoreRow.Initialize(profile);
 
-                        // With maxRows 5, a player at position 6 or above still fits in the table,
-                        // so the separate player row is hidden and one more table row is shown.
-                        if (profile.position <= maxRows + 1)
+                        // With maxRows 5, a player at zero-based position 5 or above fits in the
+                        // table's one more row, so the separate player row is hidden.
+                        if (profile.position <= maxRows)
                         {
                             userScoreRow.gameObject.SetActive(false);
                             oneRowMore = true;

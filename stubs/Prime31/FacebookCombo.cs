@@ -1,5 +1,5 @@
-// Stand-in for the Prime31 Facebook plug-in: the sign-in calls. Nothing here can sign in by itself;
-// the session is valid only after FacebookManager.sessionOpened has handed it an access token.
+// Stand-in for the Prime31 Facebook plug-in: the sign-in calls. Nothing here signs in by itself: a
+// login call opens the session a frame later, as a user who accepts would (FacebookManager).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,8 +7,6 @@ namespace Prime31
 {
 	public static class FacebookCombo
 	{
-		internal static string accessToken;
-
 		public static void init()
 		{
 			Debug.Log("[Facebook] init");
@@ -16,29 +14,32 @@ namespace Prime31
 
 		public static bool isSessionValid()
 		{
-			return !string.IsNullOrEmpty(accessToken);
+			return !string.IsNullOrEmpty(FacebookManager.service.accessToken);
 		}
 
 		/// <summary>Empty when signed out.</summary>
 		public static string getAccessToken()
 		{
-			return accessToken ?? string.Empty;
+			return FacebookManager.service.accessToken ?? string.Empty;
 		}
 
 		public static void loginWithReadPermissions(string[] _permissions)
 		{
-			Debug.Log("[Facebook] loginWithReadPermissions " + string.Join(",", _permissions ?? new string[0]) + ": no sign-in service here");
+			Debug.Log("[Facebook] loginWithReadPermissions " + string.Join(",", _permissions ?? new string[0]));
+			FacebookManager.service.login(_permissions);
 		}
 
 		public static void loginWithPublishPermissions(string[] _permissions)
 		{
-			Debug.Log("[Facebook] loginWithPublishPermissions " + string.Join(",", _permissions ?? new string[0]) + ": no sign-in service here");
+			Debug.Log("[Facebook] loginWithPublishPermissions " + string.Join(",", _permissions ?? new string[0]));
+			FacebookManager.service.login(_permissions);
 		}
 
+		/// <summary>Ends the session; the service still remembers the permissions granted.</summary>
 		public static void logout()
 		{
 			Debug.Log("[Facebook] logout");
-			accessToken = null;
+			FacebookManager.service.accessToken = null;
 		}
 
 		public static void showAppInviteDialog(string _appLinkUrl, string _previewImageUrl)
@@ -49,6 +50,7 @@ namespace Prime31
 		public static void showFacebookShareDialog(Dictionary<string, object> _parameters)
 		{
 			Debug.Log("[Facebook] showFacebookShareDialog with " + (_parameters != null ? _parameters.Count : 0) + " parameters");
+			FacebookManager.service.share();
 		}
 	}
 }
