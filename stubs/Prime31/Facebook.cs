@@ -52,7 +52,7 @@ namespace Prime31
 				if (error == null && !png)
 					error = "The upload is not an image";
 				if (_completionHandler != null)
-					_completionHandler(error, error != null ? null : new Dictionary<string, object> { { "id", service.playerId + "_" + ++service.posts } });
+					_completionHandler(error, error != null ? null : new Dictionary<string, object> { { "id", service.newPostId() } });
 			});
 		}
 

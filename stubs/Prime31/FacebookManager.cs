@@ -25,7 +25,7 @@ namespace Prime31
 		internal readonly Dictionary<string, string> users = new Dictionary<string, string>();
 		internal readonly Dictionary<string, int> scores = new Dictionary<string, int>();
 		internal string playerId = "10001";
-		internal int posts;
+		private int posts;
 		private bool cancels;
 
 		internal static FacebookManager service
@@ -109,6 +109,11 @@ namespace Prime31
 			});
 		}
 
+		internal string newPostId()
+		{
+			return playerId + "_" + ++posts;
+		}
+
 		internal void share()
 		{
 			later(() => {
@@ -118,7 +123,7 @@ namespace Prime31
 						shareDialogFailedEvent(new P31Error { message = "The user cancelled the share" });
 				}
 				else if (shareDialogSucceededEvent != null)
-					shareDialogSucceededEvent(playerId + "_" + ++posts);
+					shareDialogSucceededEvent(newPostId());
 			});
 		}
 	}

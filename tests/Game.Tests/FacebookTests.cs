@@ -9,17 +9,12 @@ using Xunit;
 public class FacebookTests : GameTest, IDisposable
 {
 	readonly List<string> log = new List<string>();
-	readonly Camera hud;
+	Camera hud;
 
 	public FacebookTests()
 	{
 		SignedOut.Forget();
 		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
-		hud = Make("HudCamera", go => {
-			go.AddComponent<Camera>().orthographic = true;
-			go.AddComponent<InputManager>();
-			go.transform.position = new Vector3(0, 0, -10);
-		}).camera;
 	}
 
 	public new void Dispose()
@@ -63,6 +58,11 @@ public class FacebookTests : GameTest, IDisposable
 
 	void Tap(Component _button)
 	{
+		if (hud == null) hud = Make("HudCamera", go => {
+			go.AddComponent<Camera>().orthographic = true;
+			go.AddComponent<InputManager>();
+			go.transform.position = new Vector3(0, 0, -10);
+		}).camera;
 		Input.mousePosition = hud.WorldToScreenPoint(_button.transform.position);
 		Input.SetMouseButton(0, true);
 		Loop.Step(Frame);
@@ -158,5 +158,139 @@ public class FacebookTests : GameTest, IDisposable
 		Loop.Run(0.2f);
 		Assert.Equal(new[] { Environment.UserName, "Ann", "Bob" }, Names(scores));
 		Assert.False(scores.userScoreRow.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ShareSharesAndPaysItsRewardOnEachSuccessButNotOnCancel()
+	{
+		LogIn();
+		int batteries = Blackboard.Instance.saveData.batteryCells;
+		FacebookPost post = Make("Share", go => {
+			FacebookReward reward = go.AddComponent<FacebookReward>();
+			reward.buttonOpenDialog = Button(go, 3);
+			reward.rewardType = FacebookReward.ACTION_TO_REWARD.DIALOG;
+			reward.quantity = 50;
+			go.AddComponent<FacebookPost>().facebookActionButton = reward.buttonOpenDialog;
+		}).GetComponent<FacebookPost>();
+		Loop.Step(Frame);
+		Tap(post.facebookActionButton);
+		Loop.Step(Frame);
+		Assert.Contains("[GameAnalytics] NewEvent Facebook:Post:Posted:True", log);
+		FacebookManager.userCancels = true;
+		Tap(post.facebookActionButton);
+		Loop.Step(Frame);
+		Assert.Contains("[GameAnalytics] NewEvent Facebook:Post:Posted:Error", log);
+		FacebookManager.userCancels = false;
+		Tap(post.facebookActionButton);
+		Loop.Step(Frame);
+		Assert.Equal(batteries + 100, Blackboard.Instance.saveData.batteryCells);
+	}
+
+	[Fact]
+	public void TheImageButtonRendersItsCameraToPngAndPostsIt()
+	{
+		LogIn();
+		FacebookPostImageButton button = Make("PostImage", go => {
+			FacebookPostImageButton b = go.AddComponent<FacebookPostImageButton>();
+			b.facebookActionButton = Button(go, 3);
+			b.cameraToPost = new GameObject("PhotoCamera").AddComponent<Camera>();
+		}).GetComponent<FacebookPostImageButton>();
+		Loop.Step(Frame);
+		Tap(button.facebookActionButton);
+		Loop.Step(Frame);
+		Assert.Contains("Posted", log);
+		Assert.False(button.cameraToPost.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheInviteButtonOpensTheInviteDialog()
+	{
+		LogIn();
+		FacebookInvite invite = Make("Invite", go => go.AddComponent<FacebookInvite>().facebookActionButton = Button(go, 3)).GetComponent<FacebookInvite>();
+		Loop.Step(Frame);
+		Tap(invite.facebookActionButton);
+		Assert.Contains("[Facebook] showAppInviteDialog https://store.example/app/runbot", log);
+		Assert.Contains("[GameAnalytics] NewEvent FacebookInvite", log);
+	}
+
+	FacebookReward LoginReward(FacebookLoginButton _login)
+	{
+		return Make("LoginReward", go => {
+			FacebookReward reward = go.AddComponent<FacebookReward>();
+			reward.buttonOpenDialog = _login.loginButton;
+			reward.rewardType = FacebookReward.ACTION_TO_REWARD.LOGIN;
+			reward.quantity = 500;
+			reward.rewardId = "loginReward";
+			reward.oneTime = true;
+		}).GetComponent<FacebookReward>();
+	}
+
+	[Fact]
+	public void TheLoginRewardIsPaidOnceWhenTheUserAcceptsAndNotOnCancel()
+	{
+		Manager();
+		FacebookLoginButton login = LoginButton();
+		FacebookReward reward = LoginReward(login);
+		int batteries = Blackboard.Instance.saveData.batteryCells;
+		Loop.Step(Frame);
+		FacebookManager.userCancels = true;
+		Tap(login.loginButton);
+		Loop.Run(0.2f);
+		Assert.False(BravoFacebookManager.IsLogged);
+		Assert.True(login.gameObject.activeSelf);
+		Assert.Contains("[FACEBOOK] Error with dialog: The user cancelled the login", log);
+		FacebookManager.userCancels = false;
+		Tap(login.loginButton);
+		Assert.True(Loop.RunUntil(() => BravoFacebookManager.AllInfoReady, 1f, Frame));
+		Assert.Equal(batteries + 500, Blackboard.Instance.saveData.batteryCells);
+		Assert.False(reward.gameObject.activeSelf);
+		BravoFacebookManager.Instance.LogOut();
+		Tap(login.loginButton);
+		Assert.True(Loop.RunUntil(() => BravoFacebookManager.AllInfoReady, 1f, Frame));
+		Assert.Equal(batteries + 500, Blackboard.Instance.saveData.batteryCells);
+	}
+
+	FacebookLogingPopupReminder Reminder()
+	{
+		SignedOut.Forget();
+		Manager();
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		FacebookLoginButton login = LoginButton();
+		FacebookReward reward = LoginReward(login);
+		GameObject daily = new GameObject("DailyRewards");
+		daily.SetActive(false);
+		daily.AddComponent<RunbotDailyRewards>().dailyRewardPopUp = new GameObject("DailyRewardPopUp");
+		daily.GetComponent<RunbotDailyRewards>().dailyRewardPopUp.transform.parent = daily.transform;
+		FacebookLogingPopupReminder reminder = Make("FacebookPopUp", go => {
+			go.AddComponent<TextMesh>();
+			go.AddComponent<MeshRenderer>();
+			FacebookLogingPopupReminder r = go.AddComponent<FacebookLogingPopupReminder>();
+			r.enableFacebookPopUp = true;
+			r.facebookText = go.AddComponent<BravoTextMesh>();
+			r.closeButton = Make("Close", c => Button(c, 6)).GetComponent<SpriteBorderButton>();
+			r.loginButton = login.loginButton;
+			r.reward = reward;
+			r.dailyRewards = daily.GetComponent<RunbotDailyRewards>();
+		}).GetComponent<FacebookLogingPopupReminder>();
+		Loop.Run(0.5f);
+		return reminder;
+	}
+
+	[Fact]
+	public void TheLoginReminderShowsFromTheSecondSessionUntilTheLoginRewardIsTaken()
+	{
+		Assert.False(Reminder().Enabled);
+		Blackboard.Instance.showTutorial = false;
+		Blackboard.Instance.SaveGame();
+		Loop.Quit();
+		FacebookLogingPopupReminder reminder = Reminder();
+		Assert.True(reminder.Enabled);
+		Assert.Equal(Vector3.zero, reminder.transform.position);
+		Assert.Same(BackButtonManager.Instance.facebookPopUpMainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
+		Tap(reminder.loginButton);
+		Assert.True(Loop.RunUntil(() => BravoFacebookManager.AllInfoReady, 1f, Frame));
+		Assert.False(reminder.gameObject.activeSelf);
+		Loop.Quit();
+		Assert.False(Reminder().Enabled);
 	}
 }
