@@ -113,6 +113,9 @@ namespace UnityEngine
 			Reset();
 		}
 
+		/// <summary>Sends OnApplicationPause(_paused) to every active script, as the device does.</summary>
+		public static void Pause(bool _paused) { SendToAll("OnApplicationPause", _paused); }
+
 		/// <summary>Destroys every object (kept ones too) and starts time again: a fresh start of the program.</summary>
 		public static void Reset()
 		{
