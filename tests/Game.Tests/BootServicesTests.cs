@@ -1,6 +1,10 @@
 // The boot services: the save game, the server settings, localization, quality, sound and music.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -51,6 +55,97 @@ public class BootServicesTests : GameTest
 		Blackboard.Instance.enableSaveGame = false;
 		Loop.Pause(true);
 		Assert.False(File.Exists(SaveFile));
+	}
+	#endregion
+
+	#region Server settings
+	/// <summary>A settings server on this machine: serves the file that the config object writes.</summary>
+	static HttpListener Serve(ServerDataSave _settings, string _file, out string _url)
+	{
+		new DataStore<ServerDataSave>().StoreAtPath(_settings, _file);
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		_url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(_url);
+		listener.Start();
+		_url += "config.json";
+		Task.Run(async () => {
+			while (listener.IsListening) {
+				HttpListenerContext c;
+				try { c = await listener.GetContextAsync(); } catch (Exception) { return; }
+				byte[] body = File.ReadAllBytes(_file);
+				c.Response.OutputStream.Write(body, 0, body.Length);
+				c.Response.Close();
+			}
+		});
+		return listener;
+	}
+
+	static ServerDataSave Settings(int _version, float _interstitialTime)
+	{
+		ServerDataSave settings = Make("ServerDataConfig", go => go.AddComponent<CreateServerDataConfig>()).GetComponent<CreateServerDataConfig>().dataSave;
+		settings.versionNumber = _version;
+		settings.intersitialOpenTime = _interstitialTime;
+		return settings;
+	}
+
+	static LoadServerData StartLoader(string _url)
+	{
+		return Make("LoadServerData", go => go.AddComponent<LoadServerData>().serverURL = _url).GetComponent<LoadServerData>();
+	}
+
+	static bool RunUntilLogged(string _line)
+	{
+		bool seen = false;
+		Application.RegisterLogCallback((_text, _stack, _type) => seen |= _text.Contains(_line));
+		bool result = Loop.RunUntil(() => { Thread.Sleep(5); return seen; }, 30f);
+		Application.RegisterLogCallback(null);
+		return result;
+	}
+
+	[Fact]
+	public void DownloadedSettingsAreStoredAndReachTheirReaders()
+	{
+		ServerDataSave settings = Settings(2, 5f);
+		settings.powerCoresProbabilityMultiplier = 3f;
+		settings.serverExperienceMuliplier = 1.5f;
+		string url;
+		using (HttpListener server = Serve(settings, Path.Combine(dataPath, "config.json"), out url)) {
+			GameObject go = Make("LoadServerData", g => { g.AddComponent<LoadServerData>().serverURL = url; g.AddComponent<AdsManager>(); });
+			bool raised = false;
+			LoadServerData.Instance.onLoadedServerData += () => raised = true;
+			Assert.True(Loop.RunUntil(() => { Thread.Sleep(5); return raised; }, 30f));
+			Assert.Equal(5f, go.GetComponent<AdsManager>().timeToPassBetweenFullScreenAds);
+		}
+		Assert.Equal(2, new DataStore<ServerDataSave>().Retrieve("ServerData").versionNumber);
+		Assert.Equal(150f, RunbotSaveGame.GetExperienceBasedOnGamePoints(100f));
+		GameDirector director = Make("GameDirector", g => {
+			GameDirector d = g.AddComponent<GameDirector>();
+			d.modulesToChangeDirection = new MinMax();
+			d.modulesToChangeAltitude = new MinMax();
+			d.bravoCoinprobabilityIncreaseStep = 0.01f;
+		}).GetComponent<GameDirector>();
+		Assert.Equal(0.03f, director.bravoCoinprobabilityIncreaseStep, 5);
+	}
+
+	[Fact]
+	public void AnOlderOrFailedDownloadKeepsTheLocalSettings()
+	{
+		new DataStore<ServerDataSave>().Store(Settings(3, 7f), "ServerData");
+		string url;
+		using (HttpListener server = Serve(Settings(2, 5f), Path.Combine(dataPath, "config.json"), out url)) {
+			StartLoader(url);
+			// An ads manager made on its own reads the settings of the loader elsewhere.
+			Assert.Equal(7f, AdsManager.Instance.timeToPassBetweenFullScreenAds);
+			Assert.True(RunUntilLogged("Current server saved version is newer than server"));
+		}
+		Loop.Reset();
+		StartLoader(url);
+		Assert.True(RunUntilLogged("Server file not loaded"));
+		Assert.Equal(7f, LoadServerData.Instance.serverDataSave.intersitialOpenTime);
+		Assert.Equal(3, new DataStore<ServerDataSave>().Retrieve("ServerData").versionNumber);
 	}
 	#endregion
 }
