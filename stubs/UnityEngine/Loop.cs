@@ -121,6 +121,8 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 			sceneObjects.Clear();
+			foreach (ScriptableObject o in ScriptableObject.made) DestroyNow(o);
+			ScriptableObject.made.Clear();
 			destroyQueue.Clear();
 			pendingLevel = null;
 			QuitRequested = false;

@@ -10,10 +10,14 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
+		/// <summary>The instances made in code; a fresh start (Loop.Reset) destroys them.</summary>
+		internal static readonly List<ScriptableObject> made = new List<ScriptableObject>();
+
 		public static ScriptableObject CreateInstance(Type _type)
 		{
 			ScriptableObject o = (ScriptableObject)Activator.CreateInstance(_type, true);
 			o.name = "";
+			made.Add(o);
 			o.Created();
 			return o;
 		}

@@ -148,4 +148,41 @@ public class BootServicesTests : GameTest
 		Assert.Equal(3, new DataStore<ServerDataSave>().Retrieve("ServerData").versionNumber);
 	}
 	#endregion
+
+	#region Localization
+	[Fact]
+	public void TextsShowInTheSystemLanguageWithEnglishAsTheFallback()
+	{
+		Application.systemLanguage = SystemLanguage.Spanish;
+		try {
+			BravoTextMesh label = Make("Label", go => {
+				go.AddComponent<TextMesh>().text = "SOUND_ON";
+				go.AddComponent<MeshRenderer>();
+				go.AddComponent<BravoTextMesh>().localizable = true;
+			}).GetComponent<BravoTextMesh>();
+			Assert.Equal("English", LocalizationManager.getInstance().getLanguageLoaded());
+			Assert.Equal("Sound: On", label.GetText());
+			label.SetKey("SHOP_UNLOCK_AT", new[] { "[VARIABLE_NAME]" }, new[] { "5" });
+			Assert.Equal("Unlocks at rank 5", label.GetText());
+			label.SetKey("NO_SUCH_KEY");
+			Assert.Equal("NO_SUCH_KEY", label.GetText());
+		}
+		finally {
+			Application.systemLanguage = SystemLanguage.English;
+		}
+	}
+
+	[Fact]
+	public void EveryKeyTheMissionsAndUpgradesNameHasAText()
+	{
+		LocalizationManager texts = LocalizationManager.getInstance();
+		foreach (BravoMission mission in Resources.LoadAll("Missions", typeof(BravoMission)))
+			Assert.True(texts.ContainsKey(mission.descriptionKey), mission.descriptionKey);
+		foreach (RobotUpgradesDefinition.RunBotAttribute attribute in Blackboard.Instance.GetComponent<RobotUpgradesDefinition>().attributes) {
+			Assert.True(texts.ContainsKey(attribute.upgradeType.ToString()), attribute.name);
+			foreach (RobotUpgradesDefinition.UpgradeLevelDefinition level in attribute.level)
+				Assert.True(texts.ContainsKey(level.valueDescription), level.valueDescription);
+		}
+	}
+	#endregion
 }
