@@ -108,15 +108,20 @@ public class QualitySettingsConfigurator : MonoBehaviour
 				currentQualitySetting = Quality.Low;
 			}
 		}
-		// Throws if nothing has subscribed to onQualityChange.
-		onQualityChange();
+		if(onQualityChange != null)
+		{
+			onQualityChange();
+		}
 		SaveQualitySettings(currentQualitySetting);
 	}
 
 	public void SetQuality (Quality _q)
 	{
 		currentQualitySetting = _q;
-		onQualityChange();
+		if(onQualityChange != null)
+		{
+			onQualityChange();
+		}
 		SaveQualitySettings(currentQualitySetting);
 	}
 

@@ -120,7 +120,7 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "Stand-in device"; } }
 		public static string deviceName { get { return "stand-in"; } }
-		public static int graphicsMemorySize { get { return 512; } }
+		public static int graphicsMemorySize { get; set; } = 512;
 		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
 		public static string graphicsDeviceVendor { get { return "Stand-in"; } }
 		public static int graphicsDeviceID { get { return 0; } }

@@ -185,4 +185,51 @@ public class BootServicesTests : GameTest
 		}
 	}
 	#endregion
+
+	#region Quality
+	[Fact]
+	public void ALowFrameRateLowersTheQualityWhichIsKeptAndApplied()
+	{
+		Make("Main Camera", go => go.AddComponent<FPSQualityAutoSetting>().minAcceptableFramerate = 40);
+		Assert.Equal(QualitySettingsConfigurator.Quality.Ultra, QualitySettingsConfigurator.Instance.currentQualitySetting);
+		Loop.Run(5f, Frame);
+		Assert.Equal(QualitySettingsConfigurator.Quality.Extreme, QualitySettingsConfigurator.Instance.currentQualitySetting);
+
+		// The next start keeps the quality and measures no more; a change reaches the objects that apply it.
+		Loop.Quit();
+		GameObject camera = Make("Main Camera", go => {
+			go.AddComponent<MobileBloom>();
+			go.AddComponent<SunShafts>();
+			go.AddComponent<QualityAutoConfig>();
+			go.AddComponent<FPSQualityAutoSetting>().minAcceptableFramerate = 40;
+		});
+		GameObject trees = Make("Trees", go => go.AddComponent<QualitySettingsDeactivateObject>().deactivateOn = QualitySettingsConfigurator.Quality.High);
+		Light light = null;
+		Make("Lamp", go => {
+			light = go.AddComponent<Light>();
+			QualitySettingsDeactivateComponent d = go.AddComponent<QualitySettingsDeactivateComponent>();
+			d.deactivateOn = QualitySettingsConfigurator.Quality.High;
+			d.componentsToDeactivate = new Behaviour[] { light };
+		});
+		Loop.Run(5f, Frame);
+		Assert.Equal(QualitySettingsConfigurator.Quality.Extreme, QualitySettingsConfigurator.Instance.currentQualitySetting);
+		Assert.False(camera.GetComponent<SunShafts>().enabled);
+		Assert.True(camera.GetComponent<MobileBloom>().enabled && trees.activeSelf && light.enabled);
+
+		QualitySettingsConfigurator.Instance.ChangeQuality(false);
+		Assert.False(camera.GetComponent<MobileBloom>().enabled || trees.activeSelf || light.enabled);
+	}
+
+	[Fact]
+	public void ADeviceWithLittleGraphicsMemoryStartsAtHigh()
+	{
+		SystemInfo.graphicsMemorySize = 128;
+		try {
+			Assert.Equal(QualitySettingsConfigurator.Quality.High, QualitySettingsConfigurator.Instance.currentQualitySetting);
+		}
+		finally {
+			SystemInfo.graphicsMemorySize = 512;
+		}
+	}
+	#endregion
 }
