@@ -1,6 +1,7 @@
 // The boot services: the save game, the server settings, localization, quality, sound and music.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -230,6 +231,60 @@ public class BootServicesTests : GameTest
 		finally {
 			SystemInfo.graphicsMemorySize = 512;
 		}
+	}
+	#endregion
+
+	#region Sound and music
+	[Fact]
+	public void SwitchingSoundAndMusicOffSilencesThemAndIsSaved()
+	{
+		Blackboard.Instance.showTutorial = false;
+		AudioClip clip = new AudioClip { name = "Jump" };
+		MusicManager.Instance.Play(new AudioClip { name = "Song" });
+		Assert.True(MusicManager.Instance.audio.isPlaying);
+		Assert.Equal(0.6f, MusicManager.Instance.audio.volume);
+
+		Assert.False(Blackboard.Instance.SetSoundState());
+		Assert.False(Blackboard.Instance.SetMusicState());
+		Assert.False(MusicManager.Instance.audio.isPlaying);
+		SoundManager.Instance.Play2DSound(clip);
+		SoundManager.Instance.Play3DSound(clip, 1f, 10f, new Vector3(5f, 0f, 0f));
+		AudioSource[] playing = SoundManager.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying).ToArray();
+		Assert.Equal(2, playing.Length);
+		Assert.All(playing, a => Assert.Equal(0f, a.volume));
+		Assert.Contains(playing, a => a.transform.position.x == 5f);
+
+		Assert.True(Blackboard.Instance.SetMusicState());
+		Assert.True(MusicManager.Instance.audio.isPlaying);
+		Loop.Reset();
+		Assert.Equal(0f, Blackboard.Instance.saveData.soundVolume);
+		Assert.Equal(0.6f, Blackboard.Instance.saveData.musicVolume);
+		Assert.True(Blackboard.Instance.SetSoundState());
+		SoundManager.Instance.Play2DSound(clip, 1f, 0f, 0.5f);
+		Assert.Equal(0.5f, SoundManager.Instance.GetComponents<AudioSource>().Single(a => a.isPlaying).volume);
+	}
+
+	[Fact]
+	public void MusicVolumeAndPitchFadeAndAStopStaysStopped()
+	{
+		MusicManager music = MusicManager.Instance;
+		music.Play(new AudioClip { name = "Song" });
+		music.SetVolume(0f, 1f);
+		music.SetPitch(1f, 2f, 1f);
+		Loop.Run(0.5f, Frame);
+		Assert.InRange(music.audio.volume, 0.2f, 0.4f);
+		Assert.InRange(music.audio.pitch, 1.4f, 1.6f);
+		Loop.Run(0.6f, Frame);
+		Assert.Equal(0f, music.audio.volume);
+		Assert.Equal(2f, music.audio.pitch);
+		Assert.False(music.audio.isPlaying);
+
+		music.SetVolume(0.6f, 0.5f);
+		Loop.Run(0.6f, Frame);
+		Assert.True(music.audio.isPlaying);
+		music.Stop();
+		music.SetVolume(0.2f);
+		Assert.False(music.audio.isPlaying);
 	}
 	#endregion
 }
