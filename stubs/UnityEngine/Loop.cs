@@ -121,11 +121,16 @@ namespace UnityEngine
 			Reset();
 		}
 
+		/// <summary>Sends OnApplicationPause(_paused) to every active script, as the device does.</summary>
+		public static void Pause(bool _paused) { SendToAll("OnApplicationPause", _paused); }
+
 		/// <summary>Destroys every object (kept ones too) and starts time again: a fresh start of the program.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 			sceneObjects.Clear();
+			foreach (ScriptableObject o in ScriptableObject.made) DestroyNow(o);
+			ScriptableObject.made.Clear();
 			destroyQueue.Clear();
 			pendingLevel = null;
 			QuitRequested = false;
