@@ -873,8 +873,7 @@ public class CustomizationMenu : MonoBehaviour {
 			buyTitle.SetKey("MENU_BUY");
 		}
 		
-		// Affordability is checked against the list price even when a lower sale price is shown.
-		if(!Blackboard.Instance.saveData.HasMoney(currentElement.price, currentElement.moneyType))
+		if(!Blackboard.Instance.saveData.HasMoney(price, currentElement.moneyType))
 		{
 			priceText.SetColor(Color.red);
 		}
@@ -930,13 +929,13 @@ public class CustomizationMenu : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Buys the current item at its full list price in its own money type, then equips it straight
-	/// away. Without enough money it opens the shop and stops.
+	/// Buys the current item at the price on the button (the sale price while it is on sale) in its
+	/// own money type, then equips it straight away. Without enough money it opens the shop and stops.
 	/// </summary>
 	private void BuyItem(InputManager.TouchCollision _collisionInfo)
 	{
-		// The check uses the list price, not the sale price shown on the button.
-		if(!Blackboard.Instance.saveData.HasMoney(currentElement.price, currentElement.moneyType))
+		float price = Blackboard.Instance.saveData.IsItemOnSale(currentElement.name) ? Blackboard.Instance.saveData.GetOnSalePrice(currentElement) : currentElement.price;
+		if(!Blackboard.Instance.saveData.HasMoney(price, currentElement.moneyType))
 		{
 			openShopButton.OnTouchUp(null);
 			return;
@@ -945,7 +944,7 @@ public class CustomizationMenu : MonoBehaviour {
 		// Unsubscribing first keeps a repeated touch from buying twice before the panel is
 		// refreshed.
 		buyButton.onTouch -= BuyItem;
-		Blackboard.Instance.saveData.BuyCustomizationItem(currentElement, currentElement.moneyType, currentElement.price);
+		Blackboard.Instance.saveData.BuyCustomizationItem(currentElement, currentElement.moneyType, price);
 		
 		LogPurchase(false);
 		

@@ -47,6 +47,9 @@ namespace UnityEngine
 
 	public class ProceduralMaterial : Material
 	{
+		internal ProceduralMaterial() { }
+		ProceduralMaterial(ProceduralMaterial _source) : base(_source) { }
+		internal override Object CloneAsset() { return new ProceduralMaterial(this); }
 		public bool isProcessing { get { return false; } }
 		public void RebuildTextures() { }
 		public void SetProceduralFloat(string _name, float _value) { SetFloat(_name, _value); }
@@ -182,7 +185,7 @@ namespace UnityEngine
 		{
 			if (instanced) return;
 			if (sharedMaterialList.Length == 0) sharedMaterialList = new[] { new Material() };
-			for (int i = 0; i < sharedMaterialList.Length; i++) sharedMaterialList[i] = sharedMaterialList[i] != null ? new Material(sharedMaterialList[i]) : new Material();
+			for (int i = 0; i < sharedMaterialList.Length; i++) sharedMaterialList[i] = sharedMaterialList[i] != null ? (Material)sharedMaterialList[i].CloneAsset() : new Material();
 			instanced = true;
 		}
 

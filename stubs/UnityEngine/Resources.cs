@@ -175,6 +175,7 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task<byte[]> task;
+		readonly int startFrame = Time.frameCount;
 		AssetBundle bundle;
 		public string url { get; private set; }
 
@@ -191,7 +192,7 @@ namespace UnityEngine
 			Uri uri;
 			if (!Uri.TryCreate(_url, UriKind.Absolute, out uri) || uri.IsFile) {
 				string path = uri != null && uri.IsFile ? uri.LocalPath : _url;
-				return await Task.Run(() => File.ReadAllBytes(path));
+				return File.ReadAllBytes(path);
 			}
 			if (uri.Scheme != "http" && uri.Scheme != "https") throw new InvalidOperationException("unsupported URL " + _url);
 			HttpRequestMessage request = new HttpRequestMessage(_postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
@@ -208,8 +209,9 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string _url, int _version) { return new WWW(_url); }
 
-		public bool isDone { get { return task.IsCompleted; } }
-		public float progress { get { return task.IsCompleted ? 1f : 0f; } }
+		/// <summary>As in the engine, never on the frame the request was made.</summary>
+		public bool isDone { get { return task.IsCompleted && Time.frameCount > startFrame; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error {
 			get {
 				if (!task.IsCompleted || !task.IsFaulted) return null;
