@@ -14,7 +14,7 @@ public class CustomizationTests : GameTest
 	readonly MainMenu mainMenu;
 	readonly CustomizationMenu menu;
 	readonly Renderer body;
-	int placed;
+	static int placed;
 
 	public CustomizationTests()
 	{
@@ -43,7 +43,7 @@ public class CustomizationTests : GameTest
 	}
 
 	/// <summary>Gives each unset object field of _c an object of its own, as the scene does: a child named after the field, in a box of its own, apart from the others. A field of an owner's type gets that owner.</summary>
-	void Fill(Component _c, int _depth, params Component[] _owners)
+	internal static void Fill(Component _c, int _depth, params Component[] _owners)
 	{
 		_owners = _owners.Append(_c).ToArray();
 		foreach (FieldInfo f in _c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
@@ -67,7 +67,7 @@ public class CustomizationTests : GameTest
 	}
 
 	/// <summary>The robot tagged Player: its upgrade parts, its skinned body and the bones its armor parts go on.</summary>
-	Renderer MakeRobot()
+	internal static Renderer MakeRobot()
 	{
 		return Make("Robot", go => {
 			go.tag = "Player";
@@ -227,8 +227,9 @@ public class CustomizationTests : GameTest
 	[Fact]
 	public void EquippedSkinsAndArmorAreSavedAndWornByTheGamesRobotAtTheNextRun()
 	{
-		Save.batteryCells = 1500;
+		Save.batteryCells = 1000;
 		Save.bravoCoins = 10;
+		Save.customization.Add("SolidBlue");
 		OpenMenu();
 		Assert.True(Loop.RunUntil(() => menu.customizationMenu.activeSelf, 1f, Frame));
 		Tap(menu.armorsCategoryButton);
@@ -237,21 +238,23 @@ public class CustomizationTests : GameTest
 		Tap(menu.backToCategory);
 		Tap(menu.skinsCategoryButton);
 		Tap(Item("SubstanceSolidColor"));
-		Preview("SolidBlue");
-		Tap(menu.buyButton);
-		Tap(menu.toggleModeButton);
 		Preview("SolidGold");
-		Assert.Equal("SolidGold", body.transform.parent.Find("Spine/Armor1Spine").renderer.sharedMaterial.name);
 		Tap(menu.buyButton);
-		Assert.Equal(new[] { "SolidBlue", "SolidGold", "Armor1" }, new[] { Save.currentBodySkin, Save.currentArmorSkin, Save.currentArmor });
+		Assert.Equal(0, Save.bravoCoins);
+		Tap(menu.toggleModeButton);
+		Preview("SolidBlue");
+		Assert.Equal("SolidBlue", body.transform.parent.Find("Spine/Armor1Spine").renderer.sharedMaterial.name);
+		Assert.Null(Save.currentArmorSkin);
+		Tap(menu.equipButton);
+		Assert.Equal(new[] { "SolidGold", "SolidBlue", "Armor1" }, new[] { Save.currentBodySkin, Save.currentArmorSkin, Save.currentArmor });
 
 		// The run: GameMode wakes and puts the kept SkinsManager on the scene's robot in game mode.
 		Loop.RegisterScene("Game", () => SkinsManager.Instance.Initialize(MakeRobot().transform.parent, true));
 		Application.LoadLevel("Game");
 		Renderer worn = GameObject.FindWithTag("Player").GetComponentInChildren<SkinnedMeshRenderer>();
-		Assert.Equal("SolidBlue", worn.sharedMaterial.name);
+		Assert.Equal("SolidGold", worn.sharedMaterial.name);
 		Assert.Equal("Robot/Game", worn.sharedMaterial.shader.name);
 		Transform part = worn.transform.parent.Find("Spine/Armor1Spine");
-		Assert.Equal("SolidGold", part.renderer.sharedMaterial.name);
+		Assert.Equal("SolidBlue", part.renderer.sharedMaterial.name);
 	}
 }
