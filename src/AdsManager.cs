@@ -69,15 +69,11 @@ public class AdsManager : MonoBehaviour
 		isShowingInterstitial = false;
 		
 		// Have a listener for when we receive new server info.
-		loadServerData = GetComponent<LoadServerData>();
+		loadServerData = LoadServerData.Instance;
 		if (loadServerData != null)
 		{
 			loadServerData.onLoadedServerData += new LoadServerData.HasLoadedServerData(CheckServerData);
 		}
-
-		// Ask for the config json
-		string url = "http://ads.example/Android/config_app.json";
-		GAdsLibManager.LoadAdsConfig(url);
 
 		// Server data, when in use, overrides the interstitial spacing; it is read as minutes when
 		// the next allowed time is computed.
@@ -88,13 +84,16 @@ public class AdsManager : MonoBehaviour
 			bool enableAndroid = false;	
 			enableAndroid = LoadServerData.Instance.serverDataSave.EnableAndroidAdsProperty;
 			
-			// Returning here only skips the rest of Awake; the config request has already been
-			// sent.
+			// Android ads off on the server: no config is asked for, so no ad is served.
 			if (enableAndroid == false) 
 			{
 				return;
 			}
 		} 
+
+		// Ask for the config json
+		string url = "http://ads.example/Android/config_app.json";
+		GAdsLibManager.LoadAdsConfig(url);
 	}
 #endregion
 

@@ -112,6 +112,9 @@ public class FyberManager : MonoBehaviour {
 
         if (message == "CLOSE_ABORTED") {
             Debug.Log("VIDEO ABORTED");
+            if (OnVideoAborted != null) {
+                OnVideoAborted();
+            }
         }
 
         if (message == "ERROR") {

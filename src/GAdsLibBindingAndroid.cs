@@ -257,7 +257,7 @@ public class GAdsLibBindingAndroid : MonoBehaviour
         AndroidJavaClass adsLibBinding = GetAdsLibBinding();        
         bool _universal = false;
         
-        adsLibBinding.CallStatic("loadAdsConfig", context, _universal);        
+        adsLibBinding.CallStatic("loadAdsConfig", context, configUrl, _universal);        
     }
 
     private static AndroidJavaClass GetAdsLibBinding ()

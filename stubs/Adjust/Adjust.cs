@@ -31,7 +31,8 @@ namespace com.adjust.sdk
 
 		public static void start(AdjustConfig _adjustConfig)
 		{
-			Debug.Log("[Adjust] start " + _adjustConfig.environment);
+			Debug.Log("[Adjust] start " + _adjustConfig.appToken + " " + _adjustConfig.environment + " log " + _adjustConfig.logLevel
+				+ (_adjustConfig.eventBufferingEnabled ? " buffered" : "") + (_adjustConfig.attributionChangedDelegate != null ? " with attribution" : ""));
 		}
 
 		public static void trackEvent(AdjustEvent _adjustEvent)

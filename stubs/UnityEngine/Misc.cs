@@ -1,6 +1,6 @@
 // Engine stand-in: ScriptableObject, TextAsset, the attributes the scripts carry, PlayerPrefs (a
 // real store kept in a file under Application.persistentDataPath) and the Android bridge, which
-// only logs its calls.
+// hands a call to a stand-in of the Java class when stubs/ has one and logs the rest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,13 +103,22 @@ namespace UnityEngine
 		internal static void Reload() { store = null; }
 	}
 
-	/// <summary>The Android bridge: no Java here, so calls are logged and return nothing.</summary>
+	/// <summary>The Android bridge: no Java here. A static call reaches the stand-in class of the same full
+	/// name in stubs/ when there is one (the ads library's); otherwise it is logged and returns nothing.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string className;
 		public AndroidJavaObject(string _className, params object[] _args) { className = _className; Debug.Log("[Android] new " + _className); }
-		public void CallStatic(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); }
-		public T CallStatic<T>(string _method, params object[] _args) { Debug.Log("[Android] " + className + "." + _method); return Default<T>(_method); }
+		public void CallStatic(string _method, params object[] _args) { Native(_method, _args); }
+		public T CallStatic<T>(string _method, params object[] _args) { object r = Native(_method, _args); return r is T ? (T)r : Default<T>(_method); }
+		object Native(string _method, object[] _args)
+		{
+			Debug.Log("[Android] " + className + "." + _method);
+			Type type = typeof(AndroidJavaObject).Assembly.GetType(className);
+			var m = type == null ? null : Array.Find(type.GetMethods(), x => x.IsStatic && x.Name == _method && x.GetParameters().Length == _args.Length);
+			try { return m == null ? null : m.Invoke(null, _args); }
+			catch (System.Reflection.TargetInvocationException e) { throw e.InnerException; }
+		}
 		public T Get<T>(string _field) { return Default<T>(_field); }
 		public T GetStatic<T>(string _field) { return Default<T>(_field); }
 		public void Set<T>(string _field, T _value) { }

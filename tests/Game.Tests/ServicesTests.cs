@@ -1,0 +1,116 @@
+// Ads, rewarded video, analytics and recording, each through the game's code in front of the service
+// stand-ins; what the services answer comes back by the callbacks the game listens to.
+using System.Collections.Generic;
+using com.adjust.sdk;
+using com.gi.adslibrary;
+using SponsorPay;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests : GameTest
+{
+	readonly List<string> log = new List<string>();
+
+	public ServicesTests()
+	{
+		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
+	}
+
+	static AdsManager Ads(bool _androidAds, float _minutesBetweenAds)
+	{
+		Make("ServerData", go => go.AddComponent<LoadServerData>());
+		LoadServerData.Instance.serverDataSave = new ServerDataSave { enableAndroidAds = _androidAds, intersitialOpenTime = _minutesBetweenAds };
+		return AdsManager.Instance;
+	}
+
+	[Fact]
+	public void TheInterstitialIsCachedShownAndDismissedThenWaitsTheServersInterval()
+	{
+		AdsManager ads = Ads(true, 2f);
+		int shown = 0, dismissed = 0;
+		ads.onInterstitialShown += () => shown++;
+		ads.onInterstitialDismiss += () => dismissed++;
+		ads.ShowBanner(true);
+		Assert.True(AdsLibBinding.BannerShown);
+
+		ads.CacheFullScreenAd();
+		Assert.True(GAdsLibManager.IsInterstitialCached());
+		ads.ShowFullScreenAd(false, false);
+		Assert.True(ads.isShowingInterstitial && shown == 1);
+		Assert.Contains("YOUR_ADJUST_EVENT_TOKEN", Adjust.trackedEventTokens);
+		AdsLibBinding.CloseInterstitial();
+		Assert.False(ads.isShowingInterstitial);
+		Assert.Equal(1, dismissed);
+
+		ads.CacheFullScreenAd();
+		ads.ShowFullScreenAd(false, false);
+		Assert.Equal(1, shown);
+		Assert.Contains("[AdsManager.ShowFullScreenAd] too soon...", log);
+	}
+
+	[Fact]
+	public void WithAndroidAdsOffOnTheServerOrBoughtAwayNoAdIsServed()
+	{
+		AdsManager ads = Ads(false, 0f);
+		int dismissed = 0;
+		ads.onInterstitialDismiss += () => dismissed++;
+		ads.ShowBanner(true);
+		ads.CacheFullScreenAd();
+		ads.ShowFullScreenAd(false, false);
+		Assert.Contains("[AdsManager.OnInterstitialFailedCached] no ad", log);
+		ads.ShowFullScreenAd(true, false);
+		Assert.Contains("[AdsManager.OnInterstitialFailed] no ad", log);
+		Assert.Equal(1, dismissed);
+		Assert.False(AdsLibBinding.BannerShown || ads.isShowingInterstitial);
+
+		Blackboard.Instance.RemoveAds();
+		log.Clear();
+		ads.ShowFullScreenAd(true, true);
+		Assert.DoesNotContain(log, l => l.StartsWith("[AdsLib]"));
+	}
+
+	[Fact]
+	public void AFinishedVideoRaisesTheCreditedCoinsAndAClosedOneRaisesAborted()
+	{
+		FyberManager fyber = Make("Fyber", go => go.AddComponent<FyberManager>().requestCoins = true).GetComponent<FyberManager>();
+		Loop.Step(Frame);
+		SponsorPayPluginMonoBehaviour.PluginInstance.coinsPerVideo = 30;
+		List<double> watched = new List<double>();
+		int aborted = 0;
+		fyber.OnVideoWatched += _coins => watched.Add(_coins);
+		fyber.OnVideoAborted += () => aborted++;
+
+		fyber.WatchVideo();
+		Loop.Run(10f);
+		Assert.Empty(watched);
+		Assert.True(Loop.RunUntil(() => watched.Count > 0, 10f, Frame));
+		Assert.Equal(new double[] { 30 }, watched);
+
+		fyber.WatchVideo();
+		Loop.Run(5f);
+		SponsorPayPluginMonoBehaviour.PluginInstance.CloseVideo();
+		Loop.Run(15f);
+		Assert.Equal(1, aborted);
+		Assert.Single(watched);
+	}
+
+	[Fact]
+	public void AnalyticsSendDesignEventsWithValuesAndAdjustStartsWithItsSettings()
+	{
+		Blackboard.Instance.saveData.totalPlayedSeconds = 300;
+		Blackboard.Instance.saveData.batteryCells = 1500;
+		Loop.Step(Frame);
+		Loop.Step(Frame);
+		Assert.Contains("[GameAnalytics] NewEvent First 5 minutes:Battery Balance 1500", log);
+		Assert.Single(log, l => l.StartsWith("[GameAnalytics] NewEvent First 5 minutes:Rank"));
+		Assert.NotNull(GameObject.Find("BravoAnalytics(Clone)"));
+
+		Make("Adjust", go => {
+			Adjust adjust = go.AddComponent<Adjust>();
+			adjust.environment = AdjustEnvironment.Production;
+			adjust.eventBuffering = true;
+			go.AddComponent<AutoAdjustSetter>().androidToken = "android-token";
+		});
+		Assert.Contains("[Adjust] start android-token Production log Info buffered", log);
+	}
+}
