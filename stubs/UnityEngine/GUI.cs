@@ -1,6 +1,8 @@
-// Engine stand-in: the immediate-mode GUI, text and gizmo types as data holders. Nothing is drawn
-// and no OnGUI pass runs, so no GUI button is ever pressed.
+// Engine stand-in: the immediate-mode GUI, text and gizmo types as data holders. Nothing is drawn:
+// an OnGUI pass runs each frame after LateUpdate, the texts it draws are listed in GUI.shown, and a
+// button answers true in the pass after the host presses it by its text (GUI.Press).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,10 +39,18 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; } = new GUISkin();
 		public static int depth { get; set; }
 		public static bool enabled { get; set; } = true;
-		public static bool Button(Rect _position, string _text) { return false; }
-		public static void Label(Rect _position, string _text) { }
-		public static string TextArea(Rect _position, string _text) { return _text; }
-		public static string TextArea(Rect _position, string _text, GUIStyle _style) { return _text; }
+		/// <summary>Not an engine API: the texts drawn by the last OnGUI pass.</summary>
+		public static readonly List<string> shown = new List<string>();
+		internal static string pressed;
+		/// <summary>Not an engine API: the host presses the button with this text for the next OnGUI pass.</summary>
+		public static void Press(string _buttonText) { pressed = _buttonText; }
+		internal static void BeginPass() { shown.Clear(); }
+		internal static bool Draw(string _text) { shown.Add(_text); return _text == pressed; }
+
+		public static bool Button(Rect _position, string _text) { return Draw(_text); }
+		public static void Label(Rect _position, string _text) { Draw(_text); }
+		public static string TextArea(Rect _position, string _text) { Draw(_text); return _text; }
+		public static string TextArea(Rect _position, string _text, GUIStyle _style) { Draw(_text); return _text; }
 		public static float VerticalSlider(Rect _position, float _value, float _top, float _bottom) { return _value; }
 		public static Vector2 BeginScrollView(Rect _position, Vector2 _scroll, Rect _view) { return _scroll; }
 		public static void EndScrollView() { }
@@ -51,8 +61,8 @@ namespace UnityEngine
 		public static void BeginHorizontal(params GUILayoutOption[] _options) { }
 		public static void EndHorizontal() { }
 		public static void Space(float _pixels) { }
-		public static bool Button(string _text, params GUILayoutOption[] _options) { return false; }
-		public static void Label(string _text, params GUILayoutOption[] _options) { }
+		public static bool Button(string _text, params GUILayoutOption[] _options) { return GUI.Draw(_text); }
+		public static void Label(string _text, params GUILayoutOption[] _options) { GUI.Draw(_text); }
 		public static void Label(Texture _image, params GUILayoutOption[] _options) { }
 		public static bool Toggle(bool _value, string _text, params GUILayoutOption[] _options) { return _value; }
 		public static GUILayoutOption Width(float _width) { return new GUILayoutOption(); }

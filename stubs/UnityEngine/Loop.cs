@@ -79,6 +79,9 @@ namespace UnityEngine
 				RunInvokes();
 				RunCoroutines(false);
 				foreach (Behaviour b in Live()) Call(b, "LateUpdate");
+				GUI.BeginPass();
+				foreach (Behaviour b in Live()) Call(b, "OnGUI");
+				GUI.pressed = null;
 				RunCoroutines(true);
 				RunDestroyQueue();
 			}
@@ -127,6 +130,7 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			Input.Reset();
 			Time.Reset();
+			Application.isEditor = Debug.isDebugBuild = false;
 		}
 
 		static void SendToAll(string _message, object _value)

@@ -51,7 +51,8 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
+		/// <summary>False unless the host sets it (a run in the editor).</summary>
+		public static bool isEditor { get; set; }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
@@ -90,7 +91,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		/// <summary>False unless the host sets it (a development build).</summary>
+		public static bool isDebugBuild { get; set; }
 
 		static void Write(LogType _type, object _message)
 		{

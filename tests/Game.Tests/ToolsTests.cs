@@ -1,14 +1,48 @@
-// The Xcode project writer reads its build phases out of the project's object table.
+// Tools, demo scripts and debug aids: the Xcode project writer, screenshots, the ads test screens, the
+// effect and demo scripts over frames, the on-screen console and the debug keys.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using com.gi.adslibrary;
 using UnityEditor.XCodeEditor.AdsLib;
+using UnityEngine;
 using Xunit;
 
-public class ToolsTests
+public class ToolsTests : GameTest
 {
+	readonly List<string> log = new List<string>();
+
+	public ToolsTests()
+	{
+		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
+	}
+
 	static PBXDictionary Entry(string _isa)
 	{
 		PBXDictionary d = new PBXDictionary();
 		d.Add("isa", _isa);
 		return d;
+	}
+
+	static void Key(KeyCode _key)
+	{
+		Input.SetKey(_key, true);
+		Loop.Step(Frame);
+		Input.SetKey(_key, false);
+		Loop.Step(Frame);
+	}
+
+	static void Press(string _guiButton)
+	{
+		GUI.Press(_guiButton);
+		Loop.Step(Frame);
+	}
+
+	/// <summary>Width and height from a PNG's header.</summary>
+	static int[] PngSize(string _file)
+	{
+		byte[] png = File.ReadAllBytes(_file);
+		return new[] { 16, 20 }.Select(at => png[at] << 24 | png[at + 1] << 16 | png[at + 2] << 8 | png[at + 3]).ToArray();
 	}
 
 	[Fact]
@@ -26,5 +60,120 @@ public class ToolsTests
 		PBXDictionary<PBXSourcesBuildPhase> merged = new PBXDictionary<PBXSourcesBuildPhase>();
 		merged.Add(new PBXSourcesBuildPhase("D4", Entry("PBXSourcesBuildPhase")));
 		Assert.Throws<System.ArgumentException>(() => merged.Add(new PBXSourcesBuildPhase("D4", Entry("PBXSourcesBuildPhase"))));
+	}
+
+	[Fact]
+	public void AProjectsPhasesReadByKindAndWrittenBackKeepEveryEntry()
+	{
+		PBXDictionary objects = new PBXDictionary();
+		string[] kinds = { "PBXSourcesBuildPhase", "PBXFrameworksBuildPhase", "PBXResourcesBuildPhase", "PBXShellScriptBuildPhase", "PBXCopyFilesBuildPhase" };
+		for (int i = 0; i < kinds.Length; i++) objects.Add("G" + i, Entry(kinds[i]));
+
+		PBXDictionary written = new PBXDictionary();
+		written.Append(new PBXDictionary<PBXSourcesBuildPhase>(objects));
+		written.Append(new PBXDictionary<PBXFrameworksBuildPhase>(objects));
+		written.Append(new PBXDictionary<PBXResourcesBuildPhase>(objects));
+		written.Append(new PBXDictionary<PBXShellScriptBuildPhase>(objects));
+		written.Append(new PBXDictionary<PBXCopyFilesBuildPhase>(objects));
+		Assert.Equal(objects.Keys.OrderBy(k => k), written.Keys.OrderBy(k => k));
+		Assert.IsType<PBXShellScriptBuildPhase>(written["G3"]);
+		Assert.Equal("G3", ((PBXObject)written["G3"]).guid);
+	}
+
+	[Fact]
+	public void TheScreenshotKeyWritesAScreenSizedPngAndTheOtherKeyTogglesPause()
+	{
+		Make("Screenshots", go => go.AddComponent<ScreenShotTaker>());
+		Key(KeyCode.Alpha1);
+		string shot = Assert.Single(Directory.GetFiles(dataPath, "Screenshot*.png"));
+		Assert.Equal(new[] { Screen.width, Screen.height }, PngSize(shot));
+		Key(KeyCode.Alpha2);
+		Assert.Equal(0f, Time.timeScale);
+		Key(KeyCode.Alpha2);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void MarketingShotsAreRenderedForEachMasterLanguageAndSizeThenCalledBack()
+	{
+		Camera camera = Make("Main Camera", go => { go.tag = "MainCamera"; go.AddComponent<Camera>().orthographic = true; }).camera;
+		MarketingScreenshots marketing = Make("Marketing", go => {
+			MarketingScreenshots m = go.AddComponent<MarketingScreenshots>();
+			m.canvas = new GameObject("Canvas");
+			m.canvas.AddComponent<MeshRenderer>().sharedMaterial = new Material("Canvas");
+			m.masters = new[] { new Texture2D(1024, 768) { name = "Run" }, new Texture2D(640, 960) { name = "Shop" } };
+			m.enabledMasters = new[] { true, true };
+			m.languages = new List<string> { "English", "Spanish" };
+			m.publishingPlatforms = new[] { new MarketingScreenshots.PublishingPlatform { name = "Store", platformScreenshots = new[] {
+				new MarketingScreenshots.ScreenshotData { name = "Phone", width = 480, height = 320 },
+				new MarketingScreenshots.ScreenshotData { name = "Tablet", width = 400, height = 300 } } } };
+		}).GetComponent<MarketingScreenshots>();
+		marketing.SetOriginalOrthographicSize(5f, 4f / 3f);
+
+		int calls = 0;
+		string folder = Path.Combine(dataPath, "Marketing");
+		marketing.TakeScreenshots(() => calls++, folder);
+		Loop.Step(Frame);
+		Assert.Equal(5f / (1.5f / (4f / 3f)), camera.orthographicSize, 3);
+		Assert.True(Loop.RunUntil(() => calls == 8, 10f, Frame));
+		string store = Path.Combine(folder, "Store");
+		Assert.Equal(8, Directory.GetFiles(store).Length);
+		Assert.Equal(new[] { 480, 320 }, PngSize(Path.Combine(store, "Run__Phone_480x320_Spanish.png")));
+		Assert.Equal(new[] { 300, 400 }, PngSize(Path.Combine(store, "Shop__Tablet_400x300_English.png")));
+		Assert.Null(camera.targetTexture);
+	}
+
+	[Fact]
+	public void TheAdsTestScreensHandTheirConfigToTheBindingAndTheirButtonsServeAds()
+	{
+		AdsTest screen = Make("AdsTest", go => go.AddComponent<AdsTest>()).GetComponent<AdsTest>();
+		screen.ShowBanner();
+		Assert.True(AdsLibBinding.BannerShown);
+		screen.ShowCachedInterstitial();
+		Assert.Contains(" *** Warning: Interstitial not cached", log);
+		screen.CacheInterstitial();
+		screen.ShowCachedInterstitial();
+		Assert.Contains(" *** Interstitial cached. Showing right now...", log);
+		Assert.True(AdsLibBinding.InterstitialShown);
+		AdsLibBinding.CloseInterstitial();
+
+		AdsTestAndroidAgencies agencies = Make("Agencies", go => go.AddComponent<AdsTestAndroidAgencies>()).GetComponent<AdsTestAndroidAgencies>();
+		agencies.ShowInterstitialChartboost();
+		Loop.Run(6.5f);
+		Assert.False(AdsLibBinding.InterstitialShown);
+		Loop.Run(1f);
+		Assert.True(AdsLibBinding.InterstitialShown);
+		AdsLibBinding.CloseInterstitial();
+		agencies.BackToMainScene();
+		Assert.Equal("Scene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void EffectScriptsTurnMoveAndPulseOverFrames()
+	{
+		Transform spin = Make("Spin", go => go.AddComponent<CFX2_AutoRotate>()).transform;
+		Transform turn = Make("Turn", go => go.AddComponent<RotateAnim>().speed = new Vector3(0, 0, 90)).transform;
+		Transform center = new GameObject("Center").transform;
+		Transform orbit = Make("DemoCamera", go => {
+			go.transform.position = new Vector3(10, 0, 0);
+			go.AddComponent<CFX_Demo_RotateCamera>().rotationCenter = center;
+		}).transform;
+		Transform shot = Make("Shot", go => {
+			CFX_Demo_RandomDirectionTranslate t = go.AddComponent<CFX_Demo_RandomDirectionTranslate>();
+			t.axis = Vector3.zero;
+			t.baseDir = Vector3.forward;
+		}).transform;
+		Transform randomDir = Make("RandomDir", go => go.AddComponent<CFX_Demo_RandomDir>().max = new Vector3(0, 90, 0)).transform;
+		Transform pulse = Make("Pulse", go => go.AddComponent<ScalePulseAnim>().pulseSpeed = 1f).transform;
+
+		// The pulse shrinks to half its scale (at 0.87 s: it moves the whole vector) and turns back.
+		Loop.Run(1f);
+		Assert.InRange(pulse.localScale.x, 0.55f, 0.6f);
+		Assert.Equal(40f, spin.eulerAngles.y, 1);
+		Assert.Equal(90f, turn.eulerAngles.z, 1);
+		Assert.Equal(30f, Vector3.Angle(Vector3.right, orbit.position), 1);
+		Assert.Equal(10f, orbit.position.magnitude, 3);
+		Assert.Equal(30f, shot.position.z, 1);
+		Assert.InRange(randomDir.eulerAngles.y, 0f, 90f);
 	}
 }
