@@ -281,11 +281,13 @@ namespace UnityEngine
 	#endregion
 
 	#region Particles
-	/// <summary>Counts its particles: Emit adds, Clear empties, a stopped system dies out after its lifetime.</summary>
+	/// <summary>Counts its particles: Emit adds, Clear empties, a stopped system (or one that does not loop, at the end of its
+	/// duration) dies out after its lifetime.</summary>
 	public class ParticleSystem : Component
 	{
 		bool playing;
 		float stoppedAt = -1f;
+		float startedAt;
 		public int particleCount { get; private set; }
 		public float emissionRate { get; set; } = 10f;
 		public bool loop { get; set; } = true;
@@ -298,7 +300,7 @@ namespace UnityEngine
 
 		IEnumerable<ParticleSystem> Systems(bool _withChildren) { return _withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 		public void Play() { Play(true); }
-		public void Play(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) { p.playing = true; p.stoppedAt = -1f; } }
+		public void Play(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) { p.playing = true; p.stoppedAt = -1f; p.startedAt = Time.time; } }
 		public void Stop() { Stop(true); }
 		public void Stop(bool _withChildren) { foreach (ParticleSystem p in Systems(_withChildren)) { if (p.playing) p.stoppedAt = Time.time; p.playing = false; } }
 		public void Clear() { Clear(true); }
@@ -309,6 +311,8 @@ namespace UnityEngine
 		public bool IsAlive(bool _withChildren)
 		{
 			foreach (ParticleSystem p in Systems(_withChildren)) {
+				// A system that does not loop stops emitting at the end of its duration.
+				if (p.playing && !p.loop && Time.time - p.startedAt >= p.duration) { p.playing = false; p.stoppedAt = p.startedAt + p.duration; }
 				if (p.playing) return true;
 				if (p.particleCount > 0 && p.stoppedAt >= 0 && Time.time - p.stoppedAt < p.startLifetime) return true;
 			}

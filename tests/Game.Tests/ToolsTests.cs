@@ -176,4 +176,102 @@ public class ToolsTests : GameTest
 		Assert.Equal(30f, shot.position.z, 1);
 		Assert.InRange(randomDir.eulerAngles.y, 0f, 90f);
 	}
+
+	[Fact]
+	public void DemoObjectsDestroyDeactivateFlickerToggleAndStrikeOverFrames()
+	{
+		ParticleSystem burst = null, spark = null;
+		GameObject burstObject = Make("Burst", go => {
+			burst = go.AddComponent<ParticleSystem>();
+			burst.loop = false;
+			burst.duration = 1f;
+			go.AddComponent<CFX_AutoDestructShuriken>();
+		});
+		GameObject sparkObject = Make("Spark", go => {
+			spark = go.AddComponent<ParticleSystem>();
+			spark.loop = false;
+			spark.duration = 1f;
+			go.AddComponent<CFX_AutoDestructShuriken>().OnlyDeactivate = true;
+		});
+		burst.Play();
+		spark.Play();
+		GameObject holder = Make("Holder", go => {
+			new GameObject("Child").transform.parent = go.transform;
+			go.AddComponent<CFX_AutodestructWhenNoChildren>();
+		});
+		GameObject demoOnly = Make("DemoOnly", go => go.AddComponent<ToggleInDemo>().enable = true);
+		GameObject fullOnly = Make("FullOnly", go => go.AddComponent<ToggleInDemo>());
+		Make("WorkInProgress", go => go.AddComponent<WorkInProgress>());
+		Renderer lamp = Make("Lamp", go => {
+			go.AddComponent<MeshRenderer>();
+			Flickering f = go.AddComponent<Flickering>();
+			f.timeOn = 0.5f;
+			f.timeOff = 0.25f;
+		}).renderer;
+		Assert.False(demoOnly.activeSelf);
+		Assert.True(fullOnly.activeSelf);
+
+		Loop.Run(0.6f);
+		Assert.False(lamp.enabled);
+		Loop.Run(0.3f);
+		Assert.True(lamp.enabled);
+		Assert.True(burstObject != null && holder != null);
+		Loop.Run(0.7f);
+		Assert.True(burstObject == null);
+		Assert.True(sparkObject != null && !sparkObject.activeSelf);
+		Object.Destroy(holder.transform.GetChild(0).gameObject);
+		Loop.Run(2 * Frame);
+		Assert.True(holder == null);
+		Application.LoadLevel("Next");
+		Assert.NotNull(GameObject.Find("WorkInProgress"));
+		Assert.Null(GameObject.Find("Lamp"));
+
+		// Thunder: the sky flashes white while the beam's bolts appear one by one, then all goes back.
+		RenderSettings.skybox = new Material("Sky");
+		RenderSettings.skybox.SetColor("_Tint", Color.grey);
+		GameObject beam = new GameObject("Beam");
+		for (int i = 0; i < 3; i++) {
+			GameObject bolt = new GameObject("Bolt" + i);
+			bolt.transform.parent = beam.transform;
+			bolt.SetActive(false);
+		}
+		beam.SetActive(false);
+		Thunder thunder = Make("Thunder", go => {
+			Thunder t = go.AddComponent<Thunder>();
+			t.beams = new[] { beam };
+			t.thunderClips = new[] { new AudioClip { name = "Boom" } };
+			t.hudThunder = new GameObject("Flash");
+			t.hudThunder.AddComponent<MeshRenderer>();
+		}).GetComponent<Thunder>();
+		thunder.launchThunder();
+		Assert.Equal(Color.white, RenderSettings.skybox.GetColor("_Tint"));
+		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "Boom");
+		Loop.Run(0.2f);
+		Assert.True(beam.activeSelf && beam.transform.GetChild(2).gameObject.activeSelf);
+		Assert.Equal(Color.grey, RenderSettings.skybox.GetColor("_Tint"));
+		Loop.Run(0.3f);
+		Assert.False(beam.activeSelf || beam.transform.GetChild(0).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void DemoGuiShowsItsTextAndItsButtonsReloadOrChangeTheLevel()
+	{
+		Loop.RegisterScene("Roofs", () => {
+			GameObject demo = new GameObject("DemoGui");
+			demo.AddComponent<ChangeLevelDemo>();
+			demo.AddComponent<ResetLevel>();
+			demo.SetActive(false);
+			demo.AddComponent<DemoScript>().guiSkin = new GUISkin();
+			demo.SetActive(true);
+		});
+		Application.LoadLevel("Roofs");
+		GameObject first = GameObject.Find("DemoGui");
+		Loop.Step(Frame);
+		Assert.Contains("Click Here", GUI.shown);
+		Press("Reset");
+		Assert.Equal("Roofs", Application.loadedLevelName);
+		Assert.True(first == null && GameObject.Find("DemoGui") != null);
+		Press("Fly");
+		Assert.Equal("FlightTest", Application.loadedLevelName);
+	}
 }
