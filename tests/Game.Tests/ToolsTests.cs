@@ -274,4 +274,108 @@ public class ToolsTests : GameTest
 		Press("Fly");
 		Assert.Equal("FlightTest", Application.loadedLevelName);
 	}
+
+	[Fact]
+	public void TheConsoleKeepsAndShowsTheLogAndItsButtonsHideAndClearIt()
+	{
+		GameObject older = Make("OldConsole", go => go.AddComponent<OnGUIConsole>());
+		Make("Console", go => go.AddComponent<OnGUIConsole>());
+		Debug.LogWarning("low battery");
+		Loop.Step(Frame);
+		Assert.True(older == null);
+		Assert.Contains("low battery  ", GUI.shown);
+		Press("Hide");
+		Assert.DoesNotContain("low battery  ", GUI.shown);
+		Press("Hide");
+		Assert.Contains("low battery  ", GUI.shown);
+		Press("Clear");
+		Assert.DoesNotContain("low battery  ", GUI.shown);
+	}
+
+	[Fact]
+	public void TheFpsCounterRunsInDebugBuildsAndTheMoneyKeysInTheEditor()
+	{
+		GameObject released = Make("Fps", go => { go.AddComponent<GUIText>(); go.AddComponent<FpsCounter>(); });
+		Loop.Step(Frame);
+		Assert.True(released == null);
+		Debug.isDebugBuild = true;
+		GUIText fps = Make("Fps", go => { go.AddComponent<GUIText>(); go.AddComponent<FpsCounter>(); }).guiText;
+		Loop.Run(0.6f, 1f / 60f);
+		Assert.Equal("60.00 FPS", fps.text);
+		Assert.Equal(Color.green, fps.material.color);
+		Loop.Run(1.2f, 0.125f);
+		Assert.Equal("8.00 FPS", fps.text);
+		Assert.Equal(Color.red, fps.material.color);
+
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		int batteries = save.batteryCells, cores = save.bravoCoins;
+		Key(KeyCode.Plus);
+		Assert.Equal(batteries, save.batteryCells);
+		Application.isEditor = true;
+		Key(KeyCode.Plus);
+		Key(KeyCode.Plus);
+		Key(KeyCode.Minus);
+		Key(KeyCode.O);
+		Assert.Equal(batteries + 100, save.batteryCells);
+		Assert.Equal(cores + 10, save.bravoCoins);
+	}
+
+	[Fact]
+	public void TheModuleOverlayAndTheProbesFollowTheCurrentModule()
+	{
+		Debug.isDebugBuild = true;
+		Blackboard.Instance.demoVersion = true;
+		Make("GameMode", go => {
+			GameMode mode = go.AddComponent<GameMode>();
+			mode.difficulty = new MinMax { min = 3, max = 9 };
+			mode.enabled = false;
+		});
+		Make("GameDirector", go => {
+			GameDirector director = go.AddComponent<GameDirector>();
+			director.modulesToChangeDirection = new MinMax();
+			director.modulesToChangeAltitude = new MinMax();
+			director.enabled = false;
+		});
+		Make("Player", go => { go.tag = "Player"; go.transform.position = new Vector3(5, 2, 0); });
+		GameDirector.Instance.currentModule = Make("Roof", go => go.AddComponent<Module>().moduleId = "roof").GetComponent<Module>();
+		GameDirector.Instance.currentModule.transform.position = new Vector3(100, 0, 0);
+		Transform otherProbes = Make("TowerProbes", go => go.AddComponent<Module>().moduleId = "tower").transform;
+		Transform roofProbes = Make("RoofProbes", go => go.AddComponent<Module>().moduleId = "roof").transform;
+		roofProbes.position = new Vector3(103, 7, -2);
+		Transform probes = Make("Probes", go => go.AddComponent<ProbesHelper>().modules = new[] { otherProbes, roofProbes }).transform;
+		GUIText overlay = Make("PresetName", go => go.AddComponent<PresetNameGUIText>()).guiText;
+		Loop.Step(Frame);
+		Assert.Equal(new Vector3(8, 2, -2), probes.position);
+		Assert.Equal("Roof \n3", overlay.text);
+	}
+
+	[Fact]
+	public void PresetsAreAuthoredOnAModuleColumnByColumnAndCopied()
+	{
+		Make("ModulesManager", go => {
+			ModulesManager m = go.AddComponent<ModulesManager>();
+			m.availibleModulesByZone = new ModulesManager.ZoneModulesCollection[0];
+			m.availibleObstacles = new AbstractTrackElement[0];
+			m.powerUps = new PowerUp[0];
+			m.tutorialModules = new ModulesManager.TutorialEntry[0];
+			m.moduleToLandWithJetpack = new GameObject("Landing").AddComponent<Module>();
+			m.powerItem = m.powerItemX3 = m.bravoCoinItem = new GameObject("Item");
+			m.obstaclesRowSeparation = 4f;
+		});
+		Module roof = Make("Roof", go => go.AddComponent<Module>().length = 20f).GetComponent<Module>();
+		Preset preset = roof.AddNewPreset(Vector3.right, 3, 2);
+		preset.AddColumn(3, Vector3.right);
+		Assert.Equal("Roof0", preset.name);
+		Assert.Equal(new[] { "A:0", "B:4", "C:8" }, preset.columns.Select(c => c.name + ":" + c.columnAxisOffset));
+		Assert.Equal(new[] { "3", "2", "1" }, preset.columns[2].cells.Select(c => c.name));
+		Assert.Equal(new[] { -1, 0, 1 }, preset.columns[2].cells.Select(c => c.cellIndex));
+
+		preset.RemoveColumn(0);
+		preset.Initialize(roof);
+		preset.columns[1].SetPosition(roof, new Vector3(30, 0, 0));
+		Assert.Equal(20f, preset.columns[1].columnAxisOffset);
+		Preset copy = roof.AddNewPreset(Vector3.right, 3, preset);
+		Assert.Equal(new[] { "B:4", "C:20" }, copy.columns.Select(c => c.name + ":" + c.columnAxisOffset));
+		Assert.Equal(new[] { "Roof0", "Roof0Copy" }, roof.GetPresetNames());
+	}
 }
