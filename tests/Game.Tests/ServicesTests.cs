@@ -113,4 +113,84 @@ public class ServicesTests : GameTest
 		});
 		Assert.Contains("[Adjust] start android-token Production log Info buffered", log);
 	}
+
+	/// <summary>The pause menu's mission list, which this test does not look at.</summary>
+	class MissionList : GameOverMissionsPanel
+	{
+		public override void Open(bool _forceRefresh = false) { }
+	}
+
+	static GameObject Idle(string _name)
+	{
+		GameObject go = new GameObject(_name);
+		go.SetActive(false);
+		return go;
+	}
+
+	[Fact]
+	public void TheRunIsRecordedWithItsPausesAndTheGameOverButtonPlaysItWithTheRunsMetadata()
+	{
+		Blackboard.Instance.demoVersion = true;
+		Make("Everyplay", go => {
+			BravoEveryplayManager e = go.AddComponent<BravoEveryplayManager>();
+			e.autoDisableEveryplayPerDevice = false;
+			e.enableEveryplay = true;
+		});
+		GameMode mode = Make("GameMode", go => {
+			GameMode m = go.AddComponent<GameMode>();
+			m.difficulty = new MinMax();
+			go.AddComponent<PursuitVoices>();
+			m.enabled = false;
+		}).GetComponent<GameMode>();
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		PauseMenu pause = Make("Pause", go => {
+			go.transform.parent = new GameObject("Hud").transform;
+			PauseMenu p = go.AddComponent<PauseMenu>();
+			p.continueButton = p.retryButton = p.exitButton = Idle("Button").AddComponent<SpriteBorderButton>();
+			p.menuPauseElements = new GameObject("PauseElements");
+			p.missionPanelAnchor = new GameObject("Anchor").transform;
+			GameObject count = Idle("CountDown");
+			count.AddComponent<TextMesh>();
+			p.countDown = count.AddComponent<BravoTextMesh>();
+			p.missionPanel = Idle("Missions").AddComponent<MissionList>();
+		}).GetComponent<PauseMenu>();
+
+		mode.gameState = GameMode.GAME_STATE.RUNNING;
+		mode.StartPlaying();
+		Loop.Run(2f);
+		pause.Open();
+		Loop.Run(1f);
+		pause.ContinueAction();
+		Loop.Run(2f);
+		Assert.True(Everyplay.IsRecording && !Everyplay.IsPaused);
+		pause.Close(true, false);
+		Assert.Equal(4f, Everyplay.LastRecordingLength, 1);
+
+		Camera hud = Make("HudCamera", go => {
+			go.AddComponent<Camera>().orthographic = true;
+			go.AddComponent<InputManager>();
+			go.transform.position = new Vector3(0, 0, -10);
+		}).camera;
+		GameObject button = Make("EveryplayButton", go => {
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(2, 2);
+			go.AddComponent<SpriteBorderButton>();
+		});
+		GameOverLeaderboardPanel panel = Make("Leaderboard", go => {
+			GameOverLeaderboardPanel p = go.AddComponent<GameOverLeaderboardPanel>();
+			p.everyPlayButton = button.GetComponent<SpriteBorderButton>();
+			p.postScores = Idle("Post").AddComponent<FacebookPost>();
+			p.reward = Idle("Reward").AddComponent<FacebookReward>();
+			p.facebookText = Idle("Text").AddComponent<BravoTextMesh>();
+			p.loginBackground = new GameObject("Login");
+		}).GetComponent<GameOverLeaderboardPanel>();
+		panel.Open();
+		Assert.Equal("Casual", Everyplay.Metadata["Difficulty"]);
+		Input.mousePosition = hud.WorldToScreenPoint(button.transform.position);
+		Input.SetMouseButton(0, true);
+		Loop.Step(Frame);
+		Input.SetMouseButton(0, false);
+		Loop.Step(Frame);
+		Assert.Contains("[Everyplay] PlayLastRecording: playing 4.0 s", log);
+	}
 }
