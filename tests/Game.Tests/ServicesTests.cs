@@ -1,6 +1,10 @@
 // Ads, rewarded video, analytics and recording, each through the game's code in front of the service
 // stand-ins; what the services answer comes back by the callbacks the game listens to.
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using com.adjust.sdk;
 using com.gi.adslibrary;
 using SponsorPay;
@@ -16,17 +20,32 @@ public class ServicesTests : GameTest
 		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
 	}
 
-	static AdsManager Ads(bool _androidAds, float _minutesBetweenAds)
+	/// <summary>Serves _body to the next request on a local port; returns its URL.</summary>
+	static string Serve(string _body)
 	{
-		Make("ServerData", go => go.AddComponent<LoadServerData>());
-		LoadServerData.Instance.serverDataSave = new ServerDataSave { enableAndroidAds = _androidAds, intersitialOpenTime = _minutesBetweenAds };
-		return AdsManager.Instance;
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		HttpListener http = new HttpListener();
+		http.Prefixes.Add(url);
+		http.Start();
+		http.BeginGetContext(_result => {
+			HttpListenerContext c = http.EndGetContext(_result);
+			byte[] bytes = Encoding.UTF8.GetBytes(_body);
+			c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			c.Response.Close();
+			http.Close();
+		}, null);
+		return url + "server.json";
 	}
 
 	[Fact]
 	public void TheInterstitialIsCachedShownAndDismissedThenWaitsTheServersInterval()
 	{
-		AdsManager ads = Ads(true, 2f);
+		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = Serve("{\"versionNumber\": 2, \"intersitialOpenTime\": 2}"));
+		AdsManager ads = AdsManager.Instance;
+		Assert.True(Loop.RunUntil(() => { Thread.Sleep(5); return ads.timeToPassBetweenFullScreenAds == 2f; }, 10f, Frame));
 		int shown = 0, dismissed = 0;
 		ads.onInterstitialShown += () => shown++;
 		ads.onInterstitialDismiss += () => dismissed++;
@@ -51,7 +70,9 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void WithAndroidAdsOffOnTheServerOrBoughtAwayNoAdIsServed()
 	{
-		AdsManager ads = Ads(false, 0f);
+		Make("ServerData", go => go.AddComponent<LoadServerData>());
+		LoadServerData.Instance.serverDataSave = new ServerDataSave { enableAndroidAds = false };
+		AdsManager ads = AdsManager.Instance;
 		int dismissed = 0;
 		ads.onInterstitialDismiss += () => dismissed++;
 		ads.ShowBanner(true);
