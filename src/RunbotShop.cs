@@ -12,10 +12,6 @@ public class RunbotShop : BravoShop
 		// This assumes every store item is an InAppRunbotShopItem.
 		InAppRunbotShopItem inAppRunbotShopItem = shopItem as InAppRunbotShopItem;        
 
-        // FirstTimeBuyed is cleared before the RemoveAds branch reads it, so that branch never
-        // grants its bundled currency.
-        inAppRunbotShopItem.FirstTimeBuyed = false;
-
         Blackboard.Instance.saveData.numberOfPurchases++;
 
         // Scene code for analytics: 0 is the main menu, 1 is any scene whose name contains "Game",
@@ -81,6 +77,7 @@ public class RunbotShop : BravoShop
         {
             Blackboard.Instance.saveData.SetBankData(inAppRunbotShopItem.coinType, inAppRunbotShopItem.quantity);
         }
+        inAppRunbotShopItem.FirstTimeBuyed = false;
 
         // The save happens after every grant so the purchase survives a restart.
         Blackboard.Instance.SaveGame();

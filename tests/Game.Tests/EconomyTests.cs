@@ -1,0 +1,246 @@
+// The economy: upgrades bought in the upgrades menu, the in-app shop on the billing stand-in, and
+// the daily rewards.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class EconomyTests : GameTest
+{
+	#region Scene pieces
+	/// <summary>The Blackboard of a player past the tutorial.</summary>
+	static Blackboard Player()
+	{
+		Blackboard b = Blackboard.Instance;
+		b.showTutorial = false;
+		b.firstTime = false;
+		return b;
+	}
+
+	internal static SpriteBorderButton Button(string _name, Transform _parent)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent;
+		go.AddComponent<exSpriteBorder>();
+		go.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(2, 2);
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<SpriteBorderButton>();
+	}
+
+	internal static BravoTextMesh Text(string _name, Transform _parent)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent;
+		go.AddComponent<TextMesh>();
+		go.AddComponent<MeshRenderer>();
+		return go.AddComponent<BravoTextMesh>();
+	}
+
+	internal static GameObject Child(string _name, Transform _parent)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent;
+		return go;
+	}
+
+	/// <summary>A touch down and up on the control, as the InputManager hands them on.</summary>
+	internal static void Tap(UIControl _control)
+	{
+		_control.OnTouchDown(null);
+		_control.OnTouchUp(null);
+	}
+
+	static void BackKey()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Escape, false);
+		Loop.Step(Frame);
+	}
+	#endregion
+
+	#region In-app shop
+	static InAppRunbotShopItem Item(string _name, string _sku, bool _consumable, int _quantity = 0, RunbotSaveGame.COIN_TYPES _coins = RunbotSaveGame.COIN_TYPES.Soft)
+	{
+		InAppRunbotShopItem item = new GameObject(_name).AddComponent<InAppRunbotShopItem>();
+		item.inGameItemName = _name;
+		item.premiumAndroidProductId = _sku;
+		item.androidAdjustId = "adjust-" + _sku;
+		item.consumable = _consumable;
+		item.quantity = _quantity;
+		item.coinType = _coins;
+		return item;
+	}
+
+	/// <summary>The shop as the scene holds it: the items, camera and pop-ups it copies, the pop-up listing item buttons.</summary>
+	static RunbotShop Shop(InAppRunbotShopItem[] _items, params InAppRunbotShopItem[] _listed)
+	{
+		GameObject camera = new GameObject("ShopCamera");
+		camera.AddComponent<Camera>();
+		GameObject message = Make("Message", go => go.AddComponent<BravoShopMessagePopUp>().messageText = Text("Text", go.transform));
+		message.SetActive(true);
+		GameObject popUp = new GameObject("ShopPopUp");
+		popUp.SetActive(false);
+		popUp.AddComponent<BravoShopPopUp>().closeButton = Button("Close", popUp.transform);
+		foreach (InAppRunbotShopItem item in _listed) ItemButton<BravoShopItemButton>(item, popUp.transform);
+		RunbotShop shop = Make("Shop", go => {
+			RunbotShop s = go.AddComponent<RunbotShop>();
+			s.shopItems = (BravoShopItem[])_items.Clone();
+			s.bravoShopCamera = camera.camera;
+			s.messagesPopUp = message.GetComponent<BravoShopMessagePopUp>();
+			s.bravoShopPopUp = popUp.GetComponent<BravoShopPopUp>();
+			s.contactingStoreMessageKey = "CONTACTING";
+			s.processinPurchaseMessageKey = "PROCESSING";
+			s.thanksYouMessageKey = "THANKS";
+			s.errorMessageKey = "ERROR";
+			s.restorePurchasesMessageKey = "RESTORING";
+		}).GetComponent<RunbotShop>();
+		// What the shop copied stays as the scene's templates, out of sight.
+		foreach (InAppRunbotShopItem item in _items) item.gameObject.SetActive(false);
+		message.SetActive(false);
+		Loop.Step(Frame);
+		return shop;
+	}
+
+	static T ItemButton<T>(InAppRunbotShopItem _item, Transform _parent) where T : BravoShopItemButton
+	{
+		T b = Child(_item.name + "Button", _parent).AddComponent<T>();
+		b.shopitemTarget = _item;
+		b.buyButton = Button("Buy", b.transform);
+		b.priceText = Text("Price", b.transform);
+		return b;
+	}
+
+	/// <summary>
+	/// A paying store, played by the test alone: it raises the billing plug-in's answers that the
+	/// stand-in, which always answers unpaid, never gives.
+	/// </summary>
+	static void StoreAnswers(string _event, params object[] _args)
+	{
+		Delegate handlers = (Delegate)typeof(GoogleIABManager).GetField(_event, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		if (handlers != null) handlers.DynamicInvoke(_args);
+	}
+
+	static GooglePurchase Paid(string _sku)
+	{
+		return new GooglePurchase { productId = _sku, packageName = "game", purchaseState = GooglePurchase.GooglePurchaseState.Purchased };
+	}
+
+	static GoogleSkuInfo Priced(string _sku, string _price)
+	{
+		GoogleSkuInfo sku = new GoogleSkuInfo();
+		foreach (var field in new[] { ("productId", _sku), ("title", _sku), ("description", ""), ("price", _price), ("priceCurrencyCode", "EUR") })
+			typeof(GoogleSkuInfo).GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sku, field.Item2);
+		return sku;
+	}
+
+	[Fact]
+	public void TheShopListsItsItemsAndAnUnpaidPurchaseGrantsNothing()
+	{
+		Loop.RegisterScene("MainMenu", () => { });
+		Application.LoadLevel("MainMenu");
+		Blackboard blackboard = Player();
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		InAppRunbotShopItem coins = Item("Coins", "coins", true, 1000);
+		RunbotShop shop = Shop(new[] { coins }, coins);
+		bool closed = false;
+		shop.OnShopCloseEvent += () => closed = true;
+
+		shop.Open("Test");
+		BravoShopPopUp popUp = BackButtonManager.Instance.getShopMenu();
+		BravoShopItemButton listed = popUp.GetComponentInChildren<BravoShopItemButton>();
+		Assert.True(listed.buyButton.Enable);
+		Assert.Equal("", listed.priceText.GetText());
+
+		int batteries = blackboard.saveData.batteryCells;
+		Tap(listed.buyButton);
+		BravoShopMessagePopUp message = UnityEngine.Object.FindObjectOfType<BravoShopMessagePopUp>();
+		Assert.Equal("ERROR", message.messageText.GetKey());
+		Assert.Equal(batteries, blackboard.saveData.batteryCells);
+		Assert.Equal(0, blackboard.saveData.numberOfPurchases);
+		Assert.True(listed.buyButton.Enable);
+		Loop.Run(1.1f, Frame);
+		Assert.False(message.gameObject.activeSelf);
+
+		// Restore answers with its message only.
+		Make("Restore", go => go.AddComponent<BravoShopRestoreButton>().restoreButton = Button("Button", go.transform)).SetActive(true);
+		Tap(UnityEngine.Object.FindObjectOfType<BravoShopRestoreButton>().restoreButton);
+		Assert.Equal("RESTORING", message.messageText.GetKey());
+		Assert.True(message.gameObject.activeSelf);
+
+		BackKey();
+		Assert.False(popUp.gameObject.activeSelf);
+		Assert.True(closed);
+		Assert.Same(BackButtonManager.Instance.mainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
+	}
+
+	[Fact]
+	public void APaidPurchaseGrantsWhatItSellsAndIsRemembered()
+	{
+		Blackboard blackboard = Player();
+		RunbotSaveGame save = blackboard.saveData;
+		InAppRunbotShopItem coinDoubler = Item("CoinDoubler", "coin_doubler", false);
+		InAppRunbotShopItem xpDoubler = Item("XpDoubler", "xp_doubler", false);
+		InAppRunbotShopItem[] items = { coinDoubler, xpDoubler, Item("RemoveAds", "remove_ads", false, 50, RunbotSaveGame.COIN_TYPES.Hard),
+			Item("Coins", "coins", true, 1000), Item("XpBoost", "xp_boost", true) };
+		RunbotShop shop = Shop(items);
+		List<GoogleSkuInfo> listing = new List<GoogleSkuInfo>();
+		foreach (InAppRunbotShopItem item in items) listing.Add(Priced(item.premiumAndroidProductId, "1.99"));
+		StoreAnswers("queryInventorySucceededEvent", new List<GooglePurchase>(), listing);
+
+		GameObject window = new GameObject("HacksWindow");
+		window.SetActive(false);
+		PurchaseHackWindow hackWindow = window.AddComponent<PurchaseHackWindow>();
+		hackWindow.closeButton = Button("Close", window.transform);
+		hackWindow.coinsMultiplier = ItemButton<BravoShopItemButton>(coinDoubler, window.transform);
+		hackWindow.coinsMultiplier.disabledIfBuyed = true;
+		hackWindow.xpMultiplier = ItemButton<BravoShopItemButton>(xpDoubler, window.transform);
+		hackWindow.coinsMultiplier.gameObject.SetActive(false);
+		hackWindow.xpMultiplier.gameObject.SetActive(false);
+		Func<BuyHacksButton> hacksButton = () => Make("Hacks", go => {
+			BuyHacksButton b = go.AddComponent<BuyHacksButton>();
+			b.shopitemTarget = coinDoubler;
+			b.buyButton = Button("Buy", go.transform);
+			b.purchaseHacksWindow = hackWindow;
+			b.inApps = new List<InAppRunbotShopItem> { coinDoubler };
+		}).GetComponent<BuyHacksButton>();
+		Tap(hacksButton().buyButton);
+		Assert.True(window.activeSelf);
+		Assert.True(hackWindow.coinsMultiplier.gameObject.activeSelf && hackWindow.coinsMultiplier.buyButton.Enable);
+		Assert.Equal("1.99", hackWindow.coinsMultiplier.priceText.GetText());
+		Assert.False(hackWindow.xpMultiplier.gameObject.activeSelf);
+
+		int coinsBefore = save.bravoCoins, batteriesBefore = save.batteryCells;
+		com.adjust.sdk.Adjust.trackedEventTokens.Clear();
+		StoreAnswers("purchaseSucceededEvent", Paid("coin_doubler"));
+		Assert.True(save.doubleCoinsPurchased);
+		Assert.False(window.activeSelf);
+		Assert.False(blackboard.adsEnabled);
+		StoreAnswers("purchaseSucceededEvent", Paid("remove_ads"));
+		Assert.Equal(coinsBefore + 50, save.bravoCoins);
+		// A consumable is granted once the store has consumed it.
+		StoreAnswers("purchaseSucceededEvent", Paid("coins"));
+		Assert.Equal(batteriesBefore, save.batteryCells);
+		StoreAnswers("consumePurchaseSucceededEvent", Paid("coins"));
+		Assert.Equal(batteriesBefore + 1000, save.batteryCells);
+		StoreAnswers("purchaseSucceededEvent", Paid("xp_boost"));
+		StoreAnswers("consumePurchaseSucceededEvent", Paid("xp_boost"));
+		Assert.Equal(blackboard.experienceModule.maxExperienceToMaxLevel, save.playerExperience);
+		Assert.Equal(4, save.numberOfPurchases);
+		Assert.Equal(new[] { "adjust-coin_doubler", "adjust-remove_ads", "adjust-coins", "adjust-xp_boost" }, com.adjust.sdk.Adjust.trackedEventTokens);
+
+		// The store tells of the owned item again after a restart: nothing more is granted.
+		Loop.Quit();
+		blackboard = Player();
+		Assert.Equal(coinsBefore + 50, blackboard.saveData.bravoCoins);
+		Assert.True(blackboard.saveData.doubleCoinsPurchased);
+		shop = Shop(new[] { Item("RemoveAds", "remove_ads", false, 50, RunbotSaveGame.COIN_TYPES.Hard), coinDoubler = Item("CoinDoubler", "coin_doubler", false) });
+		StoreAnswers("purchaseSucceededEvent", Paid("remove_ads"));
+		Assert.Equal(coinsBefore + 50, blackboard.saveData.bravoCoins);
+		Assert.True(shop.SearchItem("coin_doubler", BravoShopItem.ShopItemStore.GOOGLE).IsPurchased());
+		Assert.False(hacksButton().gameObject.activeSelf);
+	}
+	#endregion
+}
