@@ -309,9 +309,9 @@ public class RunbotShopItem : MonoBehaviour
 
                 // The hard cost field is not cleared here, and BuyButtonPress tries the battery
                 // cost first.
-                currentBatteryCost = currentUpgradeDefinition.costSoft;
+                currentBatteryCost = Blackboard.Instance.saveData.IsItemOnSale(upgradeType.ToString()) ? Blackboard.Instance.saveData.GetOnSalePrice(upgradeType, true) : currentUpgradeDefinition.costSoft;
 
-                if (currentUpgradeDefinition.costSoft > Blackboard.Instance.saveData.batteryCells)
+                if (currentBatteryCost > Blackboard.Instance.saveData.batteryCells)
                 {
                     SetPrice();
                     this.itemPrice.SetColor(Color.red);

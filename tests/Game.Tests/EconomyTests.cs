@@ -2,6 +2,7 @@
 // the daily rewards.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Prime31;
 using UnityEngine;
@@ -17,6 +18,16 @@ public class EconomyTests : GameTest
 		b.showTutorial = false;
 		b.firstTime = false;
 		return b;
+	}
+
+	/// <summary>The save of such a player, of that rank and with that money.</summary>
+	static RunbotSaveGame Player(int _rank, int _batteries, int _coins = 0)
+	{
+		Blackboard b = Player();
+		b.saveData.playerExperience = b.experienceModule.GetLevelExp(_rank + 0.5f);
+		b.saveData.SetBankData(RunbotSaveGame.COIN_TYPES.Soft, _batteries);
+		b.saveData.SetBankData(RunbotSaveGame.COIN_TYPES.Hard, _coins);
+		return b.saveData;
 	}
 
 	internal static SpriteBorderButton Button(string _name, Transform _parent)
@@ -58,6 +69,189 @@ public class EconomyTests : GameTest
 		Loop.Step(Frame);
 		Input.SetKey(KeyCode.Escape, false);
 		Loop.Step(Frame);
+	}
+	#endregion
+
+	#region Upgrades
+	static RunbotSaveGame.ROBOT_UPGRADES[] Upgrades(params RunbotShopItem[] _rows)
+	{
+		return _rows.Select(r => r.upgradeType).ToArray();
+	}
+
+	static RunbotShopItem[] Rows(ScrollList _list)
+	{
+		return _list.scrollableElements.Select(e => e.GetComponent<RunbotShopItem>()).ToArray();
+	}
+
+	static ScrollList List(GameObject _section, Camera _camera)
+	{
+		GameObject go = Child("List", _section.transform);
+		go.AddComponent<BoxCollider>();
+		ScrollList list = go.AddComponent<ScrollList>();
+		list.inputCamera = _camera;
+		list.scrollableRoot = Child("Root", go.transform).transform;
+		list.upperLimit = Child("Upper", go.transform).transform;
+		list.lowerLimit = Child("Lower", go.transform).transform;
+		list.scrollListLayer = "ScrollList";
+		list.scrollableElements = new GameObject[0];
+		return list;
+	}
+
+	/// <summary>The row the menu copies for each upgrade.</summary>
+	static RunbotShopItem Row(Transform _parent)
+	{
+		GameObject go = Child("UpgradeRow", _parent);
+		Child("BaseColorVariation", go.transform);
+		RunbotShopItem row = go.AddComponent<RunbotShopItem>();
+		Child("Buy", go.transform).AddComponent<BoxCollider>();
+		row.buyButton = go.transform.Find("Buy").gameObject.AddComponent<MeshButton>();
+		row.itemPrice = Text("Price", go.transform);
+		row.oldPriceWhenSale = Text("OldPrice", Child("Sale", go.transform).transform);
+		row.buyText = Text("BuyText", go.transform);
+		row.unlockAtText = Text("UnlockAt", go.transform);
+		row.rankNumber = Text("RankNumber", go.transform);
+		row.itemDescription = Text("Description", go.transform);
+		row.itemTitle = Text("Title", go.transform);
+		row.buttonBuyBorder = Child("Border", go.transform).AddComponent<exSpriteBorder>();
+		row.itemIcon = Child("Icon", go.transform).AddComponent<exSprite>();
+		row.itemIcon.atlas = ScriptableObject.CreateInstance<exAtlas>();
+		row.bateryCellsIcon = Child("BatteryIcon", go.transform);
+		row.bravoCoinsIcon = Child("CoinsIcon", go.transform);
+		row.buyEnableItem = Child("Affordable", go.transform);
+		row.particleEffectOnBuy = Child("BuyParticles", go.transform);
+		row.lockPad = Child("LockPad", go.transform);
+		row.upgradeLevels = Enumerable.Range(0, 6).Select(i => Child("Level" + i, go.transform)).ToArray();
+		return row;
+	}
+
+	/// <summary>The upgrades menu as the main menu scene holds it, with the shop manager it asks.</summary>
+	static UpgradesMenu Menu()
+	{
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		Make("UpgradesShopManager", go => go.AddComponent<UpgradesShopManager>());
+		Camera camera = new GameObject("HudCamera").AddComponent<Camera>();
+		return Make("UpgradesParent", go => {
+			UpgradesMenu m = go.AddComponent<UpgradesMenu>();
+			Transform t = go.transform;
+			m.backButton = Button("Back", t);
+			m.playButton = Button("Play", t);
+			m.energyButton = Button("Energy", t);
+			m.defenseButton = Button("Defense", t);
+			m.hacksButton = Button("Hacks", t);
+			m.systemButton = Button("Systems", t);
+			m.buyMoreCoinsButton = Button("BuyMoreCoins", t);
+			m.sectionEnergy = Child("EnergySection", t);
+			m.sectionDefense = Child("DefenseSection", t);
+			m.sectionWeapons = Child("WeaponsSection", t);
+			m.sectionSystems = Child("SystemsSection", t);
+			m.energyScrollList = List(m.sectionEnergy, camera);
+			m.defenseScrollList = List(m.sectionDefense, camera);
+			m.systemsScrollList = List(m.sectionSystems, camera);
+			GameObject recharge = Child("RechargePopUp", t);
+			recharge.SetActive(false);
+			RechargeItemPopUp popUp = m.rechargeItemPopUp = recharge.AddComponent<RechargeItemPopUp>();
+			popUp.itemDescription = Text("Description", recharge.transform);
+			popUp.reactiveArmor = Child("ReactiveArmor", recharge.transform);
+			popUp.autoShoot = Child("AutoShoot", recharge.transform);
+			popUp.jetpack = Child("Jetpack", recharge.transform);
+			popUp.magneticField = Child("MagneticField", recharge.transform);
+			popUp.autoShield = Child("AutoShield", recharge.transform);
+			popUp.closeButton = Button("Close", recharge.transform);
+			m.rankBar = Child("RankBar", t).AddComponent<exSpriteBorder>();
+			m.rankBar.width = 100;
+			m.rankTextNumbers = Text("Rank", t);
+			m.particleOnPartMount = Child("MountParticles", t);
+			m.particleOnUpgrade = Child("UpgradeParticles", t);
+			m.particleOnUpgrade.AddComponent<ParticleSystem>();
+			m.referenceItem = Row(t);
+		}).GetComponent<UpgradesMenu>();
+	}
+
+	static UpgradesAvailableBadge Badge(RunbotSaveGame.SHOP_CATEGORIES _category)
+	{
+		return Make(_category + "Badge", go => {
+			go.AddComponent<MeshRenderer>();
+			GameObject number = Child("Number", go.transform);
+			number.AddComponent<TextMesh>();
+			number.AddComponent<MeshRenderer>();
+			go.AddComponent<UpgradesAvailableBadge>().category = _category;
+		}).GetComponent<UpgradesAvailableBadge>();
+	}
+
+	[Fact]
+	public void AnUpgradeBoughtInItsTabRaisesItsLevelTakesTheMoneyAndIsSaved()
+	{
+		RunbotSaveGame save = Player(3, 1000);
+		BravoMission spent = BravoMissionManager.Instance.Get("SPEND_BATTERIES_ON_UPGRADES");
+		spent.enabled = true;
+		UpgradesAvailableBadge badge = Badge(RunbotSaveGame.SHOP_CATEGORIES.ENERGY);
+		Assert.Equal("<color=#000000FF>2</color>", badge.GetComponentInChildren<TextMesh>().text);
+
+		UpgradesMenu menu = Menu();
+		RunbotShopItem[] energy = Rows(menu.energyScrollList);
+		Assert.Equal(new[] { RunbotSaveGame.ROBOT_UPGRADES.EnergyPowerCore, RunbotSaveGame.ROBOT_UPGRADES.EnergyBateryCells, RunbotSaveGame.ROBOT_UPGRADES.EnergyConversor,
+			RunbotSaveGame.ROBOT_UPGRADES.EnergyCineticGenerator, RunbotSaveGame.ROBOT_UPGRADES.EnergyOverdrive }, Upgrades(energy));
+		Assert.Equal(3, Rows(menu.defenseScrollList).Length);
+		Assert.Equal(5, Rows(menu.systemsScrollList).Length);
+		Assert.Equal("300", energy[0].itemPrice.GetText());
+		Assert.True(energy[2].lockPad.activeSelf);
+		Assert.Equal("3", menu.rankTextNumbers.GetText());
+
+		Tap(energy[0].buyButton);
+		Assert.Equal(1, save.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.EnergyPowerCore));
+		Assert.Equal(700, save.batteryCells);
+		Assert.Equal(300, spent.GetAccumulatedQuantity());
+		Assert.True(energy[0].upgradeLevels[0].activeSelf);
+		Assert.True(energy[0].lockPad.activeSelf && !energy[0].itemPrice.gameObject.activeSelf);
+		Assert.Equal("6", energy[0].rankNumber.GetText());
+		Assert.Equal("<color=#000000FF>1</color>", badge.GetComponentInChildren<TextMesh>().text);
+
+		Loop.Quit();
+		Assert.Equal(1, Blackboard.Instance.saveData.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.EnergyPowerCore));
+		Assert.Equal(700, Blackboard.Instance.saveData.batteryCells);
+	}
+
+	[Fact]
+	public void SalesRanksMoneyRechargesAndPartsFollowTheUpgradeRules()
+	{
+		RunbotSaveGame save = Player(6, 450, 10);
+		save.onSalePrices["EnergyBateryCells"] = 0.5f;
+		Shop(new InAppRunbotShopItem[0]);
+		ConfigureRobotParts robot = Make("Robot", go => {
+			go.tag = "Player";
+			ConfigureRobotParts parts = go.AddComponent<ConfigureRobotParts>();
+			foreach (FieldInfo part in typeof(ConfigureRobotParts).GetFields()) part.SetValue(parts, Child(part.Name, go.transform));
+		}).GetComponent<ConfigureRobotParts>();
+		UpgradesMenu menu = Menu();
+		Loop.Step(Frame);
+		RunbotShopItem[] energy = Rows(menu.energyScrollList);
+
+		// On sale: shown and charged at the sale price.
+		Assert.Equal("150", energy[1].itemPrice.GetText());
+		Tap(energy[1].buyButton);
+		Assert.Equal(300, save.batteryCells);
+
+		// Above the player's rank: refused.
+		Tap(energy[4].buyButton);
+		Assert.Equal(0, save.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.EnergyOverdrive));
+		Assert.Equal(300, save.batteryCells);
+
+		// A rechargeable upgrade is charged for its level and its recharge kit shown; a part goes on the robot.
+		List<GameObject> available = UpgradesShopManager.Instance.GetAllAvailibleUpgrades(menu.referenceItem, "Available Upgrades");
+		available.ForEach(row => row.SetActive(true));
+		Tap(available.Find(row => row.name == "DefenseAutoShield").GetComponent<RunbotShopItem>().buyButton);
+		Assert.Equal(1, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield));
+		Assert.True(menu.rechargeItemPopUp.gameObject.activeSelf && menu.rechargeItemPopUp.autoShield.activeSelf);
+		Assert.False(robot.upgradeHead.activeSelf);
+		Tap(available.Find(row => row.name == "VisualHead").GetComponent<RunbotShopItem>().buyButton);
+		Assert.True(robot.upgradeHead.activeSelf);
+		Assert.Equal(0, save.bravoCoins);
+
+		// Not enough money: the shop opens.
+		Assert.Null(BackButtonManager.Instance.getShopMenu());
+		Tap(energy[2].buyButton);
+		Assert.Equal(0, save.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.EnergyConversor));
+		Assert.NotNull(BackButtonManager.Instance.getShopMenu());
 	}
 	#endregion
 
