@@ -389,7 +389,7 @@ public class Blackboard : MonoBehaviour{
 	public void SaveDailyRewardData(float _score){
 		int currentDayNumber = DateTime.UtcNow.DayOfYear;
 		if(currentDayNumber != saveData.lastYearDayNumber){
-			saveData.lastYearDayNumber = currentWeekDay;
+			saveData.lastYearDayNumber = currentDayNumber;
 		}
 		saveData.currentDayTotalScore += _score;
 		SaveGame();

@@ -437,4 +437,89 @@ public class EconomyTests : GameTest
 		Assert.False(hacksButton().gameObject.activeSelf);
 	}
 	#endregion
+
+	#region Daily rewards
+	/// <summary>The main menu's daily rewards: the pop-up with a slot a day and its buttons, the bar of today's score.</summary>
+	static RunbotDailyRewards DailyRewards()
+	{
+		return Make("DailyReward", go => {
+			RunbotDailyRewards d = go.AddComponent<RunbotDailyRewards>();
+			GameObject popUp = d.dailyRewardPopUp = Child("PopUp", go.transform);
+			d.backButton = Button("Back", popUp.transform);
+			d.collectCurrentRewardButton = Button("Collect", popUp.transform);
+			d.collectParticles = Child("Particles", popUp.transform).AddComponent<ParticleSystem>();
+			d.weeklyRewardCounterText = Child("Week", popUp.transform).AddComponent<TextMesh>();
+			d.fillBar = Child("WeekBar", popUp.transform).AddComponent<exSpriteBorder>();
+			d.fillBar.width = 60;
+			d.dailyRewardBarContainer = Child("TodayBar", go.transform);
+			d.currentDayRewardBar = Child("Bar", d.dailyRewardBarContainer.transform).AddComponent<exSpriteBorder>();
+			d.currentDayText = Text("Score", d.dailyRewardBarContainer.transform);
+			d.dailyRewardContainerMoveHelper = d.dailyRewardBarContainer;
+			GameObject info = Child("Info", d.dailyRewardBarContainer.transform);
+			info.AddComponent<exSprite>();
+			info.AddComponent<MeshRenderer>();
+			d.dailyRewardBarInfoButton = info.AddComponent<SpriteButton>();
+			d.rewardMuliplierWhenMaxScore = 3;
+			d.scoreForMaxRewardMultipier = 5000;
+			d.dailyRewardsDefinition = Enumerable.Range(0, 7).Select(i => new RunbotDailyRewards.Reward { batteries = 100 }).ToArray();
+			d.weeklyRewards = Enumerable.Range(0, 7).Select(i => new RunbotDailyRewards.WeeklyReward { batteries = 200 }).ToArray();
+			d.dailyRewards = Enumerable.Range(1, 7).Select(day => {
+				GameObject slot = Child("Day" + day, popUp.transform);
+				DailyReward r = slot.AddComponent<DailyReward>();
+				r.day = day;
+				foreach (string part in new[] { "collectItem", "iconBattery", "iconBravoCoins", "cross", "tick", "interrogation", "particleEffectOnCollect" })
+					typeof(DailyReward).GetField(part).SetValue(r, Child(part, slot.transform));
+				r.quantity = Text("Quantity", slot.transform);
+				r.quantityPowerCores = Text("PowerCores", slot.transform);
+				r.lastDayRunScore = Text("LastDay", slot.transform);
+				r.runBar = Child("RunBar", slot.transform).AddComponent<exSpriteBorder>();
+				r.dayRewardLine = slot.AddComponent<LineRenderer>();
+				r.collectButton = Child("Collect", slot.transform).AddComponent<MeshButton>();
+				return r;
+			}).ToArray();
+		}).GetComponent<RunbotDailyRewards>();
+	}
+
+	[Fact]
+	public void TodaysRewardIsPaidOnceFromTheDayAndTheScoreRecorded()
+	{
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		Blackboard blackboard = Player();
+		// A run ends on the day after the session began: its score is recorded for the day it ends.
+		int today = DateTime.UtcNow.DayOfYear;
+		blackboard.saveData.lastYearDayNumber = today - 1;
+		blackboard.SaveDailyRewardData(2500);
+		Assert.Equal(today, blackboard.saveData.lastYearDayNumber);
+
+		Loop.Quit();
+		RunbotSaveGame save = Player().saveData;
+		Assert.Equal(2500, save.lastDayTotalScore);
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		RunbotDailyRewards rewards = DailyRewards();
+		Loop.Step(Frame);
+		int day = rewards.currentDay;
+		DailyReward slot = rewards.dailyRewards[day - 1];
+		Assert.True(slot.collectItem.activeSelf);
+		Assert.Same(BackButtonManager.Instance.dailyRewardMainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
+
+		// 100 batteries doubled by half the score for the most (200 for the week on Sunday).
+		Tap(rewards.collectCurrentRewardButton);
+		Assert.Equal(200, save.batteryCells);
+		Assert.Equal(DateTime.Today.ToString(), PlayerPrefs.GetString("DailyRewardDateTime" + day));
+		Assert.False(slot.collectItem.activeSelf);
+		Assert.Equal(day != 7, slot.tick.activeSelf);
+		Assert.Equal(day != 7 ? "1/6" : "0/6", rewards.weeklyRewardCounterText.text);
+		Assert.True(rewards.backButton.gameObject.activeSelf && !rewards.collectCurrentRewardButton.gameObject.activeSelf);
+
+		// Later the same day the pop-up stays shut and the back key pays nothing.
+		Loop.Quit();
+		Player();
+		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
+		rewards = DailyRewards();
+		Loop.Step(Frame);
+		Assert.False(rewards.dailyRewardPopUp.activeSelf);
+		BackKey();
+		Assert.Equal(200, Blackboard.Instance.saveData.batteryCells);
+	}
+	#endregion
 }
