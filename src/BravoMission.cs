@@ -276,7 +276,7 @@ public class BravoMission : ScriptableObject {
         }
     }
 
-    bool IsLocked() {
+    public bool IsLocked() {
         return (lockedDifficulty != -1);
     }
 
@@ -411,6 +411,7 @@ public class BravoMission : ScriptableObject {
 		// clamped to 0.
 		GetRewardAt(lockedDifficulty).type.GiveReward(this);
 		lockedDifficulty =-1;
+		BravoMissionManager.Instance.SavedData.missions[missionUniqueId].lockedLevel = lockedDifficulty;
 	}
 
     /// <summary>

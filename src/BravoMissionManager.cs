@@ -497,8 +497,9 @@ public class BravoMissionManager : MonoBehaviour {
 
         foreach (KeyValuePair<string, BravoMission> entry in instantiatedMissions)
         {
-			// Achievements and missions whose dependencies are not complete are never assigned.
-			if (entry.Value.isAchievement) {
+			// Achievements, missions already in a slot and missions whose dependencies are not
+			// complete are never assigned.
+			if (entry.Value.isAchievement || Array.IndexOf(SavedData.assignedMissions, entry.Key) >= 0) {
 				missionsNotAssignable.Add(entry.Key);
 			}else{
 				if (!entry.Value.AreDependenciesCompleted(0)) {

@@ -123,11 +123,11 @@ public class MissionsMenuRow : MonoBehaviour
                 // The short delay lets the row appear before the bar starts to fill.
                 Invoke("FirstTimeAnimation", 0.3f);
             }
-            else if(!currentMission.IsCompletedInLastGame() && currentMission.IsCompleted(currentMission.GetCurrentDifficulty() - 1))
+            else if(!currentMission.IsCompletedInLastGame() && currentMission.IsLocked())
             {
                 MissionCompleted();
             }
-            else if(!currentMission.IsCompletedInLastGame() && !currentMission.IsCompleted(currentMission.GetCurrentDifficulty() - 1))
+            else if(!currentMission.IsCompletedInLastGame() && !currentMission.IsLocked())
             {
                 MissionInProgress(oldProgress);
                 Invoke("FirstTimeAnimation", 0.3f);
@@ -135,7 +135,7 @@ public class MissionsMenuRow : MonoBehaviour
         }
         else
         {
-            if (currentMission.IsCompleted(currentMission.GetCurrentDifficulty() - 1))
+            if (currentMission.IsLocked())
             {
                 MissionCompleted();
             }
@@ -165,7 +165,7 @@ public class MissionsMenuRow : MonoBehaviour
                 .floatProp("BarProgress",targetProgres,false)
                 .onComplete(e=> 
                             {
-                                if (currentMission.IsCompleted(currentMission.GetCurrentDifficulty() - 1))
+                                if (currentMission.IsLocked())
                                 {
                                     MissionCompleted();
                                     MissionCompletedEffects();

@@ -12,7 +12,7 @@ public class EconomyTests : GameTest
 {
 	#region Scene pieces
 	/// <summary>The Blackboard of a player past the tutorial.</summary>
-	static Blackboard Player()
+	internal static Blackboard Player()
 	{
 		Blackboard b = Blackboard.Instance;
 		b.showTutorial = false;
@@ -21,7 +21,7 @@ public class EconomyTests : GameTest
 	}
 
 	/// <summary>The save of such a player, of that rank and with that money.</summary>
-	static RunbotSaveGame Player(int _rank, int _batteries, int _coins = 0)
+	internal static RunbotSaveGame Player(int _rank, int _batteries, int _coins = 0)
 	{
 		Blackboard b = Player();
 		b.saveData.playerExperience = b.experienceModule.GetLevelExp(_rank + 0.5f);
@@ -56,9 +56,10 @@ public class EconomyTests : GameTest
 		return go;
 	}
 
-	/// <summary>A touch down and up on the control, as the InputManager hands them on.</summary>
+	/// <summary>A touch down and up on the control, as the InputManager hands them on to a control it can hit.</summary>
 	internal static void Tap(UIControl _control)
 	{
+		if (!_control.gameObject.activeInHierarchy || !_control.collider.enabled) return;
 		_control.OnTouchDown(null);
 		_control.OnTouchUp(null);
 	}
