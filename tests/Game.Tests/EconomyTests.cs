@@ -32,8 +32,7 @@ public class EconomyTests : GameTest
 
 	internal static SpriteBorderButton Button(string _name, Transform _parent)
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent;
+		GameObject go = Child(_name, _parent);
 		go.AddComponent<exSpriteBorder>();
 		go.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(2, 2);
 		go.AddComponent<BoxCollider>();
@@ -42,8 +41,7 @@ public class EconomyTests : GameTest
 
 	internal static BravoTextMesh Text(string _name, Transform _parent)
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent;
+		GameObject go = Child(_name, _parent);
 		go.AddComponent<TextMesh>();
 		go.AddComponent<MeshRenderer>();
 		return go.AddComponent<BravoTextMesh>();
