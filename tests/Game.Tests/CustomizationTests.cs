@@ -1,5 +1,6 @@
 // The customization menu of the MainMenu scene: the skins bundle from the streaming assets, the
-// preview on the menu robot, buying, unlocking and equipping, and the game's robot wearing it.
+// preview on the menu robot, buying, unlocking and equipping, and the game's robot wearing it; the
+// bundle tester's buttons.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,7 +56,7 @@ public class CustomizationTests : GameTest
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
 			Component owner = _owners.FirstOrDefault(t.IsInstanceOfType);
 			if (owner != null) { f.SetValue(_c, owner); continue; }
-			GameObject go = Child(Child(_c.gameObject, f.Name + "Box"), f.Name);
+			GameObject go = EconomyTests.Child(f.Name, EconomyTests.Child(f.Name + "Box", _c.transform).transform);
 			go.transform.position = new Vector3(++placed * 3, 0, 0);
 			if (t == typeof(GameObject)) { f.SetValue(_c, go); continue; }
 			if (t == typeof(BravoText)) { go.AddComponent<TextMesh>(); t = typeof(BravoTextMesh); }
@@ -72,16 +73,9 @@ public class CustomizationTests : GameTest
 		return Make("Robot", go => {
 			go.tag = "Player";
 			Fill(go.AddComponent<ConfigureRobotParts>(), 0);
-			Child(go, "Body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = (Material)Resources.Load(SkinsManager.DEFAULT_MATERIAL, typeof(Material));
-			Child(Child(go, "Spine"), "Head");
+			EconomyTests.Child("Body", go.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = (Material)Resources.Load(SkinsManager.DEFAULT_MATERIAL, typeof(Material));
+			EconomyTests.Child("Head", EconomyTests.Child("Spine", go.transform).transform);
 		}).GetComponentInChildren<SkinnedMeshRenderer>();
-	}
-
-	static GameObject Child(GameObject _parent, string _name)
-	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent.transform;
-		return go;
 	}
 
 	/// <summary>A finger down and up on the control, through the HUD camera's InputManager.</summary>
@@ -256,5 +250,53 @@ public class CustomizationTests : GameTest
 		Assert.Equal("Robot/Game", worn.sharedMaterial.shader.name);
 		Transform part = worn.transform.parent.Find("Spine/Armor1Spine");
 		Assert.Equal("SolidBlue", part.renderer.sharedMaterial.name);
+	}
+}
+
+public class AssetBundleTesterTests : GameTest
+{
+	static string Worn(Renderer _body) { return _body.sharedMaterial.name; }
+
+	static bool HasArmor(Renderer _body, string _armor) { return _body.transform.parent.Find("Spine/" + _armor + "Spine") != null; }
+
+	/// <summary>Presses the tester's GUI button for the next OnGUI pass.</summary>
+	static void Press(string _button)
+	{
+		GUI.Press(_button);
+		Loop.Step(1f / 30f);
+	}
+
+	[Fact]
+	public void ItsButtonsGetTheBundleCycleTheSkinsLoadTheArmorsResetAndShowProgress()
+	{
+		Renderer body = CustomizationTests.MakeRobot();
+		Make("Tester", go => {
+			AssetBundleTester tester = go.AddComponent<AssetBundleTester>();
+			tester.playerRenderer = body;
+			CustomizationTests.Fill(tester, 0);
+		});
+		Loop.Step(Frame);
+		Assert.DoesNotContain("Armor1", GUI.shown);
+		Press("Next: 0");
+		Assert.True(Loop.RunUntil(() => GUI.shown.Contains("Downloaded"), 1f, Frame));
+		Assert.Contains("Robot/Menu", GUI.shown);
+
+		List<string> worn = new List<string>();
+		foreach (string next in new[] { "Next: 0", "Next: 1", "Next: 2", "Next: 0" }) {
+			Press(next);
+			worn.Add(Worn(body));
+		}
+		Assert.Equal(new[] { "SolidBlue", "SolidBlack", "SolidGold", "SolidBlue" }, worn);
+
+		Press("Armor1");
+		Assert.True(HasArmor(body, "Armor1"));
+		Press("Armor3");
+		Loop.Step(Frame);
+		Assert.True(HasArmor(body, "Armor3") && !HasArmor(body, "Armor1"));
+		Press("Reset Body Skin");
+		Assert.Equal(SkinsManager.DEFAULT_MATERIAL, Worn(body));
+		Press("Remove armor");
+		Loop.Step(Frame);
+		Assert.False(HasArmor(body, "Armor3"));
 	}
 }
