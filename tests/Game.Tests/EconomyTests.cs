@@ -124,7 +124,7 @@ public class EconomyTests : GameTest
 	}
 
 	/// <summary>The upgrades menu as the main menu scene holds it, with the shop manager it asks.</summary>
-	static UpgradesMenu Menu()
+	internal static UpgradesMenu Menu()
 	{
 		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
 		Make("UpgradesShopManager", go => go.AddComponent<UpgradesShopManager>());
@@ -439,7 +439,7 @@ public class EconomyTests : GameTest
 
 	#region Daily rewards
 	/// <summary>The main menu's daily rewards: the pop-up with a slot a day and its buttons, the bar of today's score.</summary>
-	static RunbotDailyRewards DailyRewards()
+	internal static RunbotDailyRewards DailyRewards()
 	{
 		return Make("DailyReward", go => {
 			RunbotDailyRewards d = go.AddComponent<RunbotDailyRewards>();

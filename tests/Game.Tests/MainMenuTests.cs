@@ -351,6 +351,56 @@ public class MainMenuTests : GameTest
 		Escape();
 		Assert.True(Loop.QuitRequested);
 	}
+
+	[Fact]
+	public void EscapeCollectsAndClosesTheDailyRewardThenLeavesTheUpgrades()
+	{
+		List<string> log = new List<string>();
+		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
+		MainMenu menu = MakeMenu();
+		BackButtonManager back = BackButtonManager.Instance;
+		UpgradesMenu upgrades = EconomyTests.Menu();
+		upgrades.mainMenuScript = menu;
+		(menu.upgradesParent = upgrades.gameObject).SetActive(false);
+		Animation camera = menu.camera3D.animation;
+		camera.AddClip(camera.clip = new AnimationClip { name = "ToUpgrades" }, "ToUpgrades");
+		RunbotDailyRewards rewards = EconomyTests.DailyRewards();
+		Assert.Same(back.dailyRewardMainMenuState, back.Fsm.GetCurrentState());
+
+		Escape();
+		Assert.NotEqual(0, Blackboard.Instance.saveData.batteryCells);
+		Assert.True(rewards.backButton.gameObject.activeSelf);
+		Escape();
+		Assert.False(rewards.dailyRewardPopUp.activeSelf);
+		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
+
+		Tap(menu.upgradesButton);
+		Loop.Run(1.5f, Frame);
+		Assert.True(upgrades.gameObject.activeSelf);
+		Assert.Same(back.upgradesMainMenuState, back.Fsm.GetCurrentState());
+		Escape();
+		Assert.False(upgrades.gameObject.activeSelf);
+		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
+		Loop.Run(2f, Frame);
+		Assert.True(menu.playButton.gameObject.activeSelf);
+		Assert.Equal(0f, menu.playButton.transform.eulerAngles.y, 1);
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void TheEveryplayButtonOpensTheRecordingsWindowAboveLowQuality()
+	{
+		List<string> log = new List<string>();
+		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
+		MainMenu menu = MakeMenu();
+		QualitySettingsConfigurator.Instance.currentQualitySetting = QualitySettingsConfigurator.Quality.Low;
+		Tap(menu.everyPlayButton);
+		Assert.DoesNotContain("[Everyplay] Show: window opened", log);
+		QualitySettingsConfigurator.Instance.currentQualitySetting = QualitySettingsConfigurator.Quality.Medium;
+		Tap(menu.everyPlayButton);
+		Assert.Contains("[Everyplay] Show: window opened", log);
+		Assert.Contains("[GameAnalytics] NewEvent Everyplay:Open", log);
+	}
 	#endregion
 
 	/// <summary>The slider is drawn from 90 px below the top, 640 px high: 250 px down it reads 1.5 of the distance.</summary>
