@@ -20,13 +20,14 @@ public class RunScene
 	public Refill refill;
 	public Camera mainCamera, hudCamera;
 	public USSequencer intro1, intro2;
-	public Module startModule, normalModule, cornerModule, altitudeModule, finalModule, flyingModule;
+	public Module startModule, normalModule, hardModule, cornerModule, altitudeModule, finalModule, flyingModule, rareModule;
 	public GameObject powerItem, powerItemX3, powerCore, enemy;
 	public Dictionary<PowerUp.POWERUP_TYPE, PowerUp> powerUps = new Dictionary<PowerUp.POWERUP_TYPE, PowerUp>();
 	/// <summary>The errors and exceptions logged since the scene was built.</summary>
 	public readonly List<string> errors = new List<string>();
 
 	GameObject root;
+	LaserStraightBullet laser;
 
 	/// <summary>Loads the Game scene; unless _tutorial, for a player whose save says the tutorial is done.</summary>
 	public static RunScene Build(bool _tutorial = false)
@@ -107,29 +108,31 @@ public class RunScene
 		m.length = 30;
 		m.transitionZone = _transition;
 		m.presets.AddRange(_presets);
-		GameObject floor = new GameObject("Floor");
-		floor.transform.parent = go.transform;
-		floor.transform.localRotation = Quaternion.identity;
+		GameObject floor = Child(m, "Floor", Vector3.zero);
 		floor.layer = LayerMask.NameToLayer("Floor");
 		BoxCollider box = floor.AddComponent<BoxCollider>();
 		box.center = new Vector3(0, -0.5f, 15);
 		box.size = new Vector3(9, 1, 30);
-		GameObject trigger = new GameObject("EnterTrigger");
-		trigger.transform.parent = go.transform;
-		trigger.transform.localPosition = new Vector3(0, 1, 2);
-		trigger.transform.localRotation = Quaternion.identity;
-		trigger.AddComponent<BoxCollider>().size = new Vector3(9, 3, 1);
-		trigger.AddComponent<ModuleEnterTrigger>();
+		if (_transition == ModulesManager.ZONE.NONE || _transition == ModulesManager.ZONE.ROOFS) {
+			GameObject trigger = Child(m, "EnterTrigger", new Vector3(0, 1, 2));
+			trigger.AddComponent<BoxCollider>().size = new Vector3(9, 3, 1);
+			trigger.AddComponent<ModuleEnterTrigger>();
+		}
 		return m;
+	}
+
+	static GameObject Child(Module _module, string _name, Vector3 _local)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _module.transform;
+		go.transform.localPosition = _local;
+		go.transform.localRotation = Quaternion.identity;
+		return go;
 	}
 
 	static Transform Point(Module _module, string _name, Vector3 _local)
 	{
-		Transform t = new GameObject(_name).transform;
-		t.parent = _module.transform;
-		t.localPosition = _local;
-		t.localRotation = Quaternion.identity;
-		return t;
+		return Child(_module, _name, _local).transform;
 	}
 
 	static PowerItem PowerItemPrefab(string _name, float _quantity, bool _core)
@@ -150,26 +153,56 @@ public class RunScene
 		startModule = ModulePrefab<Module>("InitialZoneIntro", ModulesManager.ZONE.NONE);
 		startModule.transform.parent = root.transform;
 		startModule.gameObject.SetActive(true);
-		normalModule = ModulePrefab<Module>("RoofsA", ModulesManager.ZONE.NONE, "RoofsItems");
-		Module normal2 = ModulePrefab<Module>("RoofsB", ModulesManager.ZONE.NONE, "RoofsItems");
-		normal2.weight = 0.5f;
+		normalModule = ModulePrefab<Module>("RoofsA", ModulesManager.ZONE.NONE, "RoofsA0");
+		Module normal2 = ModulePrefab<Module>("RoofsB", ModulesManager.ZONE.NONE, "RoofsA0");
+		hardModule = ModulePrefab<Module>("RoofsHard", ModulesManager.ZONE.NONE, "RoofsA0");
+		hardModule.minimumDifficulty = 2;
 		cornerModule = ModulePrefab<Module>("RoofsCorner");
 		cornerModule.cornerType = Module.CORNER_TYPE.Right;
-		GameObject corner = new GameObject("Corner");
-		corner.transform.parent = cornerModule.transform;
-		corner.transform.localRotation = Quaternion.identity;
+		GameObject corner = Child(cornerModule, "Corner", new Vector3(0, 1, 22));
+		corner.AddComponent<BoxCollider>().size = new Vector3(9, 3, 6);
 		CornerObstacle co = corner.AddComponent<CornerObstacle>();
 		co.obstacleType = ActionTypes.OBSTACLES.ChangeDirectionRight;
 		co.turnPointRight = Point(cornerModule, "TurnRight", new Vector3(0, 0, 25));
 		co.turnPointLeft = Point(cornerModule, "TurnLeft", new Vector3(0, 0, 25));
 		co.nextModuleRightPosition = Point(cornerModule, "NextRight", new Vector3(5, 0, 25));
 		co.nextModuleLeftPosition = Point(cornerModule, "NextLeft", new Vector3(-5, 0, 25));
+		// Data that names methods: the corner frames the turn and shows the passive hint.
+		GameObject cornerCamera = Child(cornerModule, "CameraTrigger", new Vector3(0, 1, 15));
+		cornerCamera.AddComponent<BoxCollider>();
+		cornerCamera.AddComponent<CameraTrigger>().cameraMethodName = "PreChangeDirection";
+		GameObject hint = Child(cornerModule, "HintTrigger", new Vector3(0, 1, 10));
+		hint.AddComponent<BoxCollider>();
+		hint.AddComponent<TutorialTrigger>().methodName = "PassiveTutorialRight";
 		altitudeModule = ModulePrefab<AltitudeChangeModule>("RoofsDown");
 		((AltitudeChangeModule)altitudeModule).nextModulePosition = Point(altitudeModule, "Next", new Vector3(0, -10, 30));
+		GameObject jump = Child(altitudeModule, "JumpTrigger", new Vector3(0, 1, 25));
+		jump.AddComponent<BoxCollider>();
+		SuperTrigger super = jump.AddComponent<SuperTrigger>();
+		super.allowedTag = "Player";
+		super.monobehaviours = new SuperTrigger.MonoBehaviourTrigger[0];
+		super.objectsToActivate = new SuperTrigger.GameObjectTrigger[0];
+		super.animationsToPlay = new SuperTrigger.AnimationTrigger[0];
+		super.particlesToEmit = new SuperTrigger.ParticleTrigger[0];
+		super.sounds3DToPlay = new SuperTrigger.Sound3DTrigger[0];
+		super.sounds2DToPlay = new SuperTrigger.Sound2DTrigger[0];
+		super.methodsToCall = new[] { new SuperTrigger.MethodTrigger { methodName = "JumpDownLongCamera", target = mainCamera.GetComponent<RunbotCamera>() } };
 		finalModule = ModulePrefab<Module>("RoofsToFlying", ModulesManager.ZONE.FLYING);
+		GameObject toFlying = Child(finalModule, "ChangeZone", new Vector3(0, 1, 20));
+		toFlying.AddComponent<BoxCollider>().size = new Vector3(9, 3, 1);
+		ChangeZoneTrigger czt = toFlying.AddComponent<ChangeZoneTrigger>();
+		czt.newZone = ModulesManager.ZONE.FLYING;
+		czt._nextModulePosition = Point(finalModule, "FlyingStart", new Vector3(0, 20, 40));
+		czt.gameDirection = Vector3.forward;
+		GameObject passNear = Child(finalModule, "PassNear", new Vector3(0, 1, 10));
+		passNear.AddComponent<BoxCollider>();
+		GenericTriggerNotify notify = passNear.AddComponent<GenericTriggerNotify>();
+		notify.autoSearchPlayer = true;
+		notify.methodToCall = "PassNearPlaySound";
 		flyingModule = ModulePrefab<Module>("FlyingA", ModulesManager.ZONE.NONE);
+		rareModule = ModulePrefab<Module>("FlyingRare", ModulesManager.ZONE.NONE);
 		Module flyingStart = ModulePrefab<Module>("FlyingStart", ModulesManager.ZONE.ROOFS);
-		Module landing = ModulePrefab<Module>("JetpackLanding", ModulesManager.ZONE.NONE, "RoofsItems");
+		Module landing = ModulePrefab<Module>("JetpackLanding", ModulesManager.ZONE.NONE, "RoofsA0");
 
 		powerItem = PowerItemPrefab("PowerItem", 1, false).gameObject;
 		powerItemX3 = PowerItemPrefab("PowerItemX3", 3, false).gameObject;
@@ -190,13 +223,13 @@ public class RunScene
 		modules = mm.AddComponent<ModulesManager>();
 		modules.availibleModulesByZone = new[] {
 			new ModulesManager.ZoneModulesCollection {
-				zone = ModulesManager.ZONE.ROOFS, modulesToChangeZone = Range(8, 12), spawnEnemies = true,
-				normalModules = new[] { normalModule, normal2 }, rareModules = new Module[0], startModules = new Module[0],
+				zone = ModulesManager.ZONE.ROOFS, modulesToChangeZone = Range(10, 10), spawnEnemies = true,
+				normalModules = new[] { normalModule, normal2, hardModule }, rareModules = new Module[0], startModules = new Module[0],
 				finalModules = new[] { finalModule }, cornerModules = new[] { cornerModule }, altitudeModules = new[] { altitudeModule },
 			},
 			new ModulesManager.ZoneModulesCollection {
 				zone = ModulesManager.ZONE.FLYING, modulesToChangeZone = Range(6, 6),
-				normalModules = new[] { flyingModule }, rareModules = new Module[0], startModules = new[] { flyingStart },
+				normalModules = new[] { flyingModule }, rareModules = new[] { rareModule }, startModules = new[] { flyingStart },
 				finalModules = new Module[0], cornerModules = new Module[0], altitudeModules = new Module[0],
 			},
 		};
@@ -230,12 +263,38 @@ public class RunScene
 		enemy = Prefab("Drone", go => {
 			go.tag = "Enemy";
 			go.AddComponent<SphereCollider>();
-			go.AddComponent<LifeModule>().maxLife = 10;
+			go.AddComponent<MeshRenderer>();
 			FlyingEnemy e = go.AddComponent<FlyingEnemy>();
+			e.enemyLifeRange = Range(10, 20);
+			e.movementSpeed = Range(1, 2);
+			e.maxEnemies = 100;
+			e.difficultyColors = new Gradient();
+			e.weapon = Weapon(go);
 			e.enemyDeathExplosion = Prefab("DroneExplosion", x => x.AddComponent<ParticleSystem>()).particleSystem;
 		});
 		director.enemyToSpawn = enemy.GetComponent<EnemyAbstract>();
 		Obj("EnemiesManager").AddComponent<EnemiesManager>().availibleEnemies = new[] { director.enemyToSpawn };
+	}
+
+	/// <summary>A laser weapon firing the scene's laser bullet from its object.</summary>
+	LaserWeapon Weapon(GameObject _go)
+	{
+		LaserWeapon w = _go.AddComponent<LaserWeapon>();
+		w.bullet = laser;
+		w.shootPoint = _go.transform;
+		w.shootDamage = 10;
+		return w;
+	}
+
+	void MakeBullets()
+	{
+		laser = Prefab("LaserBullet", go => {
+			LaserStraightBullet b = go.AddComponent<LaserStraightBullet>();
+			b.laserLine = go.AddComponent<LineRenderer>();
+			b.impactParticles = Prefab("LaserImpact", x => x.AddComponent<ParticleSystem>()).particleSystem;
+			b.activeTime = 0.5f;
+		}).GetComponent<LaserStraightBullet>();
+		Obj("BulletsManager").AddComponent<BulletsManager>().availibleBullets = new BulletAbstract[] { laser };
 	}
 	#endregion
 
@@ -272,8 +331,7 @@ public class RunScene
 		player = go.AddComponent<RunbotPlayer>();
 		input = go.AddComponent<RobotInput>();
 		input.acceleromterSensitiviy = new AnimationCurve(new Keyframe(-1, -1, 1, 1), new Keyframe(1, 1, 1, 1));
-		LaserWeapon weapon = go.AddComponent<LaserWeapon>();
-		weapon.shootPoint = go.transform;
+		Weapon(go);
 		MakeCameraTargets(go);
 		Obj("Hips", go);
 		Obj("FlyingRotationHelper", go);
@@ -295,7 +353,7 @@ public class RunScene
 			animatorSpeed = Range(1, 1.5f), flightSpeedDown = Range(10, 20), flightStraightSpeed = Range(10, 20),
 			energyLossOnObstacleHit = Range(10, 20), timeToRemovePower = 10,
 		};
-		player.sounds = new RunbotPlayer.RobotAudioClips { passNear = new[] { new AudioClip() } };
+		player.sounds = new RunbotPlayer.RobotAudioClips { passNear = new[] { new AudioClip { name = "PassNear" } } };
 		RunbotPlayer.RobotParticleSistems fx = new RunbotPlayer.RobotParticleSistems();
 		fx.hitFloor = Prefab("HitFloor", p => p.AddComponent<ParticleSystem>());
 		fx.deadExplosion = Prefab("DeadExplosion", p => {
@@ -336,6 +394,23 @@ public class RunScene
 		gameMode.sequence1 = intro1;
 		gameMode.sequence2 = intro2;
 		Obj("BackButtonManager").AddComponent<BackButtonManager>();
+	}
+
+	void MakeTutorial()
+	{
+		GameObject go = Obj("TutorialManager");
+		TutorialManager t = go.AddComponent<TutorialManager>();
+		t.robotInput = input;
+		t.runbotPlayer = player;
+		t.slideTutorial = Obj("SlideTutorial", go);
+		t.tapTutorial = Obj("TapTutorial", go);
+		t.acelerometerTutorial = Obj("AcelerometerTutorial", go);
+		t.youPlay = Obj("YouPlay", go);
+		t.baterriesIndicator = Obj("BatteriesIndicator", go);
+		foreach (Transform hint in go.transform) {
+			hint.gameObject.AddComponent<Animation>();
+			hint.gameObject.SetActive(false);
+		}
 	}
 
 	USSequencer Intro(string _name, float _duration)
@@ -453,11 +528,25 @@ public class RunScene
 		GameObject skins = Obj("SkinsManager");
 		skins.AddComponent<SkinsManager>().disableSkinsManager = true;
 		MakeCameras();
+		MakeBullets();
 		MakeGameMode();
 		MakeTrack();
 		MakePlayer();
 		MakeHud();
+		MakeTutorial();
 	}
+
+	#region Track
+	/// <summary>The player reaches the module's enter (or zone change) trigger, and the engine reports it.</summary>
+	public void Enter(Module _module)
+	{
+		Component trigger = _module.GetComponentInChildren<ModuleEnterTrigger>();
+		if (trigger == null) trigger = _module.GetComponentInChildren<ChangeZoneTrigger>();
+		player.transform.position = new Vector3(trigger.transform.position.x, _module.transform.position.y, trigger.transform.position.z);
+		trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
+		Loop.Step(Frame);
+	}
+	#endregion
 
 	#region Input
 	/// <summary>A touch on a HUD control through the HUD camera's InputManager.</summary>
