@@ -200,7 +200,8 @@ namespace UnityEngine
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Colliders(_layerMask)) {
 				float d;
-				if (c.Intersect(_ray, out d) && d <= _distance) hits.Add(MakeHit(c, _ray, d));
+				// As in the engine, a collider that holds the ray's origin (distance 0) is not hit.
+				if (c.Intersect(_ray, out d) && d > 0 && d <= _distance) hits.Add(MakeHit(c, _ray, d));
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}

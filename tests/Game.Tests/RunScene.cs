@@ -54,6 +54,8 @@ public class RunScene
 	{
 		GameObject go = new GameObject(_name);
 		go.transform.parent = (_parent ?? root).transform;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
 		if (_tag != null) go.tag = _tag;
 		if (_layer != null) go.layer = LayerMask.NameToLayer(_layer);
 		return go;
@@ -115,7 +117,7 @@ public class RunScene
 		box.size = new Vector3(9, 1, 30);
 		if (_transition == ModulesManager.ZONE.NONE || _transition == ModulesManager.ZONE.ROOFS) {
 			GameObject trigger = Child(m, "EnterTrigger", new Vector3(0, 1, 2));
-			trigger.AddComponent<BoxCollider>().size = new Vector3(9, 3, 1);
+			trigger.AddComponent<BoxCollider>().size = new Vector3(9, 2, 1);
 			trigger.AddComponent<ModuleEnterTrigger>();
 		}
 		return m;
@@ -323,7 +325,7 @@ public class RunScene
 	void MakePlayer()
 	{
 		GameObject go = Obj("Player", null, "Player", "Player");
-		go.transform.position = new Vector3(0, 0, 0);
+		go.transform.position = new Vector3(3, 0, 0);
 		go.transform.rotation = Quaternion.Euler(0, 90, 0);
 		go.AddComponent<AudioSource>();
 		life = go.AddComponent<LifeModule>();
@@ -331,7 +333,8 @@ public class RunScene
 		player = go.AddComponent<RunbotPlayer>();
 		input = go.AddComponent<RobotInput>();
 		input.acceleromterSensitiviy = new AnimationCurve(new Keyframe(-1, -1, 1, 1), new Keyframe(1, 1, 1, 1));
-		Weapon(go);
+		Weapon(go).shootPoint = Obj("Gun", go).transform;
+		go.transform.Find("Gun").localPosition = new Vector3(0, 1.5f, 0);
 		MakeCameraTargets(go);
 		Obj("Hips", go);
 		Obj("FlyingRotationHelper", go);
@@ -386,7 +389,7 @@ public class RunScene
 		gameMode.gamesToDisablePasiveMode = 0;
 		gameMode.multiplierXPInGameIncrease = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		gameMode.gameOverScreenDelay = 1;
-		go.AddComponent<PursuitVoices>();
+		go.AddComponent<PursuitVoices>().pursuitAudioClip = new[] { new AudioClip { name = "Pursuit" } };
 		// The intro: the long cut-scene of a first game and the short one, each ending with the
 		// events that hand the camera to the player and start the run.
 		intro1 = Intro("INTRO", 6f);

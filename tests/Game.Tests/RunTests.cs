@@ -144,4 +144,73 @@ public class RunTests : GameTest
 		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "PassNear");
 		Assert.Empty(s.errors);
 	}
+
+	[Fact]
+	public void SwipesChangeLaneJumpAndSlideATapOnAnEnemyShootsItAndTheShieldButtonRaisesTheShield()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		Loop.Run(2f, Frame);
+		Vector2 centre = new Vector2(640, 360);
+		s.Swipe(centre, centre + new Vector2(120, 0));
+		Assert.Equal(GameMode.RUNNING_PATHS.Right, s.controller.GetCurrentPath());
+		Loop.Run(1f, Frame);
+		Assert.True(s.player.transform.position.z < -2.5f);
+
+		Animator anim = s.controller.anim;
+		s.Swipe(centre, centre + new Vector2(0, 120));
+		Assert.True(anim.GetBool("JumpWithoutObstacle"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.OnAction, s.player.currentState);
+		// The animator reaches the jump and goes back to running.
+		anim.Play("Base Layer.JumpWithoutObstacle");
+		Loop.Run(0.2f, Frame);
+		Assert.False(anim.GetBool("JumpWithoutObstacle"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Running, s.player.currentState);
+		anim.Play("Base Layer.Locomotion");
+		s.Swipe(centre, centre - new Vector2(0, 120));
+		Assert.True(anim.GetBool("SlideWithoutObstacle"));
+
+		// A finger that lands on an enemy fires the robot's laser at it.
+		GameObject target = new GameObject("Target");
+		target.tag = "Enemy";
+		target.transform.position = s.player.botWeapon.shootPoint.position + s.player.transform.forward * 10;
+		target.AddComponent<SphereCollider>();
+		LifeModule targetLife = target.AddComponent<LifeModule>();
+		targetLife.maxLife = 100;
+		targetLife.Reset();
+		Loop.Step(Frame);
+		Vector2 onTarget = s.mainCamera.WorldToScreenPoint(target.transform.position);
+		Input.mousePosition = onTarget;
+		Input.SetTouches(new Touch { position = onTarget });
+		Loop.Run(0.3f, Frame);
+		Input.SetTouches();
+		Assert.True(targetLife.GetLife() < 100);
+
+		// The shield button raises the shield for its active time, then waits for its cooldown.
+		Loop.Run(1f, Frame);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Loop.Run(s.player.robotSpecs.shieldActiveTime + 0.1f, Frame);
+		Assert.False(s.player.IsShieldEnabled());
+		s.Tap(s.hud.shield);
+		Assert.False(s.player.IsShieldEnabled());
+		Loop.Run(s.player.robotSpecs.shieldCooldown, Frame);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheTiltOfTheDeviceMakesTheFlightAxesWithTheSignChosenInTheSave()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		Input.acceleration = new Vector3(0.5f, -0.3f, 0);
+		Loop.Step(Frame);
+		Assert.Equal(0.5f, s.controller.horizontalAxis, 3);
+		Assert.Equal(0.3f, s.controller.verticalAxis, 3);
+		Blackboard.Instance.saveData.acelerometerSymbol = -1;
+		Loop.Step(Frame);
+		Assert.Equal(-0.3f, s.controller.verticalAxis, 3);
+	}
 }
