@@ -387,7 +387,8 @@ public class RunScene
 		gameMode = go.AddComponent<GameMode>();
 		gameMode.difficulty = Range(1, 10);
 		gameMode.gamesToDisablePasiveMode = 0;
-		gameMode.multiplierXPInGameIncrease = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+		gameMode.multiplierXPInGameIncrease = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+		gameMode.numberOfMultiplierForMaxValue = 4;
 		gameMode.gameOverScreenDelay = 1;
 		go.AddComponent<PursuitVoices>().pursuitAudioClip = new[] { new AudioClip { name = "Pursuit" } };
 		// The intro: the long cut-scene of a first game and the short one, each ending with the
@@ -548,6 +549,14 @@ public class RunScene
 		player.transform.position = new Vector3(trigger.transform.position.x, _module.transform.position.y, trigger.transform.position.z);
 		trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
 		Loop.Step(Frame);
+	}
+
+	/// <summary>The player touches a pickup lying beside it, as the engine reports it, and the frames run.</summary>
+	public void PickUp(GameObject _item)
+	{
+		_item.transform.position = player.transform.position + player.transform.forward;
+		_item.SendMessage("OnTriggerEnter", player.collider);
+		Loop.Run(0.5f, Frame);
 	}
 	#endregion
 

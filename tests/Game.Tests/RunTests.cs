@@ -213,4 +213,79 @@ public class RunTests : GameTest
 		Loop.Step(Frame);
 		Assert.Equal(-0.3f, s.controller.verticalAxis, 3);
 	}
+
+	static float Mission(string _id)
+	{
+		return BravoMissionManager.Instance.Get(_id).GetAccumulatedQuantity();
+	}
+
+	[Fact]
+	public void BatteriesCoresAndEachPowerUpDoTheirWorkAndMoveTheirMissions()
+	{
+		RunScene s = RunScene.Build();
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		foreach (RunbotSaveGame.ROBOT_UPGRADES u in new[] { RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor, RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield,
+			RunbotSaveGame.ROBOT_UPGRADES.WeaponsAutoTargetMissiles }) {
+			save.SetUpgradeLevel(u, 2);
+			save.UpdateCharge(u, 1);
+		}
+		// The collect missions count while they are assigned.
+		foreach (string id in new[] { "GET_BATTERIES", "GET_BATTERIES_IN_A_PLAY", "GET_POWERCORES", "COLLECT_AUTOARMOR", "COLLECT_AUTOSHIELD",
+			"COLLECT_AUTOMISSILES", "COLLECT_MAGNETIC", "COLLECT_JETPACK" }) BravoMissionManager.Instance.Get(id).enabled = true;
+		s.StartRun();
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
+
+		// A battery: energy and the run's batteries; a power core: the run's hard currency.
+		s.life.LossLife(50, null);
+		s.PickUp(s.modules.GetPowerItem());
+		Assert.Equal(1, s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Relative));
+		Assert.InRange(s.life.GetLife(), 50.4f, 51f);
+		s.PickUp(s.modules.GetBravoCoinItem());
+		Assert.Equal(1, s.gameMode.GetBravoCoins(GameMode.COIN_TYPE.Relative));
+		Assert.Equal(1, s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Relative));
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { Mission("GET_BATTERIES"), Mission("GET_BATTERIES_IN_A_PLAY"), Mission("GET_POWERCORES") });
+
+		// The refills add a charge each.
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoArmorRefill).gameObject);
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoShieldRefill).gameObject);
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoShootRefill).gameObject);
+		RunbotPlayer.RobotSpecs specs = s.player.robotSpecs;
+		Assert.Equal(new[] { 2, 2, 2 }, new[] { specs.currentAutoArmorCharges, specs.currentAutoShieldCharges, specs.currentAutoShootCharges });
+		Assert.Equal(2, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield));
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { Mission("COLLECT_AUTOARMOR"), Mission("COLLECT_AUTOSHIELD"), Mission("COLLECT_AUTOMISSILES") });
+
+		// The multiplier raises the score multiplier and the HUD shows it.
+		float multiplier = s.gameMode.GetCurrentScoreMultiplier();
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.ScoreMultiplier).gameObject);
+		Assert.Equal(multiplier + 1, s.gameMode.GetCurrentScoreMultiplier());
+		Assert.Equal("X" + (multiplier + 1), s.hud.multiplierText.Text);
+
+		// The magnet widens the batteries' reach for its time.
+		SphereCollider reach = s.modules.GetPowerItem().GetComponent<SphereCollider>();
+		float radius = reach.radius;
+		s.player.robotSpecs.magneticFieldSize = 4;
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.Magnetic).gameObject);
+		Assert.True(s.player.robotParticles.magneticField.activeSelf);
+		Assert.Equal(radius * 4, reach.radius);
+		Assert.Equal(1f, Mission("COLLECT_MAGNETIC"));
+		Loop.Run(specs.magneticFieldTime, Frame);
+		Assert.Equal(radius, reach.radius);
+
+		// The jetpack flies the robot, which the tilt steers, for its time, then lands it on a new module.
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.Jetpack).gameObject);
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Flying, s.player.currentState);
+		Assert.True(s.director.FlyMode && Blackboard.Instance.godMode);
+		s.controller.anim.Play("Flying.Flying");
+		Loop.Step(Frame);
+		Vector3 before = s.player.transform.position;
+		Input.acceleration = new Vector3(0.8f, -0.6f, 0);
+		Loop.Run(1f, Frame);
+		Assert.True(Vector3.Dot(s.player.transform.position - before, s.player.transform.right) > 0.5f);
+		Loop.Run(specs.afterBurnerTime, Frame);
+		Assert.False(s.director.FlyMode || Blackboard.Instance.godMode);
+		Assert.Equal("JetpackLanding", s.director.currentModule.moduleId);
+		Assert.Equal(1f, Mission("COLLECT_JETPACK"));
+		Assert.Empty(s.errors);
+	}
 }
