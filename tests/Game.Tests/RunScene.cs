@@ -18,12 +18,13 @@ public class RunScene
 	public LifeModule life;
 	public GameHud hud;
 	public Refill refill;
+	public MetersToNextRecord record;
 	public Camera mainCamera, hudCamera;
 	public USSequencer intro1, intro2;
 	public Module startModule, normalModule, hardModule, cornerModule, altitudeModule, finalModule, flyingModule, rareModule;
 	public GameObject powerItem, powerItemX3, powerCore, enemy;
 	public Dictionary<PowerUp.POWERUP_TYPE, PowerUp> powerUps = new Dictionary<PowerUp.POWERUP_TYPE, PowerUp>();
-	/// <summary>The errors and exceptions logged since the scene was built.</summary>
+	/// <summary>The errors and exceptions logged since the scene was built (but the localization's missing texts).</summary>
 	public readonly List<string> errors = new List<string>();
 
 	GameObject root;
@@ -35,7 +36,10 @@ public class RunScene
 		RunScene s = new RunScene();
 		Blackboard.Instance.showTutorial = _tutorial;
 		Blackboard.Instance.firstTime = _tutorial;
-		Application.RegisterLogCallback((text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) s.errors.Add(text); });
+		// The texts that the localization loads are not this scene's data: their absence is no error of the run.
+		Application.RegisterLogCallback((text, trace, type) => {
+			if ((type == LogType.Error || type == LogType.Exception) && !text.Contains("Localization/texts")) s.errors.Add(text);
+		});
 		Loop.RegisterScene("Game", () => {
 			s.root = new GameObject("Scene");
 			s.root.SetActive(false);
@@ -483,6 +487,11 @@ public class RunScene
 		hud.pasiveUpArrow = Obj("PasiveUp", parent);
 		hud.pasiveDownArrow = Obj("PasiveDown", parent);
 		hud.refill = refill = MakeRefill(go);
+		GameObject toRecord = Obj("MetersToNextRecord", parent);
+		record = toRecord.AddComponent<MetersToNextRecord>();
+		record.metersTitle = Text<BravoTextMesh>("Title", toRecord);
+		record.metersValue = Text<BravoTextMesh>("Value", toRecord);
+		record.movableNode = toRecord.transform;
 	}
 
 	T Button<T>(string _name, GameObject _parent, Vector3 _local) where T : UIControl

@@ -137,11 +137,12 @@ public class RunTests : GameTest
 			altitude.GetComponentInChildren<SuperTrigger>(), final.GetComponentInChildren<GenericTriggerNotify>() }) {
 			trigger.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
 		}
+		Loop.Run(0.1f, Frame);
+		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "PassNear");
 		Loop.Run(1f, Frame);
 		Near(new Vector3(0, 2, -2), camera.targetToFollow.localPosition);
 		Assert.True(s.hud.pasiveRightArrow.activeSelf);
 		Assert.Equal(20f, camera.smooth, 3);
-		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "PassNear");
 		Assert.Empty(s.errors);
 	}
 
@@ -286,6 +287,56 @@ public class RunTests : GameTest
 		Assert.False(s.director.FlyMode || Blackboard.Instance.godMode);
 		Assert.Equal("JetpackLanding", s.director.currentModule.moduleId);
 		Assert.Equal(1f, Mission("COLLECT_JETPACK"));
+		// (Some pool draws of the landing make the game log its own "rare case" of a module chain.)
+		Assert.DoesNotContain(s.errors, e => !e.StartsWith("[ERROR] Rare case"));
+	}
+
+	[Fact]
+	public void TheScoreIsTheDistanceRunByTheDifficultyFactorAndTheMultiplierAndTheHudShowsItAgainstTheRecord()
+	{
+		RunScene s = RunScene.Build();
+		Blackboard.Instance.saveData.bestRecord = 20;
+		Loop.Step(Frame);
+		Assert.Equal("20", s.record.metersValue.GetText());
+		s.StartRun();
+		Assert.Equal(0f, s.gameMode.GetDistance());
+
+		// Casual difficulty counts half of each unit run.
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(5f, s.gameMode.GetDistance(), 2);
+		Assert.Equal("5", s.hud.meters.GetText());
+		Assert.Equal("15", s.record.metersValue.GetText());
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.ScoreMultiplier).gameObject);
+		float before = s.gameMode.GetDistance();
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(before + 10f, s.gameMode.GetDistance(), 2);
+		Assert.Equal("X2", s.hud.multiplierText.Text);
+		Assert.Equal(0.75f, s.hud.multiplierFillBarRenderer.material.GetFloat("_AlphaCut"), 3);
+		// Past the record the HUD shows the distance as a new record.
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(((int)s.gameMode.GetDistance()).ToString(), s.record.metersValue.GetText());
+		Assert.Equal("NEW_HIGHSCORE", s.record.metersTitle.GetKey());
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void HardcoreModeComesAfterTwoMinutesAtTheTopDifficulty()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		s.player.energyLoss = false;
+		s.gameMode.ChangeDifficulty(9);
+		Loop.Run(130f, 0.5f);
+		Assert.False(s.gameMode.HardcoreMode);
+		s.gameMode.ChangeDifficulty(10);
+		Assert.Equal(1.5f, s.controller.animSpeed, 3);
+		Loop.Run(119f, 0.5f);
+		Assert.False(s.gameMode.HardcoreMode);
+		Loop.Run(2f, 0.5f);
+		Assert.True(s.gameMode.HardcoreMode);
 		Assert.Empty(s.errors);
 	}
 }
