@@ -23,7 +23,6 @@ public class RunScene
 	public USSequencer intro1, intro2;
 	public Module startModule, normalModule, hardModule, cornerModule, altitudeModule, finalModule, flyingModule, rareModule;
 	public GameObject powerItem, powerItemX3, powerCore, enemy;
-	public Dictionary<PowerUp.POWERUP_TYPE, PowerUp> powerUps = new Dictionary<PowerUp.POWERUP_TYPE, PowerUp>();
 	/// <summary>The errors and exceptions logged since the scene was built (but the localization's missing texts).</summary>
 	public readonly List<string> errors = new List<string>();
 
@@ -221,7 +220,6 @@ public class RunScene
 				p.type = type;
 				p.pickupParticle = Prefab("PickupParticle" + type, e => e.AddComponent<ParticleSystem>());
 			}).GetComponent<PowerUp>();
-			powerUps[type] = up;
 			ups.Add(up);
 		}
 
@@ -549,7 +547,7 @@ public class RunScene
 		MakeTutorial();
 	}
 
-	#region Track
+	#region The player's way
 	/// <summary>The player reaches the module's enter (or zone change) trigger, and the engine reports it.</summary>
 	public void Enter(Module _module)
 	{

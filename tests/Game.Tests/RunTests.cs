@@ -57,6 +57,16 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
+	public void WithNothingLeftToBuyTheIntroStartsAtOnce()
+	{
+		RunScene s = RunScene.Build();
+		foreach (Refill.RefillSlot slot in s.refill.slots) Blackboard.Instance.saveData.SetUpgradeLevel(slot.item.upgradeType, 5);
+		Loop.Step(Frame);
+		Assert.False(s.refill.gameObject.activeSelf);
+		Assert.Equal(GameMode.GAME_STATE.INTRO, s.gameMode.gameState);
+	}
+
+	[Fact]
 	public void EnteringEachModuleLaysTheNextByTheDirectorsCountersAndReusesTheModulesLeftBehind()
 	{
 		RunScene s = RunScene.Build();
