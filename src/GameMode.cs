@@ -927,15 +927,6 @@ public class GameMode : MonoBehaviour {
 			_friendProfiles[i] = _friendProfiles[_friendProfiles.Length-1-i];
 			_friendProfiles[_friendProfiles.Length-1-i]=temp;
 			
-			// Counts zero-score entries so the marker index starts past them; this check runs only
-			// on the first half after each swap, so zero scores left in the middle element of an
-			// odd-length array are not counted here.
-			if(_friendProfiles[i].score == 0)
-			{
-				_friendProfileShowed++;
-			}
-			
-			
 			if(BravoFacebookManager.Instance!= null){
 				BravoFacebookManager.Instance.RequestProfilePicture(_friendProfiles[i].id);
 			}
@@ -945,6 +936,11 @@ public class GameMode : MonoBehaviour {
 		//DEBUG PRINT
 		for(int i =0; i< _friendProfiles.Length; i++)
 		{
+			// Zero scores come first: the marker index starts past them.
+			if(_friendProfiles[i].score == 0)
+			{
+				_friendProfileShowed++;
+			}
 			Debug.Log("[FACEBOOK] Friend: "+_friendProfiles[i].name + " "+ _friendProfiles[i].score);
 		}
 	}
