@@ -70,7 +70,7 @@ public class FacebookTests : GameTest, IDisposable
 		Loop.Step(Frame);
 	}
 
-	FacebookLoginButton LoginButton()
+	static FacebookLoginButton LoginButton()
 	{
 		return Make("Login", go => go.AddComponent<FacebookLoginButton>().loginButton = Button(go, 0)).GetComponent<FacebookLoginButton>();
 	}
@@ -213,7 +213,7 @@ public class FacebookTests : GameTest, IDisposable
 		Assert.Contains("[GameAnalytics] NewEvent FacebookInvite", log);
 	}
 
-	FacebookReward LoginReward(FacebookLoginButton _login)
+	static FacebookReward LoginReward(FacebookLoginButton _login)
 	{
 		return Make("LoginReward", go => {
 			FacebookReward reward = go.AddComponent<FacebookReward>();
@@ -250,7 +250,7 @@ public class FacebookTests : GameTest, IDisposable
 		Assert.Equal(batteries + 500, Blackboard.Instance.saveData.batteryCells);
 	}
 
-	FacebookLogingPopupReminder Reminder()
+	internal static FacebookLogingPopupReminder Reminder()
 	{
 		SignedOut.Forget();
 		Manager();

@@ -1,5 +1,5 @@
 // Friends' marks in a run: a player signed in before the run sees a mark on the track ahead each
-// time the run passes a friend's score.
+// time the run passes a friend's score; on the main menu the back key closes the login reminder.
 using System;
 using System.Collections.Generic;
 using Prime31;
@@ -77,5 +77,23 @@ public class FriendMarksTests : GameTest, IDisposable
 		Assert.True(mark.explodeParticles.gameObject.activeSelf);
 		Assert.True(mark.audio.isPlaying);
 		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void EscapeOnTheMainMenuClosesTheLoginReminderAndGivesTheBackKeyBackToTheMenu()
+	{
+		Loop.RegisterScene("MainMenu", () => { });
+		Application.LoadLevel("MainMenu");
+		Blackboard.Instance.firstTime = false;
+		FacebookLogingPopupReminder reminder = FacebookTests.Reminder();
+		Assert.True(reminder.Enabled);
+		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
+		Input.SetKey(KeyCode.Escape, true);
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Escape, false);
+		Loop.Step(Frame);
+		Assert.False(reminder.gameObject.activeSelf);
+		Assert.Same(BackButtonManager.Instance.mainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
+		Assert.Contains("[GameAnalytics] NewEvent Facebook:Reminder:Close", log);
 	}
 }
