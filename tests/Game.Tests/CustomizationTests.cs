@@ -173,6 +173,24 @@ public class CustomizationTests : GameTest
 	}
 
 	[Fact]
+	public void SignedInTheShareButtonPostsAnOwnedItemButNotOneStillForSale()
+	{
+		menu.shareButton.gameObject.AddComponent<FacebookPost>().facebookActionButton = menu.shareButton;
+		FacebookTests.LogIn();
+		ShowSkins();
+		Preview("SolidBlue");
+		Tap(menu.shareButton);
+		Loop.Step(Frame);
+		Assert.DoesNotContain(log, l => l.Contains("Share"));
+		Preview("DefaultSkin");
+		Tap(menu.shareButton);
+		Loop.Step(Frame);
+		Assert.Contains("[GameAnalytics] NewEvent Customization:Share:Rank 1", log);
+		Assert.Contains("[GameAnalytics] NewEvent Facebook:Post:Posted:True", log);
+		FacebookTests.SignedOut.Forget();
+	}
+
+	[Fact]
 	public void BuyingWithBatteriesChargesTheSalePriceMarksItOwnedSavesAndCountsTheMission()
 	{
 		Save.batteryCells = 300;
