@@ -154,8 +154,9 @@ public class CustomizationTests : GameTest
 	}
 
 	[Fact]
-	public void TouchingAnItemPutsItOnTheMenuRobotWithoutBuyingIt()
+	public void TouchingAnItemPutsItOnTheMenuRobotWithoutBuyingItAndEscapeStepsBackThenLeaves()
 	{
+		BackButtonManager back = BackButtonManager.Instance;
 		Save.batteryCells = 1000;
 		ShowSkins();
 		Preview("SolidBlue");
@@ -166,10 +167,15 @@ public class CustomizationTests : GameTest
 		Assert.Equal(1000, Save.batteryCells);
 		Assert.False(Save.IsCustomizationItemBuyed("SolidBlue"));
 
-		Tap(menu.backToCategory);
+		Assert.Same(back.customizeMainMenuState, back.Fsm.GetCurrentState());
+		EconomyTests.BackKey();
 		menu.customizationChanger.gameObject.SendMessage("HitFloor");
 		Assert.Equal(SkinsManager.DEFAULT_MATERIAL, body.sharedMaterial.name);
 		Assert.Null(Save.currentBodySkin);
+		Assert.Equal(new[] { "SubstanceSolidColor" }, Items());
+		EconomyTests.BackKey();
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
 	}
 
 	[Fact]

@@ -62,7 +62,7 @@ public class EconomyTests : GameTest
 		_control.OnTouchUp(null);
 	}
 
-	static void BackKey()
+	internal static void BackKey()
 	{
 		Input.SetKey(KeyCode.Escape, true);
 		Loop.Step(Frame);
