@@ -21,7 +21,7 @@ public class ServicesTests : GameTest
 	}
 
 	/// <summary>Serves _body to the next request on a local port; returns its URL.</summary>
-	static string Serve(string _body)
+	internal static string Serve(string _body)
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();

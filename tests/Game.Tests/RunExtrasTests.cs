@@ -1,0 +1,34 @@
+// What a run carries besides its own rules: the server settings downloaded before it, the analytics
+// event at a rank, the demo's scripted shots and the HUD's debug kill key.
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class RunExtrasTests : GameTest
+{
+	[Fact]
+	public void SettingsDownloadedBeforeTheRunSetTheRobotsEnergyFigures()
+	{
+		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = ServicesTests.Serve(
+			"{\"versionNumber\": 2, \"energyLossModifier\": 2, \"energyLossOnObstacleHitMin\": 4, \"energyLossOnObstacleHitMax\": 12, \"serverObstacleHitDifficultyMultiplier\": 3}"));
+		bool loaded = false;
+		LoadServerData.Instance.onLoadedServerData += () => loaded = true;
+		Assert.True(Loop.RunUntil(() => { Thread.Sleep(5); return loaded; }, 10f, Frame));
+		Blackboard.Instance.hardcodeDifficultyEnabled = true;
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		RunbotPlayer.RobotSpecs specs = s.player.robotSpecs;
+		Assert.Equal(20f, specs.powerConsumption);
+		Assert.Equal(3f, specs.damageDifficultyModifier);
+		Assert.Equal(4f, specs.energyLossOnObstacleHit.min);
+		s.gameMode.ChangeDifficulty(10);
+		Assert.Equal(12f, specs.energyLossOnObstacleHit.currentValue);
+		// Past the intro's module the energy drains at the consumption per time to remove power.
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
+		float life = s.life.GetLife();
+		Loop.Run(1f, Frame);
+		Assert.Equal(life - 2f, s.life.GetLife(), 1);
+		Assert.Empty(s.errors);
+	}
+}
