@@ -31,4 +31,25 @@ public class RunExtrasTests : GameTest
 		Assert.Equal(life - 2f, s.life.GetLife(), 1);
 		Assert.Empty(s.errors);
 	}
+
+	[Fact]
+	public void TheHudsKillKeyEndsTheRunAndADeathThatReachesRankElevenSendsTheRegistration()
+	{
+		RunScene s = RunScene.Build();
+		Make("TipsManager", go => go.AddComponent<TipsManager>());
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		ExperienceModule xp = Blackboard.Instance.GetComponent<ExperienceModule>();
+		save.playerExperience = xp.GetLevelExp(11) - 10;
+		s.StartRun();
+		s.Enter(s.startModule);
+		s.player.transform.position += s.player.transform.forward * 40;
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Space, true);
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Space, false);
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
+		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
+		Assert.True(save.fiksuGoodPlayerSended);
+		Assert.Empty(s.errors);
+	}
 }

@@ -365,6 +365,7 @@ public class RunScene
 			p.AddComponent<ParticleSystem>();
 			new GameObject("ExplosionMark").transform.parent = p.transform;
 		});
+		fx.deadExplosion.SetActive(true); // an active prefab, whose clone's mark the player finds by path
 		fx.reviveParticles = Prefab("ReviveParticles", p => p.AddComponent<ParticleSystem>()).particleSystem;
 		foreach (string n in new[] { "AfterBurner", "AirBrake", "Sparks", "PickupEnergy" }) {
 			ParticleSystem ps = Obj(n, go).AddComponent<ParticleSystem>();
