@@ -52,4 +52,39 @@ public class RunExtrasTests : GameTest
 		Assert.True(save.fiksuGoodPlayerSended);
 		Assert.Empty(s.errors);
 	}
+
+	[Fact]
+	public void TheDemoHoldsTheRobotForItsOpeningShotsRunsItInSlowMotionAndEndsOnTheLogos()
+	{
+		RunScene s = RunScene.Build();
+		DemoCode demo = Make("Demo", go => {
+			DemoCode d = go.AddComponent<DemoCode>();
+			d.logo = new GameObject("Logo").AddComponent<GUITexture>();
+			d.logoBravo = new GameObject("LogoBravo").AddComponent<GUITexture>();
+			d.logo.color = d.logoBravo.color = Color.clear;
+			d.logo.gameObject.SetActive(false);
+			d.logoBravo.gameObject.SetActive(false);
+		}).GetComponent<DemoCode>();
+		Transform follow = s.mainCamera.GetComponent<RunbotCamera>().targetToFollow;
+		Loop.Step(Frame);
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Idle, s.player.currentState);
+		Loop.Run(8.5f, Frame);
+		Assert.True((new Vector3(0.86f, 1.03f, -1.08f) - follow.localPosition).magnitude < 1e-3f, follow.localPosition.ToString());
+		Loop.Run(0.6f, Frame);
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Running, s.player.currentState);
+		Loop.Run(1.8f, Frame);
+		Assert.Equal(0.3f, Time.timeScale);
+		Loop.Run(4.1f, Frame);
+		Assert.Equal(1f, Time.timeScale);
+
+		demo.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Run(15.9f, Frame);
+		Assert.False(demo.logo.gameObject.activeSelf);
+		Loop.Run(0.2f, Frame);
+		Assert.True(demo.logo.gameObject.activeSelf && demo.logoBravo.gameObject.activeSelf);
+		Loop.Run(1f, Frame);
+		Assert.InRange(demo.logo.color.a, 0.5f, 0.7f);
+		Assert.Equal(demo.logo.color, demo.logoBravo.color);
+		Assert.Empty(s.errors);
+	}
 }
