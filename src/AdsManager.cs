@@ -83,7 +83,7 @@ public class AdsManager : MonoBehaviour
 		// the next allowed time is computed.
 		if (LoadServerData.Instance != null && LoadServerData.Instance.serverDataSave != null && LoadServerData.Instance.serverDataSave.UseServerDataProperty) 
 		{
-			timeToPassBetweenFullScreenAds = loadServerData.serverDataSave.IntersitialOpenTimeProperty;
+			timeToPassBetweenFullScreenAds = LoadServerData.Instance.serverDataSave.IntersitialOpenTimeProperty;
 			
 			bool enableAndroid = false;	
 			enableAndroid = LoadServerData.Instance.serverDataSave.EnableAndroidAdsProperty;

@@ -360,6 +360,7 @@ public class RunScene
 			p.AddComponent<ParticleSystem>();
 			new GameObject("ExplosionMark").transform.parent = p.transform;
 		});
+		fx.deadExplosion.SetActive(true); // its copy must be active for the player to find its mark
 		fx.reviveParticles = Prefab("ReviveParticles", p => p.AddComponent<ParticleSystem>()).particleSystem;
 		foreach (string n in new[] { "AfterBurner", "AirBrake", "Sparks", "PickupEnergy" }) {
 			ParticleSystem ps = Obj(n, go).AddComponent<ParticleSystem>();
