@@ -13,6 +13,12 @@ public class RunDeathTests : GameTest
 	#region Helpers
 	static float Mission(string _id) { return BravoMissionManager.Instance.Get(_id).GetCurrentQuantity(); }
 
+	/// <summary>Upgrades bought in an earlier game, with their charges.</summary>
+	static void Bought(params RunbotSaveGame.ROBOT_UPGRADES[] _upgrades)
+	{
+		foreach (RunbotSaveGame.ROBOT_UPGRADES u in _upgrades) Blackboard.Instance.saveData.UpdateCharge(u, Blackboard.Instance.saveData.IncreaseUpgradeLevel(u));
+	}
+
 	/// <summary>The missions the player was given: only those count.</summary>
 	static void Assign(params string[] _ids) { foreach (string id in _ids) BravoMissionManager.Instance.Get(id).enabled = true; }
 
@@ -27,16 +33,93 @@ public class RunDeathTests : GameTest
 		return go.AddComponent<T>();
 	}
 
-	/// <summary>The Game scene with the parts the deaths use: the tips manager, the pre-game-over
-	/// panel, a fall trigger under the plain modules.</summary>
-	static RunScene Build(bool _tutorial = false)
+	/// <summary>An effect prefab: a particle system that the pools copy.</summary>
+	static GameObject Effect(string _name)
 	{
-		RunScene s = RunScene.Build(_tutorial);
-		new GameObject("TipsManager").AddComponent<TipsManager>().tipDefinitions = new TipsManager.TipDefinition[0];
-		PreGameOverPanel(s.hud);
-		s.normalModule.hasFallTrigger = true;
-		s.modules.fallKillTrigger.AddComponent<FallKillTrigger>();
-		return s;
+		GameObject go = new GameObject(_name);
+		go.SetActive(false);
+		go.AddComponent<ParticleSystem>();
+		return go;
+	}
+
+	/// <summary>An obstacle of the current module, _ahead of the runner, with its destroy and ray effects.</summary>
+	static T Obstacle<T>(RunScene _s, string _name, float _ahead, System.Action<T> _setUp = null) where T : Obstacle
+	{
+		return Make(_name, go => {
+			go.transform.parent = _s.director.currentModule.transform;
+			go.transform.position = _s.player.transform.position + _s.player.transform.forward * _ahead;
+			go.AddComponent<BoxCollider>();
+			T o = go.AddComponent<T>();
+			o.onDestroyParticles = Effect(_name + "Explosion");
+			o.rayParticles = Effect(_name + "Ray");
+			if (_setUp != null) _setUp(o);
+		}).GetComponent<T>();
+	}
+
+	static Obstacle Obstacle(RunScene _s, string _name, float _ahead, System.Action<Obstacle> _setUp) { return Obstacle<Obstacle>(_s, _name, _ahead, _setUp); }
+
+	/// <summary>The runner reaches the obstacle's trigger and then runs into it, as the engine reports.</summary>
+	static void Touch(RunScene _s, Component _obstacle)
+	{
+		_obstacle.gameObject.SendMessage("OnTriggerEnter", _s.player.collider);
+		_obstacle.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = _s.player.collider });
+		Loop.Step(Frame);
+	}
+
+	/// <summary>The Game scene with the parts the deaths use: the tips manager, the pre-game-over
+	/// panel, a fall trigger under the plain modules, the obstacles that the modules manager pools.</summary>
+	static RunScene Build(bool _tutorial = false, System.Func<AbstractTrackElement[]> _obstacles = null)
+	{
+		return RunScene.Build(_tutorial, s => {
+			new GameObject("TipsManager").AddComponent<TipsManager>().tipDefinitions = new TipsManager.TipDefinition[0];
+			PreGameOverPanel(s.hud);
+			s.normalModule.hasFallTrigger = true;
+			s.modules.fallKillTrigger.AddComponent<FallKillTrigger>();
+			if (_obstacles != null) s.modules.availibleObstacles = _obstacles();
+		});
+	}
+
+	/// <summary>A prefab: never woken itself, copied by the pools.</summary>
+	static GameObject Prefab(string _name, System.Action<GameObject> _setUp)
+	{
+		GameObject go = new GameObject(_name);
+		go.SetActive(false);
+		_setUp(go);
+		return go;
+	}
+
+	static GameObject Child(GameObject _parent, string _name)
+	{
+		GameObject go = new GameObject(_name);
+		go.transform.parent = _parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	/// <summary>A trigger of an obstacle that sends it a message when the runner enters.</summary>
+	static GameObject Notify(GameObject _obstacle, string _method)
+	{
+		GameObject go = Child(_obstacle, _method + "Trigger");
+		go.AddComponent<BoxCollider>();
+		GenericTriggerNotify n = go.AddComponent<GenericTriggerNotify>();
+		n.gameObjectToNotifyTo = _obstacle;
+		n.methodToCall = _method;
+		return go;
+	}
+
+	/// <summary>A mine of the air: it is also an enemy that can be shot down.</summary>
+	static T AirMinePrefab<T>(string _name, System.Action<T> _setUp) where T : Obstacle
+	{
+		return Prefab(_name, go => {
+			go.AddComponent<SphereCollider>();
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<AudioSource>();
+			AirMineEnemy e = go.AddComponent<AirMineEnemy>();
+			e.enemyLifeRange = new MinMax { min = 10, max = 10 };
+			e.enemyDeathExplosion = Effect(_name + "Death").particleSystem;
+			_setUp(go.AddComponent<T>());
+			Notify(go, "MineExplode");
+		}).GetComponent<T>();
 	}
 
 	/// <summary>The HUD's pre-game-over panel: the countdown, the revive and video buttons.</summary>
@@ -96,6 +179,163 @@ public class RunDeathTests : GameTest
 		Assert.True(s.hud.preGameOver.gameObject.activeSelf);
 		Assert.False(s.hud.hudParent.gameObject.activeSelf);
 		Assert.StartsWith("9.", s.hud.preGameOver.countDown.GetText());
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void ObstaclesHurtOrKillTheRunnerOnContactUnlessTheArmorOrTheShieldTakesTheHit()
+	{
+		RunScene s = Build();
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		Assign("TAKE_ACUCUMALTED_DAMAGE", "DODGE_OBSTACLE");
+		Bought(RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor, RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield);
+		s.player.energyLoss = false;
+		s.StartRun();
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
+		Assert.Equal(1, s.player.robotSpecs.currentAutoArmorCharges);
+		Assert.Equal(1, s.player.robotSpecs.currentAutoShieldCharges);
+		float life = s.life.GetLife();
+
+		// A wall that breaks on contact: the reactive armor takes the first one, the second hurts.
+		Obstacle wall = Obstacle<Obstacle>(s, "Wall", 3);
+		Touch(s, wall);
+		Assert.False(wall.gameObject.activeSelf);
+		Assert.Equal(life, s.life.GetLife());
+		Assert.Equal(0, s.player.robotSpecs.currentAutoArmorCharges);
+		Assert.Equal(0, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor));
+		Touch(s, Obstacle<Obstacle>(s, "Wall2", 3));
+		float hit = s.player.robotSpecs.energyLossOnObstacleHit.currentValue;
+		Assert.Equal(life - hit, s.life.GetLife());
+		Assert.Equal(hit, Mission("TAKE_ACUCUMALTED_DAMAGE"));
+
+		// A laser ray: the auto-shield comes up and breaks it; once the shield is gone, the next
+		// ray burns the runner and goes out.
+		System.Action<Obstacle> ray = o => { o.isDestroyable = false; o.destroyWithShield = true; };
+		Obstacle ray1 = Obstacle(s, "Ray", 3, ray);
+		Touch(s, ray1);
+		Assert.True(s.player.IsShieldEnabled());
+		Assert.False(ray1.gameObject.activeSelf);
+		Assert.Equal(0, s.player.robotSpecs.currentAutoShieldCharges);
+		Assert.Equal(life - hit, s.life.GetLife());
+		Loop.Run(1.5f, Frame);
+		Assert.False(s.player.IsShieldEnabled());
+		Obstacle ray2 = Obstacle(s, "Ray2", 3, ray);
+		Touch(s, ray2);
+		Assert.True(ray2.gameObject.activeSelf);
+		Assert.False(ray2.collider.enabled);
+		Assert.NotNull(GameObject.Find("Ray2Ray0"));
+		Assert.Equal(life - 2 * hit, s.life.GetLife());
+
+		// A side swipe dodges the obstacle ahead and counts for the mission.
+		Obstacle dodge = Obstacle(s, "Dodge", 4, o => o.obstacleType = ActionTypes.OBSTACLES.Dodge);
+		dodge.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		s.Swipe(new Vector2(200, 300), new Vector2(400, 300));
+		Assert.Equal(1f, Mission("DODGE_OBSTACLE"));
+		Assert.False(dodge.enabled);
+
+		// A solid block kills.
+		Touch(s, Obstacle(s, "Block", 3, o => o.isDestroyable = false));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
+		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void APresetPlacesMovingObstaclesAndMinesWhoseBlastHurtsTheRunnerNearbyUnlessTheShieldIsUp()
+	{
+		Mine mine = null;
+		AirMine airMine = null;
+		AirMineMovable movingMine = null;
+		MovableWall wall = null;
+		ObstacleAirCircular wheel = null;
+		RunScene s = Build(false, () => new AbstractTrackElement[] { mine = Prefab("Mine", go => {
+			go.AddComponent<BoxCollider>();
+			Mine m = go.AddComponent<Mine>();
+			m.mine = Child(go, "Body").transform;
+			m.mine.gameObject.AddComponent<AudioSource>();
+			m.mine.gameObject.AddComponent<MeshRenderer>();
+			m.laser = Child(go, "Laser");
+			m.laser.AddComponent<MeshRenderer>();
+			m.explodeParticles = Child(go, "Blast").AddComponent<ParticleSystem>();
+			m.damage = 10;
+			Notify(go, "MineWarning");
+			Notify(go, "MineExplode");
+		}).GetComponent<Mine>(),
+		airMine = AirMinePrefab<AirMine>("AirMine", m => { m.damage = 10; m.explodeParticles = Child(m.gameObject, "Blast").AddComponent<ParticleSystem>(); }),
+		movingMine = AirMinePrefab<AirMineMovable>("MovingMine", m => { m.damage = 10; m.explodeParticles = Child(m.gameObject, "Blast").AddComponent<ParticleSystem>(); }),
+		wall = Prefab("MovingWall", go => {
+			GameObject w = Child(go, "Wall");
+			w.AddComponent<BoxCollider>();
+			w.AddComponent<Obstacle>();
+			go.AddComponent<MovableWall>().movableWall = w.transform;
+		}).GetComponent<MovableWall>(),
+		wheel = Prefab("Wheel", go => go.AddComponent<ObstacleAirCircular>()).GetComponent<ObstacleAirCircular>() });
+		Assign("TAKE_ACUCUMALTED_DAMAGE");
+		s.player.energyLoss = false;
+		s.StartRun();
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
+		Module module = s.director.currentModule;
+		// One column 10 ahead: the mine in the middle lane, the others beside it; the cells set
+		// the fields that the designer tuned.
+		Preset preset = ScriptableObject.CreateInstance<Preset>();
+		preset.Initialize(3, 2, Vector3.forward, "Mines");
+		module.CalculateDefaultColumnPositions(preset);
+		preset.columns[0].localOffset = new Vector3(0, 0, 0);
+		Cell[] near = preset.columns[0].cells, far = preset.columns[1].cells;
+		near[0].obstacle = airMine.gameObject;
+		near[1].obstacle = mine.gameObject;
+		near[2].obstacle = movingMine.gameObject;
+		near[2].SetVectorValue("velocity", new Vector3(0, 0, 2));
+		far[0].obstacle = wall.gameObject;
+		far[0].SetFloatValue("velocity", 3);
+		far[0].SetFloatValue("delay", 0.5f);
+		far[1].obstacle = wheel.gameObject;
+		far[1].SetVectorValue("angularVelocity", new Vector3(0, 90, 0));
+		module.PlaceObstaclesAndItems(true, preset);
+		Assert.Equal(5, module.obstacles.Count);
+		MovableWall movingWall = module.GetComponentInChildren<MovableWall>();
+		Transform wallBlock = movingWall.movableWall;
+		Vector3 wallAt = wallBlock.localPosition;
+		AirMineMovable moving = module.GetComponentInChildren<AirMineMovable>();
+		Vector3 movingAt = moving.transform.localPosition;
+		Transform wheelAt = module.GetComponentInChildren<ObstacleAirCircular>().transform;
+		Assert.Equal(3f, movingWall.velocity);
+		Loop.Run(0.4f, Frame);
+		Assert.Equal(wallAt, wallBlock.localPosition);
+		Loop.Run(1f, Frame);
+		// The wall slides sideways once its delay is over, the mine glides, the wheel turns.
+		Assert.InRange((wallAt - wallBlock.localPosition).x, 2.5f, 3.1f);
+		Assert.InRange((moving.transform.localPosition - movingAt).z, 2.6f, 2.9f);
+		Assert.InRange(wheelAt.localEulerAngles.y, 120f, 130f);
+
+		// The runner reaches the mine: its warning turns the laser yellow, its blast hurts him.
+		Mine placedMine = module.GetComponentInChildren<Mine>();
+		float life = s.life.GetLife();
+		s.player.transform.position = placedMine.transform.position;
+		placedMine.transform.Find("MineWarningTrigger").gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(Color.yellow, placedMine.laser.renderer.material.GetColor("_Color"));
+		placedMine.transform.Find("MineExplodeTrigger").gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Run(0.5f, Frame);
+		Assert.Equal(life - 11.5f, s.life.GetLife(), 3);
+		Assert.Equal(11.5f, Mission("TAKE_ACUCUMALTED_DAMAGE"), 3);
+		Assert.False(placedMine.mine.renderer.enabled);
+		Loop.Run(1f, Frame);
+		Assert.False(placedMine.gameObject.activeSelf);
+
+		// Under the shield the air mine's blast does nothing.
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		AirMine placedAirMine = module.GetComponentInChildren<AirMine>();
+		s.player.transform.position = placedAirMine.transform.position;
+		placedAirMine.transform.Find("MineExplodeTrigger").gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.False(placedAirMine.renderer.enabled);
+		Assert.Equal(life - 11.5f, s.life.GetLife(), 3);
 		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}

@@ -29,8 +29,9 @@ public class RunScene
 	GameObject root;
 	LaserStraightBullet laser;
 
-	/// <summary>Loads the Game scene; unless _tutorial, for a player whose save says the tutorial is done.</summary>
-	public static RunScene Build(bool _tutorial = false)
+	/// <summary>Loads the Game scene; unless _tutorial, for a player whose save says the tutorial is done.
+	/// _more sets up more of the scene before it wakes.</summary>
+	public static RunScene Build(bool _tutorial = false, Action<RunScene> _more = null)
 	{
 		RunScene s = new RunScene();
 		Blackboard.Instance.showTutorial = _tutorial;
@@ -40,6 +41,7 @@ public class RunScene
 			s.root = new GameObject("Scene");
 			s.root.SetActive(false);
 			s.Make();
+			if (_more != null) _more(s);
 			s.root.SetActive(true);
 			foreach (Transform t in s.root.transform) t.parent = null;
 			UnityEngine.Object.Destroy(s.root);
