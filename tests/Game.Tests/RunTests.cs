@@ -57,6 +57,16 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
+	public void WithNothingLeftToBuyTheIntroStartsAtOnce()
+	{
+		RunScene s = RunScene.Build();
+		foreach (Refill.RefillSlot slot in s.refill.slots) Blackboard.Instance.saveData.SetUpgradeLevel(slot.item.upgradeType, 5);
+		Loop.Step(Frame);
+		Assert.False(s.refill.gameObject.activeSelf);
+		Assert.Equal(GameMode.GAME_STATE.INTRO, s.gameMode.gameState);
+	}
+
+	[Fact]
 	public void EnteringEachModuleLaysTheNextByTheDirectorsCountersAndReusesTheModulesLeftBehind()
 	{
 		RunScene s = RunScene.Build();
@@ -137,11 +147,206 @@ public class RunTests : GameTest
 			altitude.GetComponentInChildren<SuperTrigger>(), final.GetComponentInChildren<GenericTriggerNotify>() }) {
 			trigger.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
 		}
+		Loop.Run(0.1f, Frame);
+		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "PassNear");
 		Loop.Run(1f, Frame);
 		Near(new Vector3(0, 2, -2), camera.targetToFollow.localPosition);
 		Assert.True(s.hud.pasiveRightArrow.activeSelf);
 		Assert.Equal(20f, camera.smooth, 3);
-		Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "PassNear");
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void SwipesChangeLaneJumpAndSlideATapOnAnEnemyShootsItAndTheShieldButtonRaisesTheShield()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		Loop.Run(2f, Frame);
+		Vector2 centre = new Vector2(640, 360);
+		s.Swipe(centre, centre + new Vector2(120, 0));
+		Assert.Equal(GameMode.RUNNING_PATHS.Right, s.controller.GetCurrentPath());
+		Loop.Run(1f, Frame);
+		Assert.True(s.player.transform.position.z < -2.5f);
+
+		Animator anim = s.controller.anim;
+		s.Swipe(centre, centre + new Vector2(0, 120));
+		Assert.True(anim.GetBool("JumpWithoutObstacle"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.OnAction, s.player.currentState);
+		// The animator reaches the jump and goes back to running.
+		anim.Play("Base Layer.JumpWithoutObstacle");
+		Loop.Run(0.2f, Frame);
+		Assert.False(anim.GetBool("JumpWithoutObstacle"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Running, s.player.currentState);
+		anim.Play("Base Layer.Locomotion");
+		s.Swipe(centre, centre - new Vector2(0, 120));
+		Assert.True(anim.GetBool("SlideWithoutObstacle"));
+
+		// A finger that lands on an enemy fires the robot's laser at it.
+		GameObject target = new GameObject("Target");
+		target.tag = "Enemy";
+		target.transform.position = s.player.botWeapon.shootPoint.position + s.player.transform.forward * 10;
+		target.AddComponent<SphereCollider>();
+		LifeModule targetLife = target.AddComponent<LifeModule>();
+		targetLife.maxLife = 100;
+		targetLife.Reset();
+		Loop.Step(Frame);
+		Vector2 onTarget = s.mainCamera.WorldToScreenPoint(target.transform.position);
+		Input.mousePosition = onTarget;
+		Input.SetTouches(new Touch { position = onTarget });
+		Loop.Run(0.3f, Frame);
+		Input.SetTouches();
+		Assert.True(targetLife.GetLife() < 100);
+
+		// The shield button raises the shield for its active time, then waits for its cooldown.
+		Loop.Run(1f, Frame);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Loop.Run(s.player.robotSpecs.shieldActiveTime + 0.1f, Frame);
+		Assert.False(s.player.IsShieldEnabled());
+		s.Tap(s.hud.shield);
+		Assert.False(s.player.IsShieldEnabled());
+		Loop.Run(s.player.robotSpecs.shieldCooldown, Frame);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheTiltOfTheDeviceMakesTheFlightAxesWithTheSignChosenInTheSave()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		Input.acceleration = new Vector3(0.5f, -0.3f, 0);
+		Loop.Step(Frame);
+		Assert.Equal(0.5f, s.controller.horizontalAxis, 3);
+		Assert.Equal(0.3f, s.controller.verticalAxis, 3);
+		Blackboard.Instance.saveData.acelerometerSymbol = -1;
+		Loop.Step(Frame);
+		Assert.Equal(-0.3f, s.controller.verticalAxis, 3);
+	}
+
+	static float Mission(string _id)
+	{
+		return BravoMissionManager.Instance.Get(_id).GetAccumulatedQuantity();
+	}
+
+	[Fact]
+	public void BatteriesCoresAndEachPowerUpDoTheirWorkAndMoveTheirMissions()
+	{
+		RunScene s = RunScene.Build();
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		foreach (RunbotSaveGame.ROBOT_UPGRADES u in new[] { RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor, RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield,
+			RunbotSaveGame.ROBOT_UPGRADES.WeaponsAutoTargetMissiles }) {
+			save.SetUpgradeLevel(u, 2);
+			save.UpdateCharge(u, 1);
+		}
+		// The collect missions count while they are assigned.
+		foreach (string id in new[] { "GET_BATTERIES", "GET_BATTERIES_IN_A_PLAY", "GET_POWERCORES", "COLLECT_AUTOARMOR", "COLLECT_AUTOSHIELD",
+			"COLLECT_AUTOMISSILES", "COLLECT_MAGNETIC", "COLLECT_JETPACK" }) BravoMissionManager.Instance.Get(id).enabled = true;
+		s.StartRun();
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
+
+		// A battery: energy and the run's batteries; a power core: the run's hard currency.
+		s.life.LossLife(50, null);
+		s.PickUp(s.modules.GetPowerItem());
+		Assert.Equal(1, s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Relative));
+		Assert.InRange(s.life.GetLife(), 50.4f, 51f);
+		s.PickUp(s.modules.GetBravoCoinItem());
+		Assert.Equal(1, s.gameMode.GetBravoCoins(GameMode.COIN_TYPE.Relative));
+		Assert.Equal(1, s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Relative));
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { Mission("GET_BATTERIES"), Mission("GET_BATTERIES_IN_A_PLAY"), Mission("GET_POWERCORES") });
+
+		// The refills add a charge each.
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoArmorRefill).gameObject);
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoShieldRefill).gameObject);
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.AutoShootRefill).gameObject);
+		RunbotPlayer.RobotSpecs specs = s.player.robotSpecs;
+		Assert.Equal(new[] { 2, 2, 2 }, new[] { specs.currentAutoArmorCharges, specs.currentAutoShieldCharges, specs.currentAutoShootCharges });
+		Assert.Equal(2, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield));
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { Mission("COLLECT_AUTOARMOR"), Mission("COLLECT_AUTOSHIELD"), Mission("COLLECT_AUTOMISSILES") });
+
+		// The multiplier raises the score multiplier and the HUD shows it.
+		float multiplier = s.gameMode.GetCurrentScoreMultiplier();
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.ScoreMultiplier).gameObject);
+		Assert.Equal(multiplier + 1, s.gameMode.GetCurrentScoreMultiplier());
+		Assert.Equal("X" + (multiplier + 1), s.hud.multiplierText.Text);
+
+		// The magnet widens the batteries' reach for its time.
+		SphereCollider reach = s.modules.GetPowerItem().GetComponent<SphereCollider>();
+		float radius = reach.radius;
+		s.player.robotSpecs.magneticFieldSize = 4;
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.Magnetic).gameObject);
+		Assert.True(s.player.robotParticles.magneticField.activeSelf);
+		Assert.Equal(radius * 4, reach.radius);
+		Assert.Equal(1f, Mission("COLLECT_MAGNETIC"));
+		Loop.Run(specs.magneticFieldTime, Frame);
+		Assert.Equal(radius, reach.radius);
+
+		// The jetpack flies the robot, which the tilt steers, for its time, then lands it on a new module.
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.Jetpack).gameObject);
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Flying, s.player.currentState);
+		Assert.True(s.director.FlyMode && Blackboard.Instance.godMode);
+		s.controller.anim.Play("Flying.Flying");
+		Loop.Step(Frame);
+		Vector3 before = s.player.transform.position;
+		Input.acceleration = new Vector3(0.8f, -0.6f, 0);
+		Loop.Run(1f, Frame);
+		Assert.True(Vector3.Dot(s.player.transform.position - before, s.player.transform.right) > 0.5f);
+		Loop.Run(specs.afterBurnerTime, Frame);
+		Assert.False(s.director.FlyMode || Blackboard.Instance.godMode);
+		Assert.Equal("JetpackLanding", s.director.currentModule.moduleId);
+		Assert.Equal(1f, Mission("COLLECT_JETPACK"));
+		// (Some pool draws of the landing make the game log its own "rare case" of a module chain.)
+		Assert.DoesNotContain(s.errors, e => !e.StartsWith("[ERROR] Rare case"));
+	}
+
+	[Fact]
+	public void TheScoreIsTheDistanceRunByTheDifficultyFactorAndTheMultiplierAndTheHudShowsItAgainstTheRecord()
+	{
+		RunScene s = RunScene.Build();
+		Blackboard.Instance.saveData.bestRecord = 20;
+		Loop.Step(Frame);
+		Assert.Equal("20", s.record.metersValue.GetText());
+		s.StartRun();
+		Assert.Equal(0f, s.gameMode.GetDistance());
+
+		// Casual difficulty counts half of each unit run.
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(5f, s.gameMode.GetDistance(), 2);
+		Assert.Equal("5", s.hud.meters.GetText());
+		Assert.Equal("15", s.record.metersValue.GetText());
+		s.PickUp(s.modules.GetPowerUp(PowerUp.POWERUP_TYPE.ScoreMultiplier).gameObject);
+		float before = s.gameMode.GetDistance();
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(before + 10f, s.gameMode.GetDistance(), 2);
+		Assert.Equal("X2", s.hud.multiplierText.Text);
+		Assert.Equal(0.75f, s.hud.multiplierFillBarRenderer.material.GetFloat("_AlphaCut"), 3);
+		// Past the record the HUD shows the distance as a new record.
+		s.player.transform.position += s.player.transform.forward * 10;
+		Loop.Step(Frame);
+		Assert.Equal(((int)s.gameMode.GetDistance()).ToString(), s.record.metersValue.GetText());
+		Assert.Equal("NEW_HIGHSCORE", s.record.metersTitle.GetKey());
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void HardcoreModeComesAfterTwoMinutesAtTheTopDifficulty()
+	{
+		RunScene s = RunScene.Build();
+		s.StartRun();
+		s.player.energyLoss = false;
+		s.gameMode.ChangeDifficulty(9);
+		Loop.Run(130f, 0.5f);
+		Assert.False(s.gameMode.HardcoreMode);
+		s.gameMode.ChangeDifficulty(10);
+		Assert.Equal(1.5f, s.controller.animSpeed, 3);
+		Loop.Run(119f, 0.5f);
+		Assert.False(s.gameMode.HardcoreMode);
+		Loop.Run(2f, 0.5f);
+		Assert.True(s.gameMode.HardcoreMode);
 		Assert.Empty(s.errors);
 	}
 }
