@@ -11,7 +11,20 @@ public class RunDeathTests : GameTest
 	public RunDeathTests(ITestOutputHelper _output) { output = _output; }
 
 	#region Helpers
+	static void Near(Vector3 _expected, Vector3 _actual)
+	{
+		Assert.True((_expected - _actual).magnitude < 1e-3f, "expected " + _expected + ", got " + _actual);
+	}
+
 	static float Mission(string _id) { return BravoMissionManager.Instance.Get(_id).GetCurrentQuantity(); }
+
+	/// <summary>Starts the run and takes the runner into the module after the first.</summary>
+	static void RunOn(RunScene _s)
+	{
+		_s.StartRun();
+		_s.Enter(_s.startModule);
+		_s.Enter(_s.director.lastModule);
+	}
 
 	/// <summary>Upgrades bought in an earlier game, with their charges.</summary>
 	static void Bought(params RunbotSaveGame.ROBOT_UPGRADES[] _upgrades)
@@ -68,14 +81,14 @@ public class RunDeathTests : GameTest
 
 	/// <summary>The Game scene with the parts the deaths use: the tips manager, the pre-game-over
 	/// panel, a fall trigger under the plain modules, the obstacles that the modules manager pools.</summary>
-	static RunScene Build(bool _tutorial = false, System.Func<AbstractTrackElement[]> _obstacles = null)
+	static RunScene Build(bool _tutorial = false, System.Func<RunScene, AbstractTrackElement[]> _obstacles = null)
 	{
 		return RunScene.Build(_tutorial, s => {
 			new GameObject("TipsManager").AddComponent<TipsManager>().tipDefinitions = new TipsManager.TipDefinition[0];
 			PreGameOverPanel(s.hud);
 			s.normalModule.hasFallTrigger = true;
 			s.modules.fallKillTrigger.AddComponent<FallKillTrigger>();
-			if (_obstacles != null) s.modules.availibleObstacles = _obstacles();
+			if (_obstacles != null) s.modules.availibleObstacles = _obstacles(s);
 		});
 	}
 
@@ -105,6 +118,40 @@ public class RunDeathTests : GameTest
 		n.gameObjectToNotifyTo = _obstacle;
 		n.methodToCall = _method;
 		return go;
+	}
+
+	/// <summary>Lays the obstacles in the current module by a preset of two columns, 0 and 5 ahead of its
+	/// start, three lanes each: cells[column * 3 + lane].</summary>
+	static Module Place(RunScene _s, params System.Action<Cell>[] _cells)
+	{
+		Module module = _s.director.currentModule;
+		Preset preset = ScriptableObject.CreateInstance<Preset>();
+		preset.Initialize(3, 2, Vector3.forward, "Obstacles");
+		module.CalculateDefaultColumnPositions(preset);
+		for (int i = 0; i < _cells.Length; i++) _cells[i](preset.columns[i / 3].cells[i % 3]);
+		module.PlaceObstaclesAndItems(true, preset);
+		return module;
+	}
+
+	/// <summary>The runner enters the trigger of the surprise obstacle.</summary>
+	static void Surprise(RunScene _s, SurpriseObstacle _obstacle)
+	{
+		_obstacle.GetComponentInChildren<SurpriseTrigger>().gameObject.SendMessage("OnTriggerEnter", _s.player.collider);
+	}
+
+	/// <summary>A surprise obstacle with the trigger that springs it (and that it moves, if it holds it).</summary>
+	static T SurprisePrefab<T>(string _name, System.Action<T> _setUp) where T : SurpriseObstacle
+	{
+		return Prefab(_name, go => {
+			T o = go.AddComponent<T>();
+			GameObject trigger = Child(go, "SurpriseTrigger");
+			trigger.AddComponent<BoxCollider>();
+			SurpriseTrigger t = trigger.AddComponent<SurpriseTrigger>();
+			t.obstacleToEnable = o;
+			System.Reflection.FieldInfo field = typeof(T).GetField("surpriseTrigger");
+			if (field != null) field.SetValue(o, t);
+			_setUp(o);
+		}).GetComponent<T>();
 	}
 
 	/// <summary>A mine of the air: it is also an enemy that can be shot down.</summary>
@@ -152,9 +199,7 @@ public class RunDeathTests : GameTest
 		save.doubleCoinsPurchased = true;
 		save.playerExperience = 3990;
 		Assign("REACH_RANK");
-		s.StartRun();
-		s.Enter(s.startModule);
-		s.Enter(s.director.lastModule);
+		RunOn(s);
 		int cells = s.director.currentModule.items.Count;
 		foreach (AbstractItem item in s.director.currentModule.items) item.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
 		PoolManager.Get(s.powerCore, s.player.transform.position, Quaternion.identity).SendMessage("OnTriggerEnter", s.player.collider);
@@ -191,9 +236,7 @@ public class RunDeathTests : GameTest
 		Assign("TAKE_ACUCUMALTED_DAMAGE", "DODGE_OBSTACLE");
 		Bought(RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor, RunbotSaveGame.ROBOT_UPGRADES.DefenseAutoShield);
 		s.player.energyLoss = false;
-		s.StartRun();
-		s.Enter(s.startModule);
-		s.Enter(s.director.lastModule);
+		RunOn(s);
 		Assert.Equal(1, s.player.robotSpecs.currentAutoArmorCharges);
 		Assert.Equal(1, s.player.robotSpecs.currentAutoShieldCharges);
 		float life = s.life.GetLife();
@@ -251,7 +294,7 @@ public class RunDeathTests : GameTest
 		AirMineMovable movingMine = null;
 		MovableWall wall = null;
 		ObstacleAirCircular wheel = null;
-		RunScene s = Build(false, () => new AbstractTrackElement[] { mine = Prefab("Mine", go => {
+		RunScene s = Build(false, scene => new AbstractTrackElement[] { mine = Prefab("Mine", go => {
 			go.AddComponent<BoxCollider>();
 			Mine m = go.AddComponent<Mine>();
 			m.mine = Child(go, "Body").transform;
@@ -275,27 +318,12 @@ public class RunDeathTests : GameTest
 		wheel = Prefab("Wheel", go => go.AddComponent<ObstacleAirCircular>()).GetComponent<ObstacleAirCircular>() });
 		Assign("TAKE_ACUCUMALTED_DAMAGE");
 		s.player.energyLoss = false;
-		s.StartRun();
-		s.Enter(s.startModule);
-		s.Enter(s.director.lastModule);
-		Module module = s.director.currentModule;
-		// One column 10 ahead: the mine in the middle lane, the others beside it; the cells set
-		// the fields that the designer tuned.
-		Preset preset = ScriptableObject.CreateInstance<Preset>();
-		preset.Initialize(3, 2, Vector3.forward, "Mines");
-		module.CalculateDefaultColumnPositions(preset);
-		preset.columns[0].localOffset = new Vector3(0, 0, 0);
-		Cell[] near = preset.columns[0].cells, far = preset.columns[1].cells;
-		near[0].obstacle = airMine.gameObject;
-		near[1].obstacle = mine.gameObject;
-		near[2].obstacle = movingMine.gameObject;
-		near[2].SetVectorValue("velocity", new Vector3(0, 0, 2));
-		far[0].obstacle = wall.gameObject;
-		far[0].SetFloatValue("velocity", 3);
-		far[0].SetFloatValue("delay", 0.5f);
-		far[1].obstacle = wheel.gameObject;
-		far[1].SetVectorValue("angularVelocity", new Vector3(0, 90, 0));
-		module.PlaceObstaclesAndItems(true, preset);
+		RunOn(s);
+		// The designer's cell values set the fields of what they place.
+		Module module = Place(s, c => c.obstacle = airMine.gameObject, c => c.obstacle = mine.gameObject,
+			c => { c.obstacle = movingMine.gameObject; c.SetVectorValue("velocity", new Vector3(0, 0, 2)); },
+			c => { c.obstacle = wall.gameObject; c.SetFloatValue("velocity", 3); c.SetFloatValue("delay", 0.5f); },
+			c => { c.obstacle = wheel.gameObject; c.SetVectorValue("angularVelocity", new Vector3(0, 90, 0)); });
 		Assert.Equal(5, module.obstacles.Count);
 		MovableWall movingWall = module.GetComponentInChildren<MovableWall>();
 		Transform wallBlock = movingWall.movableWall;
@@ -336,6 +364,98 @@ public class RunDeathTests : GameTest
 		Loop.Step(Frame);
 		Assert.False(placedAirMine.renderer.enabled);
 		Assert.Equal(life - 11.5f, s.life.GetLife(), 3);
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void SurpriseObstaclesSpringWhenTheRunnerNearsAndTheTrackLaserBurnsHim()
+	{
+		PoliceCarObstacle police = null;
+		SurpriseWallMultiObstacle walls = null;
+		SurpriseMovableWall slidingWall = null;
+		TracklaserObstacle trackLaser = null;
+		RunScene s = Build(false, scene => new AbstractTrackElement[] {
+			police = SurprisePrefab<PoliceCarObstacle>("PoliceCar", o => {
+				o.policeCar = Child(o.gameObject, "Car");
+				o.policeCar.AddComponent<AudioSource>();
+				o.policeCar.AddComponent<CameraBobbing>();
+			}),
+			walls = SurprisePrefab<SurpriseWallMultiObstacle>("Walls", o => {
+				ObstacleWall[] w = new ObstacleWall[2];
+				for (int i = 0; i < 2; i++) {
+					GameObject g = Child(o.gameObject, "Wall" + i);
+					Animation a = g.AddComponent<Animation>();
+					a.AddClip(new AnimationClip { name = "Medium" }, "Medium");
+					a.AddClip(new AnimationClip { name = "High" }, "High");
+					w[i] = g.AddComponent<ObstacleWall>();
+					w[i].mediumWall = g.AddComponent<Obstacle>();
+				}
+				o.obstacleWall1 = w[0];
+				o.obstacleWall2 = w[1];
+			}),
+			slidingWall = SurprisePrefab<SurpriseMovableWall>("SlidingWall", o => {
+				o.wall = Child(o.gameObject, "Wall").transform;
+				o.wall.gameObject.AddComponent<AudioSource>();
+				o.flares = new[] { Child(o.gameObject, "Flare").AddComponent<exSprite>() };
+				o.okColor = Color.green;
+				o.damageColor = Color.red;
+				o.triggerDistance = 6;
+				o.time = 1;
+			}),
+			trackLaser = SurprisePrefab<TracklaserObstacle>("TrackLaser", o => {
+				// The gun looks back down the track, at the runner coming.
+				GameObject gun = Child(o.gameObject, "Gun");
+				gun.transform.localPosition = new Vector3(0, 0.5f, 0);
+				gun.transform.localRotation = Quaternion.Euler(0, 180, 0);
+				LaserWeapon weapon = gun.AddComponent<LaserWeapon>();
+				weapon.bullet = scene.player.GetComponent<WeaponAbstract>().bullet;
+				weapon.shootPoint = gun.transform;
+				weapon.shootDamage = 7;
+				weapon.loadingEffect = Child(gun, "Sight");
+				weapon.loadingEffect.AddComponent<TrackLaserLoadingEffect>().laserPath = weapon.loadingEffect.AddComponent<LineRenderer>();
+				weapon.loadingEffect.SetActive(false);
+				o.laserWeapon1 = weapon;
+				o.delay = 0.2f; o.loadTime = 0.5f; o.activeTime = 1; o.distance = 10;
+			}),
+		});
+		Assign("TAKE_ACUCUMALTED_DAMAGE");
+		s.player.energyLoss = false;
+		RunOn(s);
+		Module module = Place(s, c => { c.obstacle = police.gameObject; c.SetVectorValue("offset", new Vector3(2, 0, 0)); }, c => c.obstacle = walls.gameObject, c => c.obstacle = slidingWall.gameObject,
+			c => { }, c => c.obstacle = trackLaser.gameObject);
+		PoliceCarObstacle car = module.GetComponentInChildren<PoliceCarObstacle>();
+		SurpriseWallMultiObstacle pair = module.GetComponentInChildren<SurpriseWallMultiObstacle>();
+		SurpriseMovableWall sliding = module.GetComponentInChildren<SurpriseMovableWall>();
+		TracklaserObstacle laser = module.GetComponentInChildren<TracklaserObstacle>();
+		// Laid down, they wait: the car parked out of sight, the sliding wall home.
+		Assert.False(car.policeCar.activeSelf);
+		Assert.Equal(Color.green, sliding.flares[0].color);
+		Near(new Vector3(0, 0, 6), sliding.surpriseTrigger.transform.localPosition);
+
+		foreach (SurpriseObstacle o in new SurpriseObstacle[] { car, pair, sliding }) Surprise(s, o);
+		Loop.Run(1.2f, Frame);
+		Assert.True(car.policeCar.activeSelf);
+		Near(new Vector3(2, 0.4f, 0), car.policeCar.transform.localPosition);
+		Assert.True(car.policeCar.GetComponent<CameraBobbing>().bobbing);
+		Near(new Vector3(0, 0, 6), sliding.wall.localPosition);
+		Assert.Equal(Color.red, sliding.flares[0].color);
+		// Each wall of the pair rises to be jumped, or on to its high stop to be dodged.
+		foreach (ObstacleWall w in new[] { pair.obstacleWall1, pair.obstacleWall2 }) {
+			Assert.Equal(w.animation["High"].speed == 5 ? ActionTypes.OBSTACLES.Dodge : ActionTypes.OBSTACLES.JumpWithHands, w.mediumWall.obstacleType);
+		}
+
+		// The runner 2 in front of the track laser: it loads, fires back down the track and hits him.
+		float life = s.life.GetLife();
+		s.player.transform.position = laser.transform.position - laser.transform.forward * 2;
+		Surprise(s, laser);
+		Loop.Run(0.5f, Frame);
+		Assert.True(laser.laserWeapon1.loadingEffect.activeSelf);
+		Assert.Equal(life, s.life.GetLife());
+		Loop.Run(0.3f, Frame);
+		Assert.Equal(life - 7, s.life.GetLife());
+		Assert.True(s.controller.usingIkHands);
+		Assert.Equal(7f, Mission("TAKE_ACUCUMALTED_DAMAGE"));
 		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
