@@ -18,6 +18,31 @@ public class RunDeathTests : GameTest
 
 	static float Mission(string _id) { return BravoMissionManager.Instance.Get(_id).GetCurrentQuantity(); }
 
+	/// <summary>A finger taps the thing on screen, through the main camera, as the runner aims at it.</summary>
+	static void TapOn(Component _target)
+	{
+		Vector2 p = Camera.main.WorldToScreenPoint(_target.transform.position);
+		Input.mousePosition = p;
+		Input.SetTouches(new Touch { position = p, phase = TouchPhase.Began });
+		Loop.Step(Frame);
+		Input.SetTouches();
+		Loop.Run(0.3f, Frame);
+	}
+
+	/// <summary>The robot's own laser: it locks on the target and follows it.</summary>
+	static void RobotLaser(RunScene _s)
+	{
+		WeaponAbstract weapon = _s.player.GetComponent<WeaponAbstract>();
+		weapon.bullet = Prefab("RobotLaser", go => {
+			LaserFollowBullet b = go.AddComponent<LaserFollowBullet>();
+			b.laserLine = go.AddComponent<LineRenderer>();
+			b.impactParticles = Effect("RobotLaserImpact").particleSystem;
+			Child(b.impactParticles.gameObject, "Sparks").AddComponent<ParticleSystem>();
+			b.activeTime = 0.3f;
+			b.friendly = true;
+		}).GetComponent<BulletAbstract>();
+	}
+
 	/// <summary>Starts the run and takes the runner into the module after the first.</summary>
 	static void RunOn(RunScene _s)
 	{
@@ -88,6 +113,8 @@ public class RunDeathTests : GameTest
 			PreGameOverPanel(s.hud);
 			s.normalModule.hasFallTrigger = true;
 			s.modules.fallKillTrigger.AddComponent<FallKillTrigger>();
+			// The robot's body, from its feet to its head.
+			s.player.GetComponent<CapsuleCollider>().center = Vector3.up;
 			if (_obstacles != null) s.modules.availibleObstacles = _obstacles(s);
 		});
 	}
@@ -456,6 +483,73 @@ public class RunDeathTests : GameTest
 		Assert.Equal(life - 7, s.life.GetLife());
 		Assert.True(s.controller.usingIkHands);
 		Assert.Equal(7f, Mission("TAKE_ACUCUMALTED_DAMAGE"));
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void ADroneShootsTheRunnerWhoShootsItDownAndOpensTheMinedWall()
+	{
+		EnemyObstacle gate = null;
+		DestroyableWallSingle minedWall = null;
+		RunScene s = Build(false, scene => {
+			RobotLaser(scene);
+			return new AbstractTrackElement[] {
+				gate = Prefab("DroneGate", go => {
+					go.AddComponent<BoxCollider>();
+					go.AddComponent<EnemyObstacle>().enemyToSpawn = scene.enemy.GetComponent<EnemyAbstract>();
+				}).GetComponent<EnemyObstacle>(),
+				minedWall = SurprisePrefab<DestroyableWallSingle>("MinedWall", o => {
+					o.wall1 = Child(o.gameObject, "Wall");
+					o.wall1.AddComponent<BoxCollider>();
+					o.wall1.AddComponent<Animation>().AddClip(new AnimationClip { name = "CentroEscalado" }, "CentroEscalado");
+					Obstacle w = o.wall1.AddComponent<Obstacle>();
+					w.onDestroyParticles = Effect("WallDebris");
+					GameObject mine = Child(o.gameObject, "Mine");
+					mine.tag = "Enemy";
+					mine.transform.localPosition = new Vector3(0, 2.5f, -1);
+					mine.AddComponent<SphereCollider>();
+					o.mine1 = mine.AddComponent<DestroyableWallMine>();
+					o.mine1.enemyLifeRange = new MinMax { min = 10, max = 10 };
+					o.mine1.enemyDeathExplosion = Effect("MineDeath").particleSystem;
+					o.mine1.lightFlare = Child(mine, "Flare");
+					o.mine1.lightFlare.AddComponent<MeshRenderer>();
+				}),
+			};
+		});
+		Assign("KILL_DRONE");
+		s.player.energyLoss = false;
+		RunOn(s);
+		Module module = Place(s, c => { }, c => c.obstacle = gate.gameObject, c => { }, c => { }, c => c.obstacle = minedWall.gameObject);
+
+		// The mined wall ahead arms its mine; once the camera has caught up with the runner, a tap
+		// on the mine, and the robot's laser opens the wall.
+		DestroyableWallSingle mined = module.GetComponentInChildren<DestroyableWallSingle>();
+		Assert.False(mined.mine1.gameObject.activeSelf);
+		Surprise(s, mined);
+		Assert.True(mined.mine1.gameObject.activeSelf && mined.mine1.collider.enabled);
+		Loop.Run(2f, Frame);
+		TapOn(mined.mine1);
+		Assert.False(mined.mine1.gameObject.activeSelf);
+		Assert.False(mined.wall1.activeSelf);
+		Assert.NotNull(GameObject.Find("WallDebris0"));
+
+		// The runner passes the gate: a drone comes in from above, takes its place and fires.
+		s.player.transform.position += s.player.transform.forward * 4;
+		float life = s.life.GetLife();
+		module.GetComponentInChildren<EnemyObstacle>().gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		FlyingEnemy drone = Object.FindObjectOfType<FlyingEnemy>();
+		Assert.True(EnemiesManager.Instance.ThereAreEnemiesInTheScreen());
+		Assert.True(Loop.RunUntil(() => s.life.GetLife() < life, 15f, Frame));
+		Assert.Equal(life - 10, s.life.GetLife());
+
+		// Taps on the drone: the robot's laser hurts it, then brings it down.
+		float droneLife = drone.GetLifeModule().GetLife();
+		TapOn(drone);
+		Assert.Equal(droneLife - 10, drone.GetLifeModule().GetLife());
+		TapOn(drone);
+		Assert.False(drone.gameObject.activeSelf);
+		Assert.Equal(1f, Mission("KILL_DRONE"));
 		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
