@@ -1,5 +1,5 @@
 // Engine stand-in, not an engine API: the frame loop that the host (the Player, the tests) drives.
-// It keeps the scene's objects, sends Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy,
+// It keeps the scene's objects, sends Awake/OnEnable/Start/Update/LateUpdate/OnGUI/OnDisable/OnDestroy,
 // steps coroutines and Invoke timers, destroys objects at the end of the frame and loads scenes.
 using System;
 using System.Collections;
@@ -35,6 +35,13 @@ namespace UnityEngine
 		{
 			if (!sceneNames.Contains(_name)) sceneNames.Add(_name);
 			sceneBuilders[_name] = _build;
+		}
+		/// <summary>Lets the host make a prefab that a scene's field names: what _build makes lies outside the scene until Instantiate copies it.</summary>
+		public static T MakePrefab<T>(Func<T> _build)
+		{
+			creatingAssets = true;
+			try { return _build(); }
+			finally { creatingAssets = false; }
 		}
 		internal static string SceneName(int _index) { return _index >= 0 && _index < sceneNames.Count ? sceneNames[_index] : null; }
 		internal static int SceneIndex(string _name) { return sceneNames.IndexOf(_name); }
@@ -79,6 +86,9 @@ namespace UnityEngine
 				RunInvokes();
 				RunCoroutines(false);
 				foreach (Behaviour b in Live()) Call(b, "LateUpdate");
+				GUI.BeginPass();
+				foreach (Behaviour b in Live()) Call(b, "OnGUI");
+				GUI.pressed = null;
 				RunCoroutines(true);
 				RunDestroyQueue();
 			}
@@ -113,11 +123,16 @@ namespace UnityEngine
 			Reset();
 		}
 
+		/// <summary>Sends OnApplicationPause(_paused) to every active script, as the device does.</summary>
+		public static void Pause(bool _paused) { SendToAll("OnApplicationPause", _paused); }
+
 		/// <summary>Destroys every object (kept ones too) and starts time again: a fresh start of the program.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 			sceneObjects.Clear();
+			foreach (ScriptableObject o in ScriptableObject.made) DestroyNow(o);
+			ScriptableObject.made.Clear();
 			destroyQueue.Clear();
 			pendingLevel = null;
 			QuitRequested = false;
@@ -127,6 +142,7 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			Input.Reset();
 			Time.Reset();
+			Application.isEditor = Debug.isDebugBuild = false;
 		}
 
 		static void SendToAll(string _message, object _value)
