@@ -129,7 +129,9 @@ namespace UnityEngine
 		/// <summary>Destroys every object (kept ones too) and starts time again: a fresh start of the program.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
+			// Again while the teardown's own messages make objects (a singleton asked for after it went).
+			while (sceneObjects.Exists(g => g.transform.parent == null && !g.destroyed))
+				foreach (GameObject go in sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 			sceneObjects.Clear();
 			foreach (ScriptableObject o in ScriptableObject.made) DestroyNow(o);
 			ScriptableObject.made.Clear();

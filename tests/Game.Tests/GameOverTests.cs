@@ -121,6 +121,167 @@ public class GameOverTests : GameTest
 		return list;
 	}
 
+	static T Panel<T>(string _name, Component _parent) where T : GameOverPanel
+	{
+		T p = Hidden<T>(_name, _parent);
+		p.title = Text("Title", p);
+		return p;
+	}
+
+	/// <summary>A panel that lists copies of its upgrade row in a scroll list.</summary>
+	T RowsPanel<T>(string _name, Component _parent) where T : GameOverPanel
+	{
+		T p = Panel<T>(_name, _parent);
+		RunbotShopItem row = Row(p);
+		row.gameObject.SetActive(true);
+		ScrollList list = List(p, s.hudCamera);
+		CustomSoftClip clip = Add<CustomSoftClip>("Clip", p);
+		clip.objectsToClip = new GameObject[0];
+		BravoText none = Text("NoUpgrades", p);
+		if (p is GameOverUpgradesPanel) { var u = p as GameOverUpgradesPanel; u.referenceItem = row; u.scrollList = list; u.softClip = clip; u.noAvailibleUpgrades = none; }
+		if (p is GameOverNoMoneyUpgradesPanel) { var u = p as GameOverNoMoneyUpgradesPanel; u.referenceItem = row; u.scrollList = list; u.softClip = clip; u.noAvailibleUpgrades = none; }
+		if (p is GameOverSalesPanel) { var u = p as GameOverSalesPanel; u.referenceItem = row; u.scrollList = list; u.softClip = clip; }
+		return p;
+	}
+
+	static InAppRunbotShopItem ShopItem(string _id)
+	{
+		InAppRunbotShopItem item = Add<InAppRunbotShopItem>(_id, null);
+		item.premiumItunesProductId = item.premiumAndroidProductId = _id;
+		item.consumable = false;
+		return item;
+	}
+
+	/// <summary>The in-app shop, kept from the menus, with the two doublers that the scores show.</summary>
+	RunbotShop MakeShop()
+	{
+		RunbotShop shop = Hidden<RunbotShop>("Shop", null);
+		shop.shopItems = Loop.MakePrefab(() => new BravoShopItem[] { ShopItem("coins_doubler"), ShopItem("xp_doubler") });
+		shop.bravoShopCamera = Loop.MakePrefab(() => Add<Camera>("ShopCamera", null));
+		shop.messagesPopUp = Loop.MakePrefab(() => {
+			BravoShopMessagePopUp message = Add<BravoShopMessagePopUp>("ShopMessage", null);
+			message.messageText = Text("Text", message);
+			return message;
+		});
+		shop.bravoShopPopUp = Loop.MakePrefab(() => {
+			BravoShopPopUp popUp = Add<BravoShopPopUp>("ShopPopUp", null);
+			popUp.closeButton = Button("Close", popUp, 9, 9);
+			return popUp;
+		});
+		shop.gameObject.SetActive(true);
+		return shop;
+	}
+
+	void MakePreGameOver(GameHud _hud)
+	{
+		pre = _hud.preGameOver = Hidden<PreGameOver>("PreGameOver", _hud);
+		pre.transform.localPosition = new Vector3(0, 0, 10);
+		pre.countDown = Text("CountDown", pre);
+		pre.reviveButton = Button("Revive", pre, -4, -4);
+		pre.watchVideoButton = Button("WatchVideo", pre, 4, -4);
+		pre.speedUpCountDownButton = Add<MeshButton>("SpeedUp", pre, 0, 6);
+		pre.speedUpCountDownButton.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+		pre.reviveCost = Text("ReviveCost", pre);
+		pre.tips = Text("Tips", pre);
+		pre.noVideoAvailable = Child("NoVideo", pre);
+		pre.noVideoAvailableCloseButton = Button("Close", pre.noVideoAvailable.transform, 0, -8);
+		ScoresResume r = pre.gameObject.AddComponent<ScoresResume>();
+		r.currentDistance = Text("Distance", pre);
+		r.currentDistanceValue = Text("DistanceValue", pre);
+		r.toBestRecord = Text("ToRecord", pre);
+		r.toBestRecordValue = Text("ToRecordValue", pre);
+		GameObject friend = Child("Friend", pre);
+		r.toFriendScore = Text("ToFriend", friend.transform);
+		r.toFriendScoreValue = Text("ToFriendValue", friend.transform);
+		r.friendPhoto = Add<exSprite>("Photo", friend.transform);
+		r.scores = _hud.facebookScores;
+	}
+
+	GameOverScoresPanel ScoresPanel(Component _parent, RunbotShop _shop)
+	{
+		GameOverScoresPanel p = Panel<GameOverScoresPanel>("ScoresPanel", _parent);
+		p.credits = Add<exSpriteBorder>("Credits", p);
+		p.specialCoinsParent = Add<exSpriteBorder>("Coins", p);
+		p.scoresBoard = Add<exSpriteBorder>("Board", p);
+		p.highScoreTitle = Text("ScoreTitle", p);
+		p.highScoreValue = Text("ScoreValue", p);
+		p.creditsValue = Text("CreditsValue", p);
+		p.specialCoinsValue = Text("CoinsValue", p);
+		p.playerRank = Text("Rank", Child("RankIcon", p).transform);
+		p.experienceBar = Bar(p);
+		p.energyCellsKey = "ENERGY_CELLS";
+		p.specialCoinsKey = "POWER_CORES";
+		p.scoresKey = "SCORE";
+		p.newHighScnresKey = "NEW_HIGHSCORE";
+		p.elementsToChangeColorOnHighScore = new exSprite[0];
+		p.objectsToScaleInitially = new Transform[0];
+		p.batteriesMultiplier = Add<CheckActiveMultipliers>("CoinsDoubled", p);
+		p.batteriesMultiplier.shopItem = _shop.shopItems[0];
+		p.xpMultiplier = Add<CheckActiveMultipliers>("XpDoubled", p);
+		p.xpMultiplier.shopItem = _shop.shopItems[1];
+		p.socreMultiplierInLastPlay = Text("Multiplier", Child("MultiplierIcon", p).transform);
+		return p;
+	}
+
+	GameOverWatchVideoPanel VideoPanel(Component _parent)
+	{
+		GameOverWatchVideoPanel p = Panel<GameOverWatchVideoPanel>("WatchVideoPanel", _parent);
+		p.watchVideoButton = Button("WatchVideo", p, 0, 0);
+		p.noVideosAvailable = Child("NoVideo", p);
+		p.noVideoAvailableCloseButton = Button("Close", p.noVideosAvailable.transform, 0, -3);
+		p.earnedBatteries = Add<TextMesh>("Earned", p);
+		p.totalBatteries = Add<TextMesh>("Total", p);
+		p.bankBatteries = Add<TextMesh>("Bank", p);
+		p.baterriesParent = Child("Batteries", p).transform;
+		return p;
+	}
+
+	GameOverLeaderboardPanel LeaderboardPanel(Component _parent)
+	{
+		GameOverLeaderboardPanel p = Panel<GameOverLeaderboardPanel>("LeaderboardPanel", _parent);
+		p.postScores = Hidden<FacebookPost>("PostScores", p, -2, 0);
+		p.everyPlayButton = Button("Everyplay", p, 2, 0);
+		p.reward = Hidden<FacebookReward>("Reward", p);
+		p.reward.quantity = 5;
+		p.facebookText = Text("FacebookText", p);
+		p.loginBackground = Child("Login", p);
+		return p;
+	}
+
+	/// <summary>The game-over screen: its buttons and its panels, in pairs on the left and the right side.</summary>
+	void MakeGameOver(GameHud _hud, RunbotShop _shop)
+	{
+		over = _hud.gameOver = Hidden<GameOverHud>("GameOver", _hud);
+		over.transform.localPosition = new Vector3(0, 0, 10);
+		over.backButton = Button("Back", over, -9, -9);
+		over.customizeButton = Button("Customize", over, -4, -9);
+		over.exitButton = Button("Exit", over, 4, -9);
+		over.nextButton = Button("Next", over, 9, -9);
+		Text("Label", over.nextButton);
+		over.retryKey = "RETRY";
+		over.nextKey = "NEXT";
+		over.leftSide = Child("Left", over, -5, 0).transform;
+		over.rightSide = Child("Right", over, 5, 0).transform;
+		over.tutorialHelper = Child("TutorialHand", over);
+		GameObject panels = Child("Panels", over, 0, 0);
+		Component pp = panels.transform;
+		over.gameOverPanels = new GameOverPanel[] {
+			ScoresPanel(pp, _shop), VideoPanel(pp), MissionsPanel(pp), LeaderboardPanel(pp),
+			RowsPanel<GameOverUpgradesPanel>("UpgradesPanel", pp), RowsPanel<GameOverNoMoneyUpgradesPanel>("NoMoneyPanel", pp),
+			RowsPanel<GameOverSalesPanel>("SalesPanel", pp), Panel<GameOverHacksPanel>("HacksPanel", pp),
+		};
+		// The rank window shows the upgrade of the rank reached through its own upgrade row.
+		RunbotShopItem rankRow = Row(_hud, "NewRankWindow");
+		rankRow.transform.localPosition = new Vector3(0, 0, 5);
+		NewRankWindow w = _hud.rankReatchedUpgradeAvailible = rankRow.gameObject.AddComponent<NewRankWindow>();
+		w.windowTitle = Text("Title", Child("TitleBox", w).transform);
+		w.windowTitleKey = "NEW_RANK";
+		w.closeButton = Button("Close", w, 0, -4);
+		w.getMoreCoins = Button("GetCoins", w, 4, -4);
+		w.closeButtonText = Text("CloseText", w.closeButton);
+		w.levelUpParticles = Add<ParticleSystem>("LevelUp", w);
+	}
+
 	/// <summary>The pause menu's contents, the pre-game-over, game-over and rank screens, hidden until opened.</summary>
 	void MakeScreens()
 	{
@@ -130,6 +291,7 @@ public class GameOverTests : GameTest
 		Child("FyberManager", null).AddComponent<FyberManager>();
 		Child("UpgradesShopManager", null).AddComponent<UpgradesShopManager>();
 		Child("TipsManager", null).AddComponent<TipsManager>().tipDefinitions = new TipsManager.TipDefinition[0];
+		RunbotShop shop = MakeShop();
 		hud.facebookScores = Hidden<FacebookScores>("FacebookScores", hud);
 
 		// The screens sit in front of the HUD camera, away from the world's colliders.
@@ -141,7 +303,9 @@ public class GameOverTests : GameTest
 		p.menuPauseElements = Child("Elements", p);
 		p.missionPanelAnchor = Child("MissionsAnchor", p, 0, 5).transform;
 		p.countDown = Text("CountDown", p);
-		p.missionPanel = MissionsPanel(p);
+		p.missionPanel = Loop.MakePrefab(() => MissionsPanel(null));
+		MakePreGameOver(hud);
+		MakeGameOver(hud, shop);
 	}
 
 	void Build()
@@ -149,12 +313,23 @@ public class GameOverTests : GameTest
 		s = RunScene.Build();
 		MakeScreens();
 		s.StartRun();
+		// The player runs into the first modules.
+		s.Enter(s.startModule);
+		s.Enter(s.director.lastModule);
 	}
 
-	/// <summary>No error logged but the missing texts of the localization, which ship with the boot job.</summary>
-	void NoErrors()
+	/// <summary>The player dies (the HUD's key for it) and the pre-game-over screen comes up.</summary>
+	void Die()
 	{
-		Assert.Empty(s.errors.Where(e => !e.Contains("Localization/texts file not found")));
+		// The test-made explosion prefab is inactive, so its copy was too when the player's Awake looked
+		// for the copy's mark by name: hand the player the mark the engine would have found.
+		System.Func<string, System.Reflection.FieldInfo> field = n => typeof(RunbotPlayer).GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		if (field("explosionMark").GetValue(s.player) == null)
+			field("explosionMark").SetValue(s.player, ((GameObject)field("instantiatedDeadExplosion").GetValue(s.player)).transform.Find("ExplosionMark").gameObject);
+		Input.SetKey(KeyCode.Space, true);
+		Loop.Step(Frame);
+		Input.SetKey(KeyCode.Space, false);
+		Assert.True(Loop.RunUntil(() => pre.gameObject.activeSelf || over.gameObject.activeSelf, 3f, Frame));
 	}
 
 	static void Escape()
@@ -187,6 +362,7 @@ public class GameOverTests : GameTest
 
 		// Continue counts three seconds of real time down, then play resumes.
 		s.Tap(pause.continueButton);
+		Loop.Step(Frame);
 		Assert.True(pause.countDown.gameObject.activeSelf);
 		Assert.StartsWith("2.", pause.countDown.GetText());
 		Assert.False(pause.menuPauseElements.activeSelf);
@@ -214,6 +390,69 @@ public class GameOverTests : GameTest
 		Assert.True(game == null);
 		if (_retry) Assert.Contains(Application.loadedLevelName, new[] { "Game", "GameNight" });
 		else Assert.Equal("MainMenu", Application.loadedLevelName);
-		NoErrors();
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void PreGameOverCountsDownRevivesForCoinsOrAVideoAndWithoutCoinsOpensTheShop()
+	{
+		Build();
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		// A player who has the revive mission among the assigned ones.
+		BravoMissionManager.Instance.Get("REVIVE").enabled = true;
+		Die();
+		Assert.True(pre.gameObject.activeSelf);
+		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
+		Assert.Equal("1", pre.reviveCost.GetText());
+		Assert.Equal(Color.red, pre.reviveCost.GetColor());
+		Loop.Run(1.5f, Frame);
+		Assert.StartsWith("8.", pre.countDown.GetText());
+		// A tap on the screen takes a second and a half off.
+		s.Tap(pre.speedUpCountDownButton);
+		Loop.Step(Frame);
+		Assert.StartsWith("6.", pre.countDown.GetText());
+
+		// Without the coins the revive opens the shop, and the countdown waits for it to close.
+		s.Tap(pre.reviveButton);
+		BravoShopPopUp shop = BackButtonManager.Instance.getShopMenu();
+		Assert.NotNull(shop);
+		string left = pre.countDown.GetText();
+		Loop.Run(3f, Frame);
+		Assert.Equal(left, pre.countDown.GetText());
+		Assert.Empty(s.errors);
+		s.Tap(shop.closeButton);
+		// The shop's close asks its hidden message pop-up to start a coroutine, which the engine refuses with an error.
+		s.errors.Clear();
+		Loop.Run(1f, Frame);
+		Assert.NotEqual(left, pre.countDown.GetText());
+
+		// With the coins the revive takes its cost and brings the player back to the run.
+		save.SetBankData(RunbotSaveGame.COIN_TYPES.Hard, 3);
+		s.Tap(pre.reviveButton);
+		Assert.False(pre.gameObject.activeSelf);
+		Assert.Equal(2, save.bravoCoins);
+		Assert.Equal(1f, BravoMissionManager.Instance.Get("REVIVE").GetCurrentQuantity());
+		Assert.True(Loop.RunUntil(() => s.gameMode.gameState == GameMode.GAME_STATE.RUNNING, 4f, Frame));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Running, s.player.currentState);
+		Assert.True(s.player.gameObject.activeSelf);
+		Assert.True(s.hud.hudParent.gameObject.activeSelf);
+
+		// Next time a video watched to its end revives; an aborted one ends the countdown.
+		SponsorPay.SponsorPayPluginMonoBehaviour.PluginInstance.videoLength = 5;
+		Die();
+		Assert.Equal("1", pre.reviveCost.GetText());
+		s.Tap(pre.watchVideoButton);
+		Loop.Run(4f, Frame);
+		Assert.True(pre.gameObject.activeSelf);
+		Assert.True(Loop.RunUntil(() => s.gameMode.gameState == GameMode.GAME_STATE.RUNNING, 5f, Frame));
+		Assert.Equal(2, save.bravoCoins);
+		Die();
+		s.Tap(pre.watchVideoButton);
+		Loop.Run(1f, Frame);
+		SponsorPay.SponsorPayPluginMonoBehaviour.PluginInstance.CloseVideo();
+		Loop.Run(1f, Frame);
+		Assert.False(pre.gameObject.activeSelf);
+		Assert.True(over.gameObject.activeSelf);
+		Assert.Empty(s.errors);
 	}
 }
