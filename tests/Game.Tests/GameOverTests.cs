@@ -111,7 +111,6 @@ public class GameOverTests : GameTest
 	static ScrollList List(Component _parent, Camera _camera)
 	{
 		ScrollList list = Add<ScrollList>("List", _parent);
-		list.gameObject.AddComponent<BoxCollider>();
 		list.inputCamera = _camera;
 		list.scrollableRoot = Child("Root", list).transform;
 		list.upperLimit = Child("Upper", list).transform;
@@ -180,7 +179,7 @@ public class GameOverTests : GameTest
 		pre.reviveButton = Button("Revive", pre, -4, -4);
 		pre.watchVideoButton = Button("WatchVideo", pre, 4, -4);
 		pre.speedUpCountDownButton = Add<MeshButton>("SpeedUp", pre, 0, 6);
-		pre.speedUpCountDownButton.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+		pre.speedUpCountDownButton.GetComponent<BoxCollider>().size = new Vector3(2, 2, 1);
 		pre.reviveCost = Text("ReviveCost", pre);
 		pre.tips = Text("Tips", pre);
 		pre.noVideoAvailable = Child("NoVideo", pre);
@@ -453,6 +452,148 @@ public class GameOverTests : GameTest
 		Loop.Run(1f, Frame);
 		Assert.False(pre.gameObject.activeSelf);
 		Assert.True(over.gameObject.activeSelf);
+		Assert.Empty(s.errors);
+	}
+
+	static void Near(Vector3 _expected, Vector3 _actual)
+	{
+		Assert.True((_expected - _actual).magnitude < 0.01f, _expected + " != " + _actual);
+	}
+
+	/// <summary>The pair of panels on show: the left one and the right one in their places.</summary>
+	void Showing(int _left)
+	{
+		Near(over.leftSide.position, over.gameOverPanels[_left].transform.position);
+		Near(over.rightSide.position, over.gameOverPanels[_left + 1].transform.position);
+	}
+
+	static string[] Rows(GameOverPanel _panel)
+	{
+		return _panel.GetComponentInChildren<ScrollList>().scrollableElements.Select(e => e.GetComponent<RunbotShopItem>().upgradeType.ToString()).ToArray();
+	}
+
+	/// <summary>A run that picks up the batteries of its first modules, crosses rank 2 and ends when the pre-game-over runs out.</summary>
+	void RunToGameOver()
+	{
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		save.playerExperience = Blackboard.Instance.experienceModule.GetLevelExp(2) - 1;
+		save.SetBankData(RunbotSaveGame.COIN_TYPES.Soft, 300);
+		save.onSalePrices["DefenseAutoShield"] = 0.5f;
+		Build();
+		foreach (PowerItem item in Object.FindObjectsOfType<PowerItem>()) item.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Run(2f, Frame);
+		Die();
+		Assert.True(Loop.RunUntil(() => over.gameObject.activeSelf, 11f, Frame));
+	}
+
+	[Fact]
+	public void GameOverCountsTheScoresUpShowsTheRankWindowAndItsPanelsInPairs()
+	{
+		RunToGameOver();
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		int batteries = s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Total);
+		Assert.True(batteries > 0);
+		Assert.False(pre.gameObject.activeSelf);
+		Assert.False(over.backButton.gameObject.activeSelf || over.customizeButton.gameObject.activeSelf || over.exitButton.gameObject.activeSelf);
+		Loop.Run(0.5f, Frame);
+		Showing(0);
+
+		// The count reaches rank 2: the rank window shows the upgrades it unlocks, page by page.
+		GameOverScoresPanel scores = (GameOverScoresPanel)over.gameOverPanels[0];
+		NewRankWindow rank = s.hud.rankReatchedUpgradeAvailible;
+		Assert.True(Loop.RunUntil(() => rank.gameObject.activeSelf, 10f, Frame));
+		Assert.False(scores.gameObject.activeSelf);
+		Assert.Equal((300 + batteries).ToString(), scores.creditsValue.GetText());
+		Assert.Equal("2", scores.playerRank.GetText());
+		Assert.Equal("Rank 2 reached!", rank.windowTitle.GetText());
+		RunbotShopItem unlocked = rank.GetComponent<RunbotShopItem>();
+		Assert.Equal(RunbotSaveGame.ROBOT_UPGRADES.EnergyBateryCells, unlocked.upgradeType);
+		Assert.Equal("Next", rank.closeButtonText.GetText());
+		s.Tap(rank.closeButton);
+		Assert.Equal(RunbotSaveGame.ROBOT_UPGRADES.SystemsJetpack, unlocked.upgradeType);
+		Assert.Equal("Continue", rank.closeButtonText.GetText());
+		s.Tap(rank.closeButton);
+		Assert.False(rank.gameObject.activeSelf);
+		Assert.True(scores.gameObject.activeSelf);
+		Assert.True(Loop.RunUntil(() => scores.highScoreTitle.GetText() == "New high score!", 10f, Frame));
+		Assert.Equal(s.gameMode.GetDistance().ToString(), scores.highScoreValue.GetText());
+		Assert.Equal(s.gameMode.GetDistance(), save.bestRecord);
+
+		// Watching the video pays the run's batteries once more.
+		GameOverWatchVideoPanel video = (GameOverWatchVideoPanel)over.gameOverPanels[1];
+		Assert.Equal(batteries + " x 2 = ", video.earnedBatteries.text);
+		SponsorPay.SponsorPayPluginMonoBehaviour.PluginInstance.videoLength = 1;
+		s.Tap(video.watchVideoButton);
+		Loop.Run(1.5f, Frame);
+		Assert.Equal(300 + 2 * batteries, save.batteryCells);
+		Assert.False(video.watchVideoButton.Enable);
+
+		// Next shows the missions and the leaderboard, and back (or the back key) the scores again.
+		s.Tap(over.nextButton);
+		Loop.Run(0.5f, Frame);
+		Showing(2);
+		Assert.True(over.backButton.gameObject.activeSelf);
+		GameOverMissionsPanel missions = (GameOverMissionsPanel)over.gameOverPanels[2];
+		Assert.Equal("2 - MissionsPanel", missions.name);
+		Assert.True(missions.title.gameObject.activeSelf);
+		Assert.NotEqual("", missions.missionRows[0].missionDescriptionText.GetText());
+		GameOverLeaderboardPanel leaderboard = (GameOverLeaderboardPanel)over.gameOverPanels[3];
+		Assert.Contains(s.gameMode.GetDistance().ToString(), leaderboard.postScores.postMessageSetInCode);
+		Escape();
+		Loop.Run(0.5f, Frame);
+		Showing(0);
+		Assert.False(over.backButton.gameObject.activeSelf);
+
+		// The upgrades that the money buys, those it does not, then the sales; next becomes retry.
+		s.Tap(over.nextButton);
+		s.Tap(over.nextButton);
+		Loop.Run(0.5f, Frame);
+		Showing(4);
+		Assert.Equal(new[] { "EnergyPowerCore", "EnergyBateryCells", "SystemsJetpack" }, Rows(over.gameOverPanels[4]));
+		Assert.Empty(Rows(over.gameOverPanels[5]));
+		Assert.True(((GameOverNoMoneyUpgradesPanel)over.gameOverPanels[5]).noAvailibleUpgrades.gameObject.activeSelf);
+		s.Tap(over.nextButton);
+		Loop.Run(0.5f, Frame);
+		Showing(6);
+		Assert.Equal(new[] { "DefenseAutoShield" }, Rows(over.gameOverPanels[6]));
+		Assert.Equal("Retry", over.nextButton.GetComponentInChildren<BravoText>().GetText());
+		Assert.True(over.customizeButton.gameObject.activeSelf && over.exitButton.gameObject.activeSelf);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheFirstGameOversTutorialFreesOneButtonAtATimeUntilThePowerCoreIsBought()
+	{
+		Build();
+		// The first game: the player is given what the power core's first level costs.
+		Blackboard.Instance.firstTime = true;
+		s.gameMode.powerItemsToAddFirstTime = 300;
+		Die();
+		Assert.True(over.gameObject.activeSelf);
+		Assert.False(pre.gameObject.activeSelf);
+		Loop.Run(1f, Frame);
+		Assert.Equal(over.nextButton.transform, over.tutorialHelper.transform.parent);
+		Assert.True(over.nextButton.collider.enabled);
+		Assert.False(((GameOverWatchVideoPanel)over.gameOverPanels[1]).watchVideoButton.collider.enabled);
+		s.Tap(over.nextButton);
+		Loop.Run(0.5f, Frame);
+		Showing(2);
+		Assert.True(over.nextButton.collider.enabled);
+		Assert.False(over.backButton.collider.enabled);
+		s.Tap(over.backButton);
+		s.Tap(over.nextButton);
+		Loop.Run(0.5f, Frame);
+		Showing(4);
+
+		// At the upgrades only the power core's buy button is free: buying it ends the tutorial.
+		RunbotShopItem core = GameObject.Find("EnergyPowerCore").GetComponent<RunbotShopItem>();
+		Assert.Equal(core.buyButton.transform, over.tutorialHelper.transform.parent);
+		Assert.False(over.nextButton.collider.enabled);
+		s.Tap(core.buyButton);
+		Assert.Equal(1, Blackboard.Instance.saveData.GetUpgradeLevel(RunbotSaveGame.ROBOT_UPGRADES.EnergyPowerCore));
+		Assert.False(Blackboard.Instance.firstTime);
+		Assert.False(over.tutorialHelper.activeSelf);
+		Assert.True(over.nextButton.collider.enabled && over.backButton.collider.enabled);
 		Assert.Empty(s.errors);
 	}
 }
