@@ -5,11 +5,21 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class GameOverTests : GameTest
+public class GameOverTests : GameTest, System.IDisposable
 {
+	readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 	RunScene s;
 	PreGameOver pre;
 	GameOverHud over;
+
+	/// <summary>The sign-in and the menu's choice are kept in statics: as at a fresh start for the next test.</summary>
+	public new void Dispose()
+	{
+		Application.RegisterLogCallback(null);
+		base.Dispose();
+		FacebookTests.SignedOut.Forget();
+		MainMenu.goDirectlyToCustomize = false;
+	}
 
 	#region Scene
 	static GameObject Child(string _name, Component _parent, float _x = 0, float _y = 0)
@@ -286,12 +296,16 @@ public class GameOverTests : GameTest
 	{
 		GameHud hud = s.hud;
 		// The kept services that the scene holds.
-		Child("BravoFacebookManager", null).AddComponent<BravoFacebookManager>();
+		FacebookTests.Manager();
 		Child("FyberManager", null).AddComponent<FyberManager>();
 		Child("UpgradesShopManager", null).AddComponent<UpgradesShopManager>();
 		Child("TipsManager", null).AddComponent<TipsManager>().tipDefinitions = new TipsManager.TipDefinition[0];
 		RunbotShop shop = MakeShop();
-		hud.facebookScores = Hidden<FacebookScores>("FacebookScores", hud);
+		FacebookScores scores = hud.facebookScores = Hidden<FacebookScores>("FacebookScores", hud);
+		scores.maxRows = 5;
+		scores.exampleRow = Add<FacebookScoreRow>("Row", scores);
+		scores.userScoreRow = Add<FacebookScoreRow>("PlayerRow", scores);
+		scores.exampleRow.userName = Text("Name", scores.exampleRow);
 
 		// The screens sit in front of the HUD camera, away from the world's colliders.
 		PauseMenu p = hud.pauseMenu;
@@ -310,6 +324,10 @@ public class GameOverTests : GameTest
 	void Build()
 	{
 		s = RunScene.Build();
+		Application.RegisterLogCallback((_text, _trace, _type) => {
+			log.Add(_text);
+			if (_type == LogType.Error || _type == LogType.Exception) s.errors.Add(_text);
+		});
 		MakeScreens();
 		s.StartRun();
 		// The player runs into the first modules.
@@ -382,6 +400,7 @@ public class GameOverTests : GameTest
 		Assert.False(pause.gameObject.activeSelf);
 
 		GameMode game = s.gameMode;
+		Loop.RegisterScene("Game", () => { });
 		s.Tap(s.hud.pauseButton);
 		s.Tap(_retry ? pause.retryButton : pause.exitButton);
 		Assert.True(Time.timeScale > 0.99f);
@@ -472,11 +491,11 @@ public class GameOverTests : GameTest
 		return _panel.GetComponentInChildren<ScrollList>().scrollableElements.Select(e => e.GetComponent<RunbotShopItem>().upgradeType.ToString()).ToArray();
 	}
 
-	/// <summary>A run that picks up the batteries of its first modules, crosses rank 2 and ends when the pre-game-over runs out.</summary>
-	void RunToGameOver()
+	/// <summary>A run that picks up the batteries of its first modules and ends when the pre-game-over runs out.</summary>
+	void RunToGameOver(float _experience)
 	{
 		RunbotSaveGame save = Blackboard.Instance.saveData;
-		save.playerExperience = Blackboard.Instance.experienceModule.GetLevelExp(2) - 1;
+		save.playerExperience = _experience;
 		save.SetBankData(RunbotSaveGame.COIN_TYPES.Soft, 300);
 		save.onSalePrices["DefenseAutoShield"] = 0.5f;
 		Build();
@@ -489,7 +508,7 @@ public class GameOverTests : GameTest
 	[Fact]
 	public void GameOverCountsTheScoresUpShowsTheRankWindowAndItsPanelsInPairs()
 	{
-		RunToGameOver();
+		RunToGameOver(Blackboard.Instance.experienceModule.GetLevelExp(2) - 1);
 		RunbotSaveGame save = Blackboard.Instance.saveData;
 		int batteries = s.gameMode.GetPowerItems(GameMode.COIN_TYPE.Total);
 		Assert.True(batteries > 0);
@@ -594,6 +613,49 @@ public class GameOverTests : GameTest
 		Assert.False(Blackboard.Instance.firstTime);
 		Assert.False(over.tutorialHelper.activeSelf);
 		Assert.True(over.nextButton.collider.enabled && over.backButton.collider.enabled);
+		Assert.Empty(s.errors);
+	}
+
+	[Theory]
+	[InlineData("Retry")]
+	[InlineData("Customize")]
+	[InlineData("Exit")]
+	public void LeavingTheGameOverKeepsTheRunOncePostsTheScoreAddsToTheDayAndAsksForTheInterstitial(string _way)
+	{
+		RunToGameOver(0);
+		RunbotSaveGame save = Blackboard.Instance.saveData;
+		FacebookTests.LogIn();
+		GameMode game = s.gameMode;
+		float distance = game.GetDistance();
+		Assert.True(Loop.RunUntil(() => save.bestRecord > 0, 15f, Frame));
+		for (int i = 0; i < 3; i++) s.Tap(over.nextButton);
+		// The next run's scene is not this test's: it loads empty.
+		Loop.RegisterScene("Game", () => { });
+		s.Tap(_way == "Retry" ? over.nextButton : _way == "Customize" ? over.customizeButton : over.exitButton);
+		Loop.Run(2f, Frame);
+		Assert.True(game == null);
+		if (_way == "Retry") Assert.Contains(Application.loadedLevelName, new[] { "Game", "GameNight" });
+		else Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(_way == "Customize", MainMenu.goDirectlyToCustomize);
+		Assert.Equal(distance, save.bestRecord);
+		Assert.Equal(distance, save.currentDayTotalScore);
+		Assert.Single(log, l => l.Contains("GameData:Cells Quantity"));
+		Assert.Contains("[Facebook] postScore " + (int)distance, log);
+		Assert.Contains("[AdsManager.ShowFullScreenAd] OK", log);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void AFirstTimePlayerWhoLeavesIsToppedUpToWhatThePowerCoreCostsAndAskedForNoInterstitial()
+	{
+		Build();
+		Blackboard.Instance.firstTime = true;
+		s.Tap(s.hud.pauseButton);
+		s.Tap(s.hud.pauseMenu.exitButton);
+		Loop.Run(1f, Frame);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(300, Blackboard.Instance.saveData.batteryCells);
+		Assert.DoesNotContain("AdsManager showing ads", log);
 		Assert.Empty(s.errors);
 	}
 }
