@@ -18,12 +18,12 @@ public class RunScene
 	public LifeModule life;
 	public GameHud hud;
 	public Refill refill;
+	public MetersToNextRecord record;
 	public Camera mainCamera, hudCamera;
 	public USSequencer intro1, intro2;
 	public Module startModule, normalModule, hardModule, cornerModule, altitudeModule, finalModule, flyingModule, rareModule;
 	public GameObject powerItem, powerItemX3, powerCore, enemy;
-	public Dictionary<PowerUp.POWERUP_TYPE, PowerUp> powerUps = new Dictionary<PowerUp.POWERUP_TYPE, PowerUp>();
-	/// <summary>The errors and exceptions logged since the scene was built.</summary>
+	/// <summary>The errors and exceptions logged since the scene was built (but the localization's missing texts).</summary>
 	public readonly List<string> errors = new List<string>();
 
 	GameObject root;
@@ -35,7 +35,10 @@ public class RunScene
 		RunScene s = new RunScene();
 		Blackboard.Instance.showTutorial = _tutorial;
 		Blackboard.Instance.firstTime = _tutorial;
-		Application.RegisterLogCallback((text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) s.errors.Add(text); });
+		// The texts that the localization loads are not this scene's data: their absence is no error of the run.
+		Application.RegisterLogCallback((text, trace, type) => {
+			if ((type == LogType.Error || type == LogType.Exception) && !text.Contains("Localization/texts")) s.errors.Add(text);
+		});
 		Loop.RegisterScene("Game", () => {
 			s.root = new GameObject("Scene");
 			s.root.SetActive(false);
@@ -54,6 +57,8 @@ public class RunScene
 	{
 		GameObject go = new GameObject(_name);
 		go.transform.parent = (_parent ?? root).transform;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
 		if (_tag != null) go.tag = _tag;
 		if (_layer != null) go.layer = LayerMask.NameToLayer(_layer);
 		return go;
@@ -115,7 +120,7 @@ public class RunScene
 		box.size = new Vector3(9, 1, 30);
 		if (_transition == ModulesManager.ZONE.NONE || _transition == ModulesManager.ZONE.ROOFS) {
 			GameObject trigger = Child(m, "EnterTrigger", new Vector3(0, 1, 2));
-			trigger.AddComponent<BoxCollider>().size = new Vector3(9, 3, 1);
+			trigger.AddComponent<BoxCollider>().size = new Vector3(9, 2, 1);
 			trigger.AddComponent<ModuleEnterTrigger>();
 		}
 		return m;
@@ -215,7 +220,6 @@ public class RunScene
 				p.type = type;
 				p.pickupParticle = Prefab("PickupParticle" + type, e => e.AddComponent<ParticleSystem>());
 			}).GetComponent<PowerUp>();
-			powerUps[type] = up;
 			ups.Add(up);
 		}
 
@@ -323,7 +327,7 @@ public class RunScene
 	void MakePlayer()
 	{
 		GameObject go = Obj("Player", null, "Player", "Player");
-		go.transform.position = new Vector3(0, 0, 0);
+		go.transform.position = new Vector3(3, 0, 0);
 		go.transform.rotation = Quaternion.Euler(0, 90, 0);
 		go.AddComponent<AudioSource>();
 		life = go.AddComponent<LifeModule>();
@@ -331,7 +335,8 @@ public class RunScene
 		player = go.AddComponent<RunbotPlayer>();
 		input = go.AddComponent<RobotInput>();
 		input.acceleromterSensitiviy = new AnimationCurve(new Keyframe(-1, -1, 1, 1), new Keyframe(1, 1, 1, 1));
-		Weapon(go);
+		Weapon(go).shootPoint = Obj("Gun", go).transform;
+		go.transform.Find("Gun").localPosition = new Vector3(0, 1.5f, 0);
 		MakeCameraTargets(go);
 		Obj("Hips", go);
 		Obj("FlyingRotationHelper", go);
@@ -384,9 +389,10 @@ public class RunScene
 		gameMode = go.AddComponent<GameMode>();
 		gameMode.difficulty = Range(1, 10);
 		gameMode.gamesToDisablePasiveMode = 0;
-		gameMode.multiplierXPInGameIncrease = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+		gameMode.multiplierXPInGameIncrease = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+		gameMode.numberOfMultiplierForMaxValue = 4;
 		gameMode.gameOverScreenDelay = 1;
-		go.AddComponent<PursuitVoices>();
+		go.AddComponent<PursuitVoices>().pursuitAudioClip = new[] { new AudioClip { name = "Pursuit" } };
 		// The intro: the long cut-scene of a first game and the short one, each ending with the
 		// events that hand the camera to the player and start the run.
 		intro1 = Intro("INTRO", 6f);
@@ -479,6 +485,11 @@ public class RunScene
 		hud.pasiveUpArrow = Obj("PasiveUp", parent);
 		hud.pasiveDownArrow = Obj("PasiveDown", parent);
 		hud.refill = refill = MakeRefill(go);
+		GameObject toRecord = Obj("MetersToNextRecord", parent);
+		record = toRecord.AddComponent<MetersToNextRecord>();
+		record.metersTitle = Text<BravoTextMesh>("Title", toRecord);
+		record.metersValue = Text<BravoTextMesh>("Value", toRecord);
+		record.movableNode = toRecord.transform;
 	}
 
 	T Button<T>(string _name, GameObject _parent, Vector3 _local) where T : UIControl
@@ -536,7 +547,7 @@ public class RunScene
 		MakeTutorial();
 	}
 
-	#region Track
+	#region The player's way
 	/// <summary>The player reaches the module's enter (or zone change) trigger, and the engine reports it.</summary>
 	public void Enter(Module _module)
 	{
@@ -545,6 +556,14 @@ public class RunScene
 		player.transform.position = new Vector3(trigger.transform.position.x, _module.transform.position.y, trigger.transform.position.z);
 		trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
 		Loop.Step(Frame);
+	}
+
+	/// <summary>The player touches a pickup lying beside it, as the engine reports it, and the frames run.</summary>
+	public void PickUp(GameObject _item)
+	{
+		_item.transform.position = player.transform.position + player.transform.forward;
+		_item.SendMessage("OnTriggerEnter", player.collider);
+		Loop.Run(0.5f, Frame);
 	}
 	#endregion
 
