@@ -61,7 +61,7 @@ public class GameOverTests : GameTest, System.IDisposable
 		return bar;
 	}
 
-	/// <summary>An object made inactive, as a prefab or a hidden screen of the scene.</summary>
+	/// <summary>An object made inactive: a screen of the scene hidden until opened.</summary>
 	static T Hidden<T>(string _name, Component _parent, float _x = 0, float _y = 0) where T : Component
 	{
 		GameObject go = Child(_name, _parent, _x, _y);
@@ -577,6 +577,11 @@ public class GameOverTests : GameTest, System.IDisposable
 		Assert.Equal(new[] { "DefenseAutoShield" }, Rows(over.gameOverPanels[6]));
 		Assert.Equal("Retry", over.nextButton.GetComponentInChildren<BravoText>().GetText());
 		Assert.True(over.customizeButton.gameObject.activeSelf && over.exitButton.gameObject.activeSelf);
+		// The count has kept the run: leaving keeps it no more.
+		Loop.RegisterScene("Game", () => { });
+		s.Tap(over.nextButton);
+		Loop.Run(1f, Frame);
+		Assert.Single(log, l => l.Contains("GameData:Cells Quantity"));
 		Assert.Empty(s.errors);
 	}
 
@@ -620,15 +625,16 @@ public class GameOverTests : GameTest, System.IDisposable
 	[InlineData("Retry")]
 	[InlineData("Customize")]
 	[InlineData("Exit")]
-	public void LeavingTheGameOverKeepsTheRunOncePostsTheScoreAddsToTheDayAndAsksForTheInterstitial(string _way)
+	public void LeavingTheGameOverKeepsTheRunPostsTheScoreAddsToTheDayAndAsksForTheInterstitial(string _way)
 	{
 		RunToGameOver(0);
 		RunbotSaveGame save = Blackboard.Instance.saveData;
 		FacebookTests.LogIn();
 		GameMode game = s.gameMode;
 		float distance = game.GetDistance();
-		Assert.True(Loop.RunUntil(() => save.bestRecord > 0, 15f, Frame));
+		// The player leaves while the scores still count, before they reach the record.
 		for (int i = 0; i < 3; i++) s.Tap(over.nextButton);
+		Assert.Equal(0f, save.bestRecord);
 		// The next run's scene is not this test's: it loads empty.
 		Loop.RegisterScene("Game", () => { });
 		s.Tap(_way == "Retry" ? over.nextButton : _way == "Customize" ? over.customizeButton : over.exitButton);
@@ -639,7 +645,6 @@ public class GameOverTests : GameTest, System.IDisposable
 		Assert.Equal(_way == "Customize", MainMenu.goDirectlyToCustomize);
 		Assert.Equal(distance, save.bestRecord);
 		Assert.Equal(distance, save.currentDayTotalScore);
-		Assert.Single(log, l => l.Contains("GameData:Cells Quantity"));
 		Assert.Contains("[Facebook] postScore " + (int)distance, log);
 		Assert.Contains("[AdsManager.ShowFullScreenAd] OK", log);
 		Assert.Empty(s.errors);
