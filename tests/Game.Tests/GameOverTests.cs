@@ -338,11 +338,6 @@ public class GameOverTests : GameTest, System.IDisposable
 	/// <summary>The player dies (the HUD's key for it) and the pre-game-over screen comes up.</summary>
 	void Die()
 	{
-		// The test-made explosion prefab is inactive, so its copy was too when the player's Awake looked
-		// for the copy's mark by name: hand the player the mark the engine would have found.
-		System.Func<string, System.Reflection.FieldInfo> field = n => typeof(RunbotPlayer).GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		if (field("explosionMark").GetValue(s.player) == null)
-			field("explosionMark").SetValue(s.player, ((GameObject)field("instantiatedDeadExplosion").GetValue(s.player)).transform.Find("ExplosionMark").gameObject);
 		Input.SetKey(KeyCode.Space, true);
 		Loop.Step(Frame);
 		Input.SetKey(KeyCode.Space, false);
