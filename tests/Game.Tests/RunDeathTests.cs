@@ -553,4 +553,69 @@ public class RunDeathTests : GameTest
 		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
+
+	[Fact]
+	public void TheHelicopterFliesInFiresItsCannonsAttacksFromBehindAndCrashesWhenShotDown()
+	{
+		EnemyObstacle gate = null;
+		Helicopter helicopter = null;
+		RunScene s = Build(false, scene => {
+			RobotLaser(scene);
+			helicopter = Prefab("Helicopter", go => {
+				go.tag = "Enemy";
+				go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+				Helicopter h = go.AddComponent<Helicopter>();
+				h.enemyLifeRange = new MinMax { min = 10, max = 10 };
+				h.enemyDeathExplosion = Effect("HelicopterExplosion").particleSystem;
+				h.delayBetweenShoots = new MinMax { min = 1, max = 1 };
+				WeaponAbstract[] cannons = new WeaponAbstract[3];
+				for (int i = 0; i < 3; i++) {
+					GameObject c = Child(go, "Cannon" + i);
+					c.transform.localPosition = new Vector3(i - 1, -1, 1);
+					cannons[i] = c.AddComponent<LaserWeapon>();
+					cannons[i].bullet = scene.enemy.GetComponent<FlyingEnemy>().weapon.bullet;
+					cannons[i].shootPoint = Child(c, "Muzzle").transform;
+					cannons[i].loadTime = new MinMax { min = 0.5f, max = 0.5f };
+				}
+				h.leftCannon = cannons[0];
+				h.centerCannon = cannons[1];
+				h.rightCannon = cannons[2];
+			}).GetComponent<Helicopter>();
+			return new AbstractTrackElement[] {
+				gate = Prefab("HelicopterGate", go => {
+					go.AddComponent<BoxCollider>();
+					go.AddComponent<EnemyObstacle>().enemyToSpawn = helicopter;
+				}).GetComponent<EnemyObstacle>(),
+			};
+		});
+		s.player.energyLoss = false;
+		RunOn(s);
+		Module module = Place(s, c => { }, c => c.obstacle = gate.gameObject);
+		Transform runner = s.player.transform;
+		runner.position += runner.forward * 4;
+
+		// Through the gate: the helicopter comes in from behind and above, and flies ahead.
+		module.GetComponentInChildren<EnemyObstacle>().gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Helicopter h = Object.FindObjectOfType<Helicopter>();
+		Near(runner.position - runner.forward * 5 + Vector3.up * 5, h.transform.position);
+		Loop.Run(4f, Frame);
+		Assert.True(h.transform.position.x > runner.position.x + 5);
+		// It turns to face the runner and its cannons load and fire, by pairs or alone.
+		Assert.True(Loop.RunUntil(() => h.centerCannon.IsActive() || h.leftCannon.IsActive() || h.rightCannon.IsActive(), 4f, Frame));
+		// After some volleys it swings round to attack from behind, then comes back ahead.
+		Assert.True(Loop.RunUntil(() => h.transform.position.x < runner.position.x - 15, 20f, Frame));
+		Assert.True(Loop.RunUntil(() => h.centerCannon.IsActive() || h.leftCannon.IsActive() || h.rightCannon.IsActive(), 3f, Frame));
+		Assert.True(Loop.RunUntil(() => h.transform.position.x > runner.position.x + 5, 5f, Frame));
+
+		// Shot down once the camera has turned back ahead: the zone is to change at the next
+		// module and the helicopter crashes aside.
+		Loop.Run(2f, Frame);
+		TapOn(h);
+		Assert.Equal((int)s.director.modulesToChangeZone.currentValue - 1, GameDirector.totalModulesToChangeZone);
+		Vector3 shotAt = h.transform.position;
+		Loop.Run(2f, Frame);
+		Assert.True(Mathf.Abs(h.transform.position.z - shotAt.z) > 5 && h.transform.position.x < shotAt.x - 5);
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
 }
