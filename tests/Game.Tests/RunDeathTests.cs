@@ -43,6 +43,31 @@ public class RunDeathTests : GameTest
 		}).GetComponent<BulletAbstract>();
 	}
 
+	/// <summary>A track element of a tutorial preset that calls a step of the tutorial manager.</summary>
+	static DummyAbstractElement Hint(string _step)
+	{
+		return Prefab(_step, go => {
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<TutorialTrigger>().methodName = _step;
+			go.AddComponent<DummyAbstractElement>();
+		}).GetComponent<DummyAbstractElement>();
+	}
+
+	static Preset TutorialPreset(string _name, params GameObject[] _middleLane)
+	{
+		Preset preset = ScriptableObject.CreateInstance<Preset>();
+		preset.Initialize(3, 2, Vector3.forward, _name);
+		for (int i = 0; i < _middleLane.Length; i++) preset.columns[i].cells[1].obstacle = _middleLane[i];
+		return preset;
+	}
+
+	/// <summary>The runner enters the trigger of a track element (its pooled copy's name).</summary>
+	static void Reach(RunScene _s, string _element)
+	{
+		GameObject.Find(_element).SendMessage("OnTriggerEnter", _s.player.collider);
+		Loop.Step(Frame);
+	}
+
 	/// <summary>Starts the run and takes the runner into the module after the first.</summary>
 	static void RunOn(RunScene _s)
 	{
@@ -616,6 +641,142 @@ public class RunDeathTests : GameTest
 		Loop.Run(2f, Frame);
 		Assert.True(Mathf.Abs(h.transform.position.z - shotAt.z) > 5 && h.transform.position.x < shotAt.x - 5);
 		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheFirstRunsTutorialSlowsTimeAtEachHintUntilTheRightActionAndItsEndLetsTheSaveBeWritten()
+	{
+		TutorialManager tutorial = null;
+		RunScene s = Build(true, scene => {
+			RobotLaser(scene);
+			// The hints' animations, the final prompt in its panel, the tap hint's button (off until
+			// a tap on it is awaited).
+			tutorial = scene.player.transform.root.GetComponentsInChildren<TutorialManager>(true)[0];
+			foreach (var hint in new[] { new { go = tutorial.slideTutorial, clip = "AniCirculoTutorial" }, new { go = tutorial.tapTutorial, clip = "AniTutorialTab" },
+				new { go = tutorial.youPlay, clip = "AniTutorialTab" } })
+				hint.go.animation.AddClip(new AnimationClip { name = hint.clip }, hint.clip);
+			GameObject panel = Child(tutorial.gameObject, "YouPlayPanel");
+			panel.SetActive(false);
+			tutorial.youPlay.transform.parent = panel.transform;
+			tutorial.youPlay.SetActive(true);
+			GameObject button = Child(tutorial.tapTutorial, "Button");
+			button.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+			button.AddComponent<MeshButton>();
+			button.collider.enabled = false;
+			// The tutorial's modules: a wall to jump, the shield and a drone to shoot, the flight.
+			GameObject wall = Prefab("TutorialWall", go => {
+				go.AddComponent<BoxCollider>();
+				Obstacle o = go.AddComponent<Obstacle>();
+				o.obstacleType = ActionTypes.OBSTACLES.JumpWithHands;
+				o.passPoint = Child(go, "PassPoint").transform;
+			});
+			GameObject gate = Prefab("TutorialGate", go => { go.AddComponent<BoxCollider>(); go.AddComponent<EnemyObstacle>().enemyToSpawn = scene.enemy.GetComponent<EnemyAbstract>(); });
+			System.Func<string, ActionTypes.OBSTACLES, GameObject> auto = (n, type) => Prefab(n, go => {
+				go.AddComponent<BoxCollider>();
+				Obstacle o = go.AddComponent<Obstacle>();
+				o.obstacleType = type;
+				o.autoPlay = true;
+			});
+			GameObject flyDown = auto("FlyDown", ActionTypes.OBSTACLES.FlyDown), land = auto("Land", ActionTypes.OBSTACLES.Land);
+			DummyAbstractElement up = Hint("TutorialSlideUp"), shield = Hint("TutorialShield");
+			scene.modules.tutorialModules = new[] {
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialJump", up.gameObject, wall) },
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialShield", shield.gameObject, gate) },
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialFly", flyDown, land) },
+			};
+			return new AbstractTrackElement[] { up, shield, wall.GetComponent<Obstacle>(), gate.GetComponent<Obstacle>(), flyDown.GetComponent<Obstacle>(), land.GetComponent<Obstacle>() };
+		});
+		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+		Application.RegisterLogCallback((text, trace, type) => {
+			log.Add(text);
+			if ((type == LogType.Error || type == LogType.Exception) && !text.Contains("Localization/texts")) s.errors.Add(text);
+		});
+		s.StartRun();
+		Assert.Equal(ActionTypes.ACTIONS.IgnoreAll, s.input.singleAvailibleAction);
+		s.Enter(s.startModule);
+
+		// The first hint: time nearly stops and only a swipe up goes on.
+		Reach(s, "TutorialSlideUp0");
+		Reach(s, "TutorialWall0");
+		Assert.True(tutorial.slideTutorial.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Swipe(new Vector2(200, 300), new Vector2(400, 300));
+		Assert.True(tutorial.slideTutorial.activeSelf);
+		s.Swipe(new Vector2(300, 200), new Vector2(300, 400));
+		Assert.False(tutorial.slideTutorial.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(s.controller.anim.GetBool("Jump"));
+
+		// The shield hint shows the shield button and waits for it; a drone comes, and the next
+		// hint waits for a tap on it, which shoots it down.
+		s.Enter(GameObject.Find("TutorialSlideUp0").transform.parent.GetComponent<Module>());
+		Reach(s, "TutorialGate0");
+		Reach(s, "TutorialShield0");
+		Assert.True(tutorial.tapTutorial.activeSelf && s.hud.shield.gameObject.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Assert.Equal(1f, Time.timeScale);
+		FlyingEnemy drone = Object.FindObjectOfType<FlyingEnemy>();
+		Loop.Run(4.5f, Frame);
+		Assert.True(tutorial.tapTutorial.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Tap(tutorial.tapTutorial.GetComponentInChildren<MeshButton>());
+		Assert.False(drone.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Its flight down and its landing end the tutorial: a last prompt waits for a touch.
+		Blackboard.Instance.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.False(File.Exists(Path.Combine(dataPath, "root.json")));
+		s.Enter(GameObject.Find("TutorialShield0").transform.parent.GetComponent<Module>());
+		Reach(s, "FlyDown0");
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Flying, s.player.currentState);
+		Reach(s, "Land0");
+		s.controller.anim.Play("Flying.Landing");
+		Assert.True(Loop.RunUntil(() => s.player.currentState == RunbotPlayer.CHARACTER_STATES.Running, 3f, Frame));
+		Loop.Step(Frame);
+		Assert.True(tutorial.youPlay.activeInHierarchy);
+		Assert.False(Blackboard.Instance.showTutorial);
+		Assert.True(Time.timeScale < 0.001f);
+		Input.SetMouseButton(0, true);
+		Loop.Step(Frame);
+		Input.SetMouseButton(0, false);
+		Assert.False(tutorial.youPlay.activeInHierarchy);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(ActionTypes.ACTIONS.None, s.input.singleAvailibleAction);
+		Assert.True(s.hud.shield.gameObject.activeSelf);
+		Assert.Equal(10f, s.player.robotSpecs.powerConsumption);
+		Assert.Equal(1f, s.life.GetPercentage());
+		Assert.Contains("[Adjust] trackEvent ADJUST_EVENT_TOKEN", log);
+		// Now the save is written.
+		Blackboard.Instance.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.True(File.Exists(Path.Combine(dataPath, "root.json")));
+		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void PassiveHintsOfThePresetShowTheirArrowsWhileTheRunnerIsInTheirTrigger()
+	{
+		PasiveTutorialTrigger hint = null;
+		RunScene s = Build(false, scene => new AbstractTrackElement[] {
+			hint = Prefab("PassiveHint", go => { go.AddComponent<BoxCollider>(); go.AddComponent<PasiveTutorialTrigger>(); }).GetComponent<PasiveTutorialTrigger>() });
+		RunOn(s);
+		// The cells say which way each hint points: both sides, then up.
+		Module module = Place(s, c => { c.obstacle = hint.gameObject; c.SetVectorValue("pasiveTutorialType", new Vector3(1, 0, 1)); }, c => { }, c => { },
+			c => { c.obstacle = hint.gameObject; c.SetVectorValue("pasiveTutorialType", new Vector3(0, 1, 0)); });
+		PasiveTutorialTrigger[] hints = module.GetComponentsInChildren<PasiveTutorialTrigger>();
+		GameObject[] arrows = { s.hud.pasiveLeftArrow, s.hud.pasiveRightArrow, s.hud.pasiveUpArrow, s.hud.pasiveDownArrow };
+		System.Func<bool[]> shown = () => System.Array.ConvertAll(arrows, a => a.activeSelf);
+		hints[0].gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(new[] { true, true, false, false }, shown());
+		hints[0].gameObject.SendMessage("OnTriggerExit", s.player.collider);
+		Assert.Equal(new[] { false, false, false, false }, shown());
+		hints[1].gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(new[] { false, false, true, false }, shown());
 		Assert.Empty(s.errors);
 	}
 }
