@@ -779,4 +779,36 @@ public class RunDeathTests : GameTest
 		Assert.Equal(new[] { false, false, true, false }, shown());
 		Assert.Empty(s.errors);
 	}
+
+	[Fact]
+	public void TheAltitudeModuleHandsItsForceToItsJumpWhichASwipeUpGivesTheRobot()
+	{
+		RunScene s = Build(false, scene => {
+			// The altitude change comes early; its jump obstacle waits at its edge.
+			scene.director.modulesToChangeAltitude = new MinMax { min = 2, max = 2 };
+			AltitudeChangeModule altitude = (AltitudeChangeModule)scene.altitudeModule;
+			altitude.forceForJump = new Vector3(0, 8, 6);
+			GameObject jump = Child(altitude.gameObject, "Jump");
+			jump.transform.localPosition = new Vector3(0, 1, 26);
+			jump.AddComponent<BoxCollider>();
+			jump.AddComponent<AltitudeJumpObstacle>().obstacleType = ActionTypes.OBSTACLES.JumpChangeZone;
+			return new AbstractTrackElement[0];
+		});
+		RunOn(s);
+		for (int i = 0; i < 5 && !(s.director.lastModule is AltitudeChangeModule); i++) s.Enter(s.director.lastModule);
+		AltitudeChangeModule module = (AltitudeChangeModule)s.director.lastModule;
+		s.Enter(module);
+		AltitudeJumpObstacle edge = module.GetComponentInChildren<AltitudeJumpObstacle>();
+		Assert.Equal(module.forceForJump, edge.jumpForce);
+
+		// At the edge, a swipe up: the robot jumps high and, at the top of the jump, the force pushes it.
+		edge.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		s.Swipe(new Vector2(300, 200), new Vector2(300, 400));
+		Assert.True(s.controller.anim.GetBool("JumpHigh"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.OnAction, s.player.currentState);
+		s.controller.anim.Play("JumpUp.JumpUp", 0, 0.9f);
+		Loop.Step(Frame);
+		Near(s.player.transform.TransformDirection(module.forceForJump), s.player.rigidbody.velocity);
+		Assert.Empty(s.errors);
+	}
 }
