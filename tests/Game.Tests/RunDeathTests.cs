@@ -3,13 +3,9 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class RunDeathTests : GameTest
 {
-	readonly ITestOutputHelper output;
-	public RunDeathTests(ITestOutputHelper _output) { output = _output; }
-
 	#region Helpers
 	static void Near(Vector3 _expected, Vector3 _actual)
 	{
@@ -106,20 +102,18 @@ public class RunDeathTests : GameTest
 	}
 
 	/// <summary>An obstacle of the current module, _ahead of the runner, with its destroy and ray effects.</summary>
-	static T Obstacle<T>(RunScene _s, string _name, float _ahead, System.Action<T> _setUp = null) where T : Obstacle
+	static Obstacle Obstacle(RunScene _s, string _name, float _ahead, System.Action<Obstacle> _setUp = null)
 	{
 		return Make(_name, go => {
 			go.transform.parent = _s.director.currentModule.transform;
 			go.transform.position = _s.player.transform.position + _s.player.transform.forward * _ahead;
 			go.AddComponent<BoxCollider>();
-			T o = go.AddComponent<T>();
+			Obstacle o = go.AddComponent<Obstacle>();
 			o.onDestroyParticles = Effect(_name + "Explosion");
 			o.rayParticles = Effect(_name + "Ray");
 			if (_setUp != null) _setUp(o);
-		}).GetComponent<T>();
+		}).GetComponent<Obstacle>();
 	}
-
-	static Obstacle Obstacle(RunScene _s, string _name, float _ahead, System.Action<Obstacle> _setUp) { return Obstacle<Obstacle>(_s, _name, _ahead, _setUp); }
 
 	/// <summary>The runner reaches the obstacle's trigger and then runs into it, as the engine reports.</summary>
 	static void Touch(RunScene _s, Component _obstacle)
@@ -276,7 +270,6 @@ public class RunDeathTests : GameTest
 		Assert.True(s.hud.preGameOver.gameObject.activeSelf);
 		Assert.False(s.hud.hudParent.gameObject.activeSelf);
 		Assert.StartsWith("9.", s.hud.preGameOver.countDown.GetText());
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -294,13 +287,13 @@ public class RunDeathTests : GameTest
 		float life = s.life.GetLife();
 
 		// A wall that breaks on contact: the reactive armor takes the first one, the second hurts.
-		Obstacle wall = Obstacle<Obstacle>(s, "Wall", 3);
+		Obstacle wall = Obstacle(s, "Wall", 3);
 		Touch(s, wall);
 		Assert.False(wall.gameObject.activeSelf);
 		Assert.Equal(life, s.life.GetLife());
 		Assert.Equal(0, s.player.robotSpecs.currentAutoArmorCharges);
 		Assert.Equal(0, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor));
-		Touch(s, Obstacle<Obstacle>(s, "Wall2", 3));
+		Touch(s, Obstacle(s, "Wall2", 3));
 		float hit = s.player.robotSpecs.energyLossOnObstacleHit.currentValue;
 		Assert.Equal(life - hit, s.life.GetLife());
 		Assert.Equal(hit, Mission("TAKE_ACUCUMALTED_DAMAGE"));
@@ -334,12 +327,11 @@ public class RunDeathTests : GameTest
 		Touch(s, Obstacle(s, "Block", 3, o => o.isDestroyable = false));
 		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
 		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
 	[Fact]
-	public void APresetPlacesMovingObstaclesAndMinesWhoseBlastHurtsTheRunnerNearbyUnlessTheShieldIsUp()
+	public void APresetPlacesMovingObstaclesAndMinesWhoseBlastHurtsTheRunnerNearbyUnlessTheShieldIsUpAndCanKillHim()
 	{
 		Mine mine = null;
 		AirMine airMine = null;
@@ -416,7 +408,16 @@ public class RunDeathTests : GameTest
 		Loop.Step(Frame);
 		Assert.False(placedAirMine.renderer.enabled);
 		Assert.Equal(life - 11.5f, s.life.GetLife(), 3);
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+
+		// Once the shield is down, the gliding mine's blast takes the runner's last energy: the run is over.
+		Loop.Run(2f, Frame);
+		s.life.SetLife(5, s.player.gameObject);
+		s.player.transform.position = moving.transform.position;
+		moving.transform.Find("MineExplodeTrigger").gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(0f, s.life.GetLife());
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
+		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
 		Assert.Empty(s.errors);
 	}
 
@@ -508,7 +509,6 @@ public class RunDeathTests : GameTest
 		Assert.Equal(life - 7, s.life.GetLife());
 		Assert.True(s.controller.usingIkHands);
 		Assert.Equal(7f, Mission("TAKE_ACUCUMALTED_DAMAGE"));
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -575,7 +575,6 @@ public class RunDeathTests : GameTest
 		TapOn(drone);
 		Assert.False(drone.gameObject.activeSelf);
 		Assert.Equal(1f, Mission("KILL_DRONE"));
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -640,7 +639,6 @@ public class RunDeathTests : GameTest
 		Vector3 shotAt = h.transform.position;
 		Loop.Run(2f, Frame);
 		Assert.True(Mathf.Abs(h.transform.position.z - shotAt.z) > 5 && h.transform.position.x < shotAt.x - 5);
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -752,7 +750,6 @@ public class RunDeathTests : GameTest
 		// Now the save is written.
 		Blackboard.Instance.gameObject.SendMessage("OnApplicationPause", true);
 		Assert.True(File.Exists(Path.Combine(dataPath, "root.json")));
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
