@@ -3,13 +3,9 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class RunDeathTests : GameTest
 {
-	readonly ITestOutputHelper output;
-	public RunDeathTests(ITestOutputHelper _output) { output = _output; }
-
 	#region Helpers
 	static void Near(Vector3 _expected, Vector3 _actual)
 	{
@@ -41,6 +37,31 @@ public class RunDeathTests : GameTest
 			b.activeTime = 0.3f;
 			b.friendly = true;
 		}).GetComponent<BulletAbstract>();
+	}
+
+	/// <summary>A track element of a tutorial preset that calls a step of the tutorial manager.</summary>
+	static DummyAbstractElement Hint(string _step)
+	{
+		return Prefab(_step, go => {
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<TutorialTrigger>().methodName = _step;
+			go.AddComponent<DummyAbstractElement>();
+		}).GetComponent<DummyAbstractElement>();
+	}
+
+	static Preset TutorialPreset(string _name, params GameObject[] _middleLane)
+	{
+		Preset preset = ScriptableObject.CreateInstance<Preset>();
+		preset.Initialize(3, 2, Vector3.forward, _name);
+		for (int i = 0; i < _middleLane.Length; i++) preset.columns[i].cells[1].obstacle = _middleLane[i];
+		return preset;
+	}
+
+	/// <summary>The runner enters the trigger of a track element (its pooled copy's name).</summary>
+	static void Reach(RunScene _s, string _element)
+	{
+		GameObject.Find(_element).SendMessage("OnTriggerEnter", _s.player.collider);
+		Loop.Step(Frame);
 	}
 
 	/// <summary>Starts the run and takes the runner into the module after the first.</summary>
@@ -81,20 +102,18 @@ public class RunDeathTests : GameTest
 	}
 
 	/// <summary>An obstacle of the current module, _ahead of the runner, with its destroy and ray effects.</summary>
-	static T Obstacle<T>(RunScene _s, string _name, float _ahead, System.Action<T> _setUp = null) where T : Obstacle
+	static Obstacle Obstacle(RunScene _s, string _name, float _ahead, System.Action<Obstacle> _setUp = null)
 	{
 		return Make(_name, go => {
 			go.transform.parent = _s.director.currentModule.transform;
 			go.transform.position = _s.player.transform.position + _s.player.transform.forward * _ahead;
 			go.AddComponent<BoxCollider>();
-			T o = go.AddComponent<T>();
+			Obstacle o = go.AddComponent<Obstacle>();
 			o.onDestroyParticles = Effect(_name + "Explosion");
 			o.rayParticles = Effect(_name + "Ray");
 			if (_setUp != null) _setUp(o);
-		}).GetComponent<T>();
+		}).GetComponent<Obstacle>();
 	}
-
-	static Obstacle Obstacle(RunScene _s, string _name, float _ahead, System.Action<Obstacle> _setUp) { return Obstacle<Obstacle>(_s, _name, _ahead, _setUp); }
 
 	/// <summary>The runner reaches the obstacle's trigger and then runs into it, as the engine reports.</summary>
 	static void Touch(RunScene _s, Component _obstacle)
@@ -251,7 +270,6 @@ public class RunDeathTests : GameTest
 		Assert.True(s.hud.preGameOver.gameObject.activeSelf);
 		Assert.False(s.hud.hudParent.gameObject.activeSelf);
 		Assert.StartsWith("9.", s.hud.preGameOver.countDown.GetText());
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -269,13 +287,13 @@ public class RunDeathTests : GameTest
 		float life = s.life.GetLife();
 
 		// A wall that breaks on contact: the reactive armor takes the first one, the second hurts.
-		Obstacle wall = Obstacle<Obstacle>(s, "Wall", 3);
+		Obstacle wall = Obstacle(s, "Wall", 3);
 		Touch(s, wall);
 		Assert.False(wall.gameObject.activeSelf);
 		Assert.Equal(life, s.life.GetLife());
 		Assert.Equal(0, s.player.robotSpecs.currentAutoArmorCharges);
 		Assert.Equal(0, save.GetCharges(RunbotSaveGame.ROBOT_UPGRADES.DefenseReactiveArmor));
-		Touch(s, Obstacle<Obstacle>(s, "Wall2", 3));
+		Touch(s, Obstacle(s, "Wall2", 3));
 		float hit = s.player.robotSpecs.energyLossOnObstacleHit.currentValue;
 		Assert.Equal(life - hit, s.life.GetLife());
 		Assert.Equal(hit, Mission("TAKE_ACUCUMALTED_DAMAGE"));
@@ -309,12 +327,11 @@ public class RunDeathTests : GameTest
 		Touch(s, Obstacle(s, "Block", 3, o => o.isDestroyable = false));
 		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
 		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
 	[Fact]
-	public void APresetPlacesMovingObstaclesAndMinesWhoseBlastHurtsTheRunnerNearbyUnlessTheShieldIsUp()
+	public void APresetPlacesMovingObstaclesAndMinesWhoseBlastHurtsTheRunnerNearbyUnlessTheShieldIsUpAndCanKillHim()
 	{
 		Mine mine = null;
 		AirMine airMine = null;
@@ -391,7 +408,16 @@ public class RunDeathTests : GameTest
 		Loop.Step(Frame);
 		Assert.False(placedAirMine.renderer.enabled);
 		Assert.Equal(life - 11.5f, s.life.GetLife(), 3);
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+
+		// Once the shield is down, the gliding mine's blast takes the runner's last energy: the run is over.
+		Loop.Run(2f, Frame);
+		s.life.SetLife(5, s.player.gameObject);
+		s.player.transform.position = moving.transform.position;
+		moving.transform.Find("MineExplodeTrigger").gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(0f, s.life.GetLife());
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
+		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
 		Assert.Empty(s.errors);
 	}
 
@@ -483,7 +509,6 @@ public class RunDeathTests : GameTest
 		Assert.Equal(life - 7, s.life.GetLife());
 		Assert.True(s.controller.usingIkHands);
 		Assert.Equal(7f, Mission("TAKE_ACUCUMALTED_DAMAGE"));
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
 		Assert.Empty(s.errors);
 	}
 
@@ -550,7 +575,237 @@ public class RunDeathTests : GameTest
 		TapOn(drone);
 		Assert.False(drone.gameObject.activeSelf);
 		Assert.Equal(1f, Mission("KILL_DRONE"));
-		foreach (string e in s.errors) output.WriteLine("ERR " + e);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheHelicopterFliesInFiresItsCannonsAttacksFromBehindAndCrashesWhenShotDown()
+	{
+		EnemyObstacle gate = null;
+		Helicopter helicopter = null;
+		RunScene s = Build(false, scene => {
+			RobotLaser(scene);
+			helicopter = Prefab("Helicopter", go => {
+				go.tag = "Enemy";
+				go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+				Helicopter h = go.AddComponent<Helicopter>();
+				h.enemyLifeRange = new MinMax { min = 10, max = 10 };
+				h.enemyDeathExplosion = Effect("HelicopterExplosion").particleSystem;
+				h.delayBetweenShoots = new MinMax { min = 1, max = 1 };
+				WeaponAbstract[] cannons = new WeaponAbstract[3];
+				for (int i = 0; i < 3; i++) {
+					GameObject c = Child(go, "Cannon" + i);
+					c.transform.localPosition = new Vector3(i - 1, -1, 1);
+					cannons[i] = c.AddComponent<LaserWeapon>();
+					cannons[i].bullet = scene.enemy.GetComponent<FlyingEnemy>().weapon.bullet;
+					cannons[i].shootPoint = Child(c, "Muzzle").transform;
+					cannons[i].loadTime = new MinMax { min = 0.5f, max = 0.5f };
+				}
+				h.leftCannon = cannons[0];
+				h.centerCannon = cannons[1];
+				h.rightCannon = cannons[2];
+			}).GetComponent<Helicopter>();
+			return new AbstractTrackElement[] {
+				gate = Prefab("HelicopterGate", go => {
+					go.AddComponent<BoxCollider>();
+					go.AddComponent<EnemyObstacle>().enemyToSpawn = helicopter;
+				}).GetComponent<EnemyObstacle>(),
+			};
+		});
+		s.player.energyLoss = false;
+		RunOn(s);
+		Module module = Place(s, c => { }, c => c.obstacle = gate.gameObject);
+		Transform runner = s.player.transform;
+		runner.position += runner.forward * 4;
+
+		// Through the gate: the helicopter comes in from behind and above, and flies ahead.
+		module.GetComponentInChildren<EnemyObstacle>().gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Helicopter h = Object.FindObjectOfType<Helicopter>();
+		Near(runner.position - runner.forward * 5 + Vector3.up * 5, h.transform.position);
+		Loop.Run(4f, Frame);
+		Assert.True(h.transform.position.x > runner.position.x + 5);
+		// It turns to face the runner and its cannons load and fire, by pairs or alone.
+		Assert.True(Loop.RunUntil(() => h.centerCannon.IsActive() || h.leftCannon.IsActive() || h.rightCannon.IsActive(), 4f, Frame));
+		// After some volleys it swings round to attack from behind, then comes back ahead.
+		Assert.True(Loop.RunUntil(() => h.transform.position.x < runner.position.x - 15, 20f, Frame));
+		Assert.True(Loop.RunUntil(() => h.centerCannon.IsActive() || h.leftCannon.IsActive() || h.rightCannon.IsActive(), 3f, Frame));
+		Assert.True(Loop.RunUntil(() => h.transform.position.x > runner.position.x + 5, 5f, Frame));
+
+		// Shot down once the camera has turned back ahead: the zone is to change at the next
+		// module and the helicopter crashes aside.
+		Loop.Run(2f, Frame);
+		TapOn(h);
+		Assert.Equal((int)s.director.modulesToChangeZone.currentValue - 1, GameDirector.totalModulesToChangeZone);
+		Vector3 shotAt = h.transform.position;
+		Loop.Run(2f, Frame);
+		Assert.True(Mathf.Abs(h.transform.position.z - shotAt.z) > 5 && h.transform.position.x < shotAt.x - 5);
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheFirstRunsTutorialSlowsTimeAtEachHintUntilTheRightActionAndItsEndLetsTheSaveBeWritten()
+	{
+		TutorialManager tutorial = null;
+		RunScene s = Build(true, scene => {
+			RobotLaser(scene);
+			// The hints' animations, the final prompt in its panel, the tap hint's button (off until
+			// a tap on it is awaited).
+			tutorial = scene.player.transform.root.GetComponentsInChildren<TutorialManager>(true)[0];
+			foreach (var hint in new[] { new { go = tutorial.slideTutorial, clip = "AniCirculoTutorial" }, new { go = tutorial.tapTutorial, clip = "AniTutorialTab" },
+				new { go = tutorial.youPlay, clip = "AniTutorialTab" } })
+				hint.go.animation.AddClip(new AnimationClip { name = hint.clip }, hint.clip);
+			GameObject panel = Child(tutorial.gameObject, "YouPlayPanel");
+			panel.SetActive(false);
+			tutorial.youPlay.transform.parent = panel.transform;
+			tutorial.youPlay.SetActive(true);
+			GameObject button = Child(tutorial.tapTutorial, "Button");
+			button.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+			button.AddComponent<MeshButton>();
+			button.collider.enabled = false;
+			// The tutorial's modules: a wall to jump, the shield and a drone to shoot, the flight.
+			GameObject wall = Prefab("TutorialWall", go => {
+				go.AddComponent<BoxCollider>();
+				Obstacle o = go.AddComponent<Obstacle>();
+				o.obstacleType = ActionTypes.OBSTACLES.JumpWithHands;
+				o.passPoint = Child(go, "PassPoint").transform;
+			});
+			GameObject gate = Prefab("TutorialGate", go => { go.AddComponent<BoxCollider>(); go.AddComponent<EnemyObstacle>().enemyToSpawn = scene.enemy.GetComponent<EnemyAbstract>(); });
+			System.Func<string, ActionTypes.OBSTACLES, GameObject> auto = (n, type) => Prefab(n, go => {
+				go.AddComponent<BoxCollider>();
+				Obstacle o = go.AddComponent<Obstacle>();
+				o.obstacleType = type;
+				o.autoPlay = true;
+			});
+			GameObject flyDown = auto("FlyDown", ActionTypes.OBSTACLES.FlyDown), land = auto("Land", ActionTypes.OBSTACLES.Land);
+			DummyAbstractElement up = Hint("TutorialSlideUp"), shield = Hint("TutorialShield");
+			scene.modules.tutorialModules = new[] {
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialJump", up.gameObject, wall) },
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialShield", shield.gameObject, gate) },
+				new ModulesManager.TutorialEntry { module = scene.normalModule, preset = TutorialPreset("TutorialFly", flyDown, land) },
+			};
+			return new AbstractTrackElement[] { up, shield, wall.GetComponent<Obstacle>(), gate.GetComponent<Obstacle>(), flyDown.GetComponent<Obstacle>(), land.GetComponent<Obstacle>() };
+		});
+		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+		Application.RegisterLogCallback((text, trace, type) => {
+			log.Add(text);
+			if ((type == LogType.Error || type == LogType.Exception) && !text.Contains("Localization/texts")) s.errors.Add(text);
+		});
+		s.StartRun();
+		Assert.Equal(ActionTypes.ACTIONS.IgnoreAll, s.input.singleAvailibleAction);
+		s.Enter(s.startModule);
+
+		// The first hint: time nearly stops and only a swipe up goes on.
+		Reach(s, "TutorialSlideUp0");
+		Reach(s, "TutorialWall0");
+		Assert.True(tutorial.slideTutorial.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Swipe(new Vector2(200, 300), new Vector2(400, 300));
+		Assert.True(tutorial.slideTutorial.activeSelf);
+		s.Swipe(new Vector2(300, 200), new Vector2(300, 400));
+		Assert.False(tutorial.slideTutorial.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(s.controller.anim.GetBool("Jump"));
+
+		// The shield hint shows the shield button and waits for it; a drone comes, and the next
+		// hint waits for a tap on it, which shoots it down.
+		s.Enter(GameObject.Find("TutorialSlideUp0").transform.parent.GetComponent<Module>());
+		Reach(s, "TutorialGate0");
+		Reach(s, "TutorialShield0");
+		Assert.True(tutorial.tapTutorial.activeSelf && s.hud.shield.gameObject.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Tap(s.hud.shield);
+		Assert.True(s.player.IsShieldEnabled());
+		Assert.Equal(1f, Time.timeScale);
+		FlyingEnemy drone = Object.FindObjectOfType<FlyingEnemy>();
+		Loop.Run(4.5f, Frame);
+		Assert.True(tutorial.tapTutorial.activeSelf);
+		Assert.True(Time.timeScale < 0.001f);
+		s.Tap(tutorial.tapTutorial.GetComponentInChildren<MeshButton>());
+		Assert.False(drone.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Its flight down and its landing end the tutorial: a last prompt waits for a touch.
+		Blackboard.Instance.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.False(File.Exists(Path.Combine(dataPath, "root.json")));
+		s.Enter(GameObject.Find("TutorialShield0").transform.parent.GetComponent<Module>());
+		Reach(s, "FlyDown0");
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Flying, s.player.currentState);
+		Reach(s, "Land0");
+		s.controller.anim.Play("Flying.Landing");
+		Assert.True(Loop.RunUntil(() => s.player.currentState == RunbotPlayer.CHARACTER_STATES.Running, 3f, Frame));
+		Loop.Step(Frame);
+		Assert.True(tutorial.youPlay.activeInHierarchy);
+		Assert.False(Blackboard.Instance.showTutorial);
+		Assert.True(Time.timeScale < 0.001f);
+		Input.SetMouseButton(0, true);
+		Loop.Step(Frame);
+		Input.SetMouseButton(0, false);
+		Assert.False(tutorial.youPlay.activeInHierarchy);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(ActionTypes.ACTIONS.None, s.input.singleAvailibleAction);
+		Assert.True(s.hud.shield.gameObject.activeSelf);
+		Assert.Equal(10f, s.player.robotSpecs.powerConsumption);
+		Assert.Equal(1f, s.life.GetPercentage());
+		Assert.Contains("[Adjust] trackEvent ADJUST_EVENT_TOKEN", log);
+		// Now the save is written.
+		Blackboard.Instance.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.True(File.Exists(Path.Combine(dataPath, "root.json")));
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void PassiveHintsOfThePresetShowTheirArrowsWhileTheRunnerIsInTheirTrigger()
+	{
+		PasiveTutorialTrigger hint = null;
+		RunScene s = Build(false, scene => new AbstractTrackElement[] {
+			hint = Prefab("PassiveHint", go => { go.AddComponent<BoxCollider>(); go.AddComponent<PasiveTutorialTrigger>(); }).GetComponent<PasiveTutorialTrigger>() });
+		RunOn(s);
+		// The cells say which way each hint points: both sides, then up.
+		Module module = Place(s, c => { c.obstacle = hint.gameObject; c.SetVectorValue("pasiveTutorialType", new Vector3(1, 0, 1)); }, c => { }, c => { },
+			c => { c.obstacle = hint.gameObject; c.SetVectorValue("pasiveTutorialType", new Vector3(0, 1, 0)); });
+		PasiveTutorialTrigger[] hints = module.GetComponentsInChildren<PasiveTutorialTrigger>();
+		GameObject[] arrows = { s.hud.pasiveLeftArrow, s.hud.pasiveRightArrow, s.hud.pasiveUpArrow, s.hud.pasiveDownArrow };
+		System.Func<bool[]> shown = () => System.Array.ConvertAll(arrows, a => a.activeSelf);
+		hints[0].gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(new[] { true, true, false, false }, shown());
+		hints[0].gameObject.SendMessage("OnTriggerExit", s.player.collider);
+		Assert.Equal(new[] { false, false, false, false }, shown());
+		hints[1].gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		Loop.Step(Frame);
+		Assert.Equal(new[] { false, false, true, false }, shown());
+		Assert.Empty(s.errors);
+	}
+
+	[Fact]
+	public void TheAltitudeModuleHandsItsForceToItsJumpWhichASwipeUpGivesTheRobot()
+	{
+		RunScene s = Build(false, scene => {
+			// The altitude change comes early; its jump obstacle waits at its edge.
+			scene.director.modulesToChangeAltitude = new MinMax { min = 2, max = 2 };
+			AltitudeChangeModule altitude = (AltitudeChangeModule)scene.altitudeModule;
+			altitude.forceForJump = new Vector3(0, 8, 6);
+			GameObject jump = Child(altitude.gameObject, "Jump");
+			jump.transform.localPosition = new Vector3(0, 1, 26);
+			jump.AddComponent<BoxCollider>();
+			jump.AddComponent<AltitudeJumpObstacle>().obstacleType = ActionTypes.OBSTACLES.JumpChangeZone;
+			return new AbstractTrackElement[0];
+		});
+		RunOn(s);
+		for (int i = 0; i < 5 && !(s.director.lastModule is AltitudeChangeModule); i++) s.Enter(s.director.lastModule);
+		AltitudeChangeModule module = (AltitudeChangeModule)s.director.lastModule;
+		s.Enter(module);
+		AltitudeJumpObstacle edge = module.GetComponentInChildren<AltitudeJumpObstacle>();
+		Assert.Equal(module.forceForJump, edge.jumpForce);
+
+		// At the edge, a swipe up: the robot jumps high and, at the top of the jump, the force pushes it.
+		edge.gameObject.SendMessage("OnTriggerEnter", s.player.collider);
+		s.Swipe(new Vector2(300, 200), new Vector2(300, 400));
+		Assert.True(s.controller.anim.GetBool("JumpHigh"));
+		Assert.Equal(RunbotPlayer.CHARACTER_STATES.OnAction, s.player.currentState);
+		s.controller.anim.Play("JumpUp.JumpUp", 0, 0.9f);
+		Loop.Step(Frame);
+		Near(s.player.transform.TransformDirection(module.forceForJump), s.player.rigidbody.velocity);
 		Assert.Empty(s.errors);
 	}
 }
