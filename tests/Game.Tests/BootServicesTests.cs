@@ -3,9 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -60,28 +58,12 @@ public class BootServicesTests : GameTest
 	#endregion
 
 	#region Server settings
-	/// <summary>A settings server on this machine: serves the file that the config object writes.</summary>
-	static HttpListener Serve(ServerDataSave _settings, string _file, out string _url)
+	/// <summary>The settings server serves the file that the config object writes.</summary>
+	HttpListener Serve(ServerDataSave _settings, out string _url)
 	{
-		new DataStore<ServerDataSave>().StoreAtPath(_settings, _file);
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		_url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		HttpListener listener = new HttpListener();
-		listener.Prefixes.Add(_url);
-		listener.Start();
-		_url += "config.json";
-		Task.Run(async () => {
-			while (listener.IsListening) {
-				HttpListenerContext c;
-				try { c = await listener.GetContextAsync(); } catch (Exception) { return; }
-				byte[] body = File.ReadAllBytes(_file);
-				c.Response.OutputStream.Write(body, 0, body.Length);
-				c.Response.Close();
-			}
-		});
-		return listener;
+		string file = Path.Combine(dataPath, "config.json");
+		new DataStore<ServerDataSave>().StoreAtPath(_settings, file);
+		return Serve(File.ReadAllText(file), out _url);
 	}
 
 	static ServerDataSave Settings(int _version, float _interstitialTime)
@@ -113,7 +95,7 @@ public class BootServicesTests : GameTest
 		settings.powerCoresProbabilityMultiplier = 3f;
 		settings.serverExperienceMuliplier = 1.5f;
 		string url;
-		using (HttpListener server = Serve(settings, Path.Combine(dataPath, "config.json"), out url)) {
+		using (HttpListener server = Serve(settings, out url)) {
 			GameObject go = Make("LoadServerData", g => { g.AddComponent<LoadServerData>().serverURL = url; g.AddComponent<AdsManager>(); });
 			bool raised = false;
 			LoadServerData.Instance.onLoadedServerData += () => raised = true;
@@ -136,7 +118,7 @@ public class BootServicesTests : GameTest
 	{
 		new DataStore<ServerDataSave>().Store(Settings(3, 7f), "ServerData");
 		string url;
-		using (HttpListener server = Serve(Settings(2, 5f), Path.Combine(dataPath, "config.json"), out url)) {
+		using (HttpListener server = Serve(Settings(2, 5f), out url)) {
 			StartLoader(url);
 			// An ads manager made on its own reads the settings of the loader elsewhere.
 			Assert.Equal(7f, AdsManager.Instance.timeToPassBetweenFullScreenAds);

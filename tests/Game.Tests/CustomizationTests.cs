@@ -168,12 +168,12 @@ public class CustomizationTests : GameTest
 		Assert.False(Save.IsCustomizationItemBuyed("SolidBlue"));
 
 		Assert.Same(back.customizeMainMenuState, back.Fsm.GetCurrentState());
-		EconomyTests.BackKey();
+		Key(KeyCode.Escape);
 		menu.customizationChanger.gameObject.SendMessage("HitFloor");
 		Assert.Equal(SkinsManager.DEFAULT_MATERIAL, body.sharedMaterial.name);
 		Assert.Null(Save.currentBodySkin);
 		Assert.Equal(new[] { "SubstanceSolidColor" }, Items());
-		EconomyTests.BackKey();
+		Key(KeyCode.Escape);
 		Assert.False(menu.gameObject.activeSelf);
 		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
 	}

@@ -62,13 +62,6 @@ public class EconomyTests : GameTest
 		_control.OnTouchUp(null);
 	}
 
-	internal static void BackKey()
-	{
-		Input.SetKey(KeyCode.Escape, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Escape, false);
-		Loop.Step(Frame);
-	}
 	#endregion
 
 	#region Upgrades
@@ -363,7 +356,7 @@ public class EconomyTests : GameTest
 		Assert.Equal("RESTORING", message.messageText.GetKey());
 		Assert.True(message.gameObject.activeSelf);
 
-		BackKey();
+		Key(KeyCode.Escape);
 		Assert.False(popUp.gameObject.activeSelf);
 		Assert.True(closed);
 		Assert.Same(BackButtonManager.Instance.mainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
@@ -517,7 +510,7 @@ public class EconomyTests : GameTest
 		rewards = DailyRewards();
 		Loop.Step(Frame);
 		Assert.False(rewards.dailyRewardPopUp.activeSelf);
-		BackKey();
+		Key(KeyCode.Escape);
 		Assert.Equal(200, Blackboard.Instance.saveData.batteryCells);
 	}
 	#endregion

@@ -45,11 +45,6 @@ public class FriendMarksTests : GameTest, IDisposable
 		return s;
 	}
 
-	static void Near(Vector3 _expected, Vector3 _actual)
-	{
-		Assert.True((_expected - _actual).magnitude < 1e-3f, "expected " + _expected + ", got " + _actual);
-	}
-
 	[Fact]
 	public void OnceTheRunPassesAFriendsScoreTheMarkShowsTheirPictureTwoUnitsBeforeTheNextModule()
 	{
@@ -88,10 +83,7 @@ public class FriendMarksTests : GameTest, IDisposable
 		FacebookLogingPopupReminder reminder = FacebookTests.Reminder();
 		Assert.True(reminder.Enabled);
 		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
-		Input.SetKey(KeyCode.Escape, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Escape, false);
-		Loop.Step(Frame);
+		Key(KeyCode.Escape);
 		Assert.False(reminder.gameObject.activeSelf);
 		Assert.Same(BackButtonManager.Instance.mainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
 		Assert.Contains("[GameAnalytics] NewEvent Facebook:Reminder:Close", log);

@@ -338,19 +338,10 @@ public class GameOverTests : GameTest, System.IDisposable
 	/// <summary>The player dies (the HUD's key for it) and the pre-game-over screen comes up.</summary>
 	void Die()
 	{
-		Input.SetKey(KeyCode.Space, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Space, false);
+		Key(KeyCode.Space);
 		Assert.True(Loop.RunUntil(() => pre.gameObject.activeSelf || over.gameObject.activeSelf, 3f, Frame));
 	}
 
-	static void Escape()
-	{
-		Input.SetKey(KeyCode.Escape, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Escape, false);
-		Loop.Step(Frame);
-	}
 	#endregion
 
 	[Theory]
@@ -387,9 +378,9 @@ public class GameOverTests : GameTest, System.IDisposable
 		Assert.True(save.totalPlayedSeconds > played + 0.9f);
 
 		// The back key pauses the game, and in the pause continues.
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.True(pause.gameObject.activeSelf && pause.menuPauseElements.activeSelf);
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.True(pause.countDown.gameObject.activeSelf);
 		Loop.Run(3f, Frame);
 		Assert.False(pause.gameObject.activeSelf);
@@ -469,16 +460,11 @@ public class GameOverTests : GameTest, System.IDisposable
 		Assert.Empty(s.errors);
 	}
 
-	static void Near(Vector3 _expected, Vector3 _actual)
-	{
-		Assert.True((_expected - _actual).magnitude < 0.01f, _expected + " != " + _actual);
-	}
-
 	/// <summary>The pair of panels on show: the left one and the right one in their places.</summary>
 	void Showing(int _left)
 	{
-		Near(over.leftSide.position, over.gameOverPanels[_left].transform.position);
-		Near(over.rightSide.position, over.gameOverPanels[_left + 1].transform.position);
+		Near(over.leftSide.position, over.gameOverPanels[_left].transform.position, 0.01f);
+		Near(over.rightSide.position, over.gameOverPanels[_left + 1].transform.position, 0.01f);
 	}
 
 	static string[] Rows(GameOverPanel _panel)
@@ -553,7 +539,7 @@ public class GameOverTests : GameTest, System.IDisposable
 		Assert.NotEqual("", missions.missionRows[0].missionDescriptionText.GetText());
 		GameOverLeaderboardPanel leaderboard = (GameOverLeaderboardPanel)over.gameOverPanels[3];
 		Assert.Contains(s.gameMode.GetDistance().ToString(), leaderboard.postScores.postMessageSetInCode);
-		Escape();
+		Key(KeyCode.Escape);
 		Loop.Run(0.5f, Frame);
 		Showing(0);
 		Assert.False(over.backButton.gameObject.activeSelf);

@@ -329,14 +329,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(0f, menu.playButton.transform.eulerAngles.y, 1);
 	}
 
-	void Escape()
-	{
-		Input.SetKey(KeyCode.Escape, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Escape, false);
-		Loop.Step(Frame);
-	}
-
 	[Fact]
 	public void EscapeLeavesTheOptionsAndOnTheMenuQuitsAtTheSecondPress()
 	{
@@ -344,11 +336,11 @@ public class MainMenuTests : GameTest
 		BackButtonManager back = BackButtonManager.Instance;
 		Tap(menu.optionsButton);
 		Assert.Same(back.optionsMainMenuState, back.Fsm.GetCurrentState());
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.False(Loop.QuitRequested);
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.True(Loop.QuitRequested);
 	}
 
@@ -367,10 +359,10 @@ public class MainMenuTests : GameTest
 		RunbotDailyRewards rewards = EconomyTests.DailyRewards();
 		Assert.Same(back.dailyRewardMainMenuState, back.Fsm.GetCurrentState());
 
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.NotEqual(0, Blackboard.Instance.saveData.batteryCells);
 		Assert.True(rewards.backButton.gameObject.activeSelf);
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.False(rewards.dailyRewardPopUp.activeSelf);
 		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
 
@@ -378,7 +370,7 @@ public class MainMenuTests : GameTest
 		Loop.Run(1.5f, Frame);
 		Assert.True(upgrades.gameObject.activeSelf);
 		Assert.Same(back.upgradesMainMenuState, back.Fsm.GetCurrentState());
-		Escape();
+		Key(KeyCode.Escape);
 		Assert.False(upgrades.gameObject.activeSelf);
 		Assert.Same(back.mainMenuState, back.Fsm.GetCurrentState());
 		Loop.Run(2f, Frame);

@@ -7,11 +7,6 @@ using Xunit;
 public class RunDeathTests : GameTest
 {
 	#region Helpers
-	static void Near(Vector3 _expected, Vector3 _actual)
-	{
-		Assert.True((_expected - _actual).magnitude < 1e-3f, "expected " + _expected + ", got " + _actual);
-	}
-
 	static float Mission(string _id) { return BravoMissionManager.Instance.Get(_id).GetCurrentQuantity(); }
 
 	/// <summary>A finger taps the thing on screen, through the main camera, as the runner aims at it.</summary>

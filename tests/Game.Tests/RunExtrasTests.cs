@@ -9,8 +9,9 @@ public class RunExtrasTests : GameTest
 	[Fact]
 	public void SettingsDownloadedBeforeTheRunSetTheRobotsEnergyFigures()
 	{
-		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = ServicesTests.Serve(
-			"{\"versionNumber\": 2, \"energyLossModifier\": 2, \"energyLossOnObstacleHitMin\": 4, \"energyLossOnObstacleHitMax\": 12, \"serverObstacleHitDifficultyMultiplier\": 3}"));
+		string url;
+		Serve("{\"versionNumber\": 2, \"energyLossModifier\": 2, \"energyLossOnObstacleHitMin\": 4, \"energyLossOnObstacleHitMax\": 12, \"serverObstacleHitDifficultyMultiplier\": 3}", out url);
+		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = url);
 		bool loaded = false;
 		LoadServerData.Instance.onLoadedServerData += () => loaded = true;
 		Assert.True(Loop.RunUntil(() => { Thread.Sleep(5); return loaded; }, 10f, Frame));
@@ -44,9 +45,7 @@ public class RunExtrasTests : GameTest
 		s.Enter(s.startModule);
 		s.player.transform.position += s.player.transform.forward * 40;
 		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Space, true);
-		Loop.Step(Frame);
-		Input.SetKey(KeyCode.Space, false);
+		Key(KeyCode.Space);
 		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
 		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
 		Assert.True(save.fiksuGoodPlayerSended);

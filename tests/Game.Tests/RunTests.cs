@@ -11,11 +11,6 @@ public class RunTests : GameTest
 	readonly ITestOutputHelper output;
 	public RunTests(ITestOutputHelper _output) { output = _output; }
 
-	static void Near(Vector3 _expected, Vector3 _actual)
-	{
-		Assert.True((_expected - _actual).magnitude < 1e-3f, "expected " + _expected + ", got " + _actual);
-	}
-
 	[Fact]
 	public void TheRefillScreenSellsAChargeAndItsPlayButtonStartsTheIntroThatEndsInARun()
 	{

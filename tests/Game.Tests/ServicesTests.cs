@@ -1,9 +1,6 @@
 // Ads, rewarded video, analytics and recording, each through the game's code in front of the service
 // stand-ins; what the services answer comes back by the callbacks the game listens to.
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using com.adjust.sdk;
 using com.gi.adslibrary;
@@ -20,30 +17,12 @@ public class ServicesTests : GameTest
 		Application.RegisterLogCallback((_text, _stack, _type) => log.Add(_text));
 	}
 
-	/// <summary>Serves _body to the next request on a local port; returns its URL.</summary>
-	internal static string Serve(string _body)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		HttpListener http = new HttpListener();
-		http.Prefixes.Add(url);
-		http.Start();
-		http.BeginGetContext(_result => {
-			HttpListenerContext c = http.EndGetContext(_result);
-			byte[] bytes = Encoding.UTF8.GetBytes(_body);
-			c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			c.Response.Close();
-			http.Close();
-		}, null);
-		return url + "server.json";
-	}
-
 	[Fact]
 	public void TheInterstitialIsCachedShownAndDismissedThenWaitsTheServersInterval()
 	{
-		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = Serve("{\"versionNumber\": 2, \"intersitialOpenTime\": 2}"));
+		string url;
+		Serve("{\"versionNumber\": 2, \"intersitialOpenTime\": 2}", out url);
+		Make("ServerData", go => go.AddComponent<LoadServerData>().serverURL = url);
 		AdsManager ads = AdsManager.Instance;
 		Assert.True(Loop.RunUntil(() => { Thread.Sleep(5); return ads.timeToPassBetweenFullScreenAds == 2f; }, 10f, Frame));
 		int shown = 0, dismissed = 0;

@@ -24,14 +24,6 @@ public class ToolsTests : GameTest
 		return d;
 	}
 
-	static void Key(KeyCode _key)
-	{
-		Input.SetKey(_key, true);
-		Loop.Step(Frame);
-		Input.SetKey(_key, false);
-		Loop.Step(Frame);
-	}
-
 	static void Press(string _guiButton)
 	{
 		GUI.Press(_guiButton);
