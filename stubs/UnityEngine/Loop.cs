@@ -144,6 +144,7 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			Input.Reset();
 			Time.Reset();
+			Random.Reset();
 			Application.isEditor = Debug.isDebugBuild = false;
 		}
 

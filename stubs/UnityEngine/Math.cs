@@ -391,6 +391,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random random = new System.Random();
+		/// <summary>A fresh start of the program (Loop.Reset) draws the same numbers each time, so that a run can be repeated.</summary>
+		internal static void Reset() { random = new System.Random(1); }
 		public static float value { get { return (float)random.NextDouble(); } }
 		/// <summary>Float range includes both ends; int range excludes the maximum.</summary>
 		public static float Range(float _min, float _max) { return _min + (float)random.NextDouble() * (_max - _min); }

@@ -56,7 +56,7 @@ public class CustomizationTests : GameTest
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
 			Component owner = _owners.FirstOrDefault(t.IsInstanceOfType);
 			if (owner != null) { f.SetValue(_c, owner); continue; }
-			GameObject go = EconomyTests.Child(f.Name, EconomyTests.Child(f.Name + "Box", _c.transform).transform);
+			GameObject go = Screens.Child(f.Name, Screens.Child(f.Name + "Box", _c.transform).transform);
 			go.transform.position = new Vector3(++placed * 3, 0, 0);
 			if (t == typeof(GameObject)) { f.SetValue(_c, go); continue; }
 			if (t == typeof(BravoText)) { go.AddComponent<TextMesh>(); t = typeof(BravoTextMesh); }
@@ -73,8 +73,8 @@ public class CustomizationTests : GameTest
 		return Make("Robot", go => {
 			go.tag = "Player";
 			Fill(go.AddComponent<ConfigureRobotParts>(), 0);
-			EconomyTests.Child("Body", go.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = (Material)Resources.Load(SkinsManager.DEFAULT_MATERIAL, typeof(Material));
-			EconomyTests.Child("Head", EconomyTests.Child("Spine", go.transform).transform);
+			Screens.Child("Body", go.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = (Material)Resources.Load(SkinsManager.DEFAULT_MATERIAL, typeof(Material));
+			Screens.Child("Head", Screens.Child("Spine", go.transform).transform);
 		}).GetComponentInChildren<SkinnedMeshRenderer>();
 	}
 

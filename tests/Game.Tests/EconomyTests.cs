@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Prime31;
 using UnityEngine;
+using static Screens;
 using Xunit;
 
 public class EconomyTests : GameTest
@@ -30,30 +31,6 @@ public class EconomyTests : GameTest
 		return b.saveData;
 	}
 
-	internal static SpriteBorderButton Button(string _name, Transform _parent)
-	{
-		GameObject go = Child(_name, _parent);
-		go.AddComponent<exSpriteBorder>();
-		go.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(2, 2);
-		go.AddComponent<BoxCollider>();
-		return go.AddComponent<SpriteBorderButton>();
-	}
-
-	internal static BravoTextMesh Text(string _name, Transform _parent)
-	{
-		GameObject go = Child(_name, _parent);
-		go.AddComponent<TextMesh>();
-		go.AddComponent<MeshRenderer>();
-		return go.AddComponent<BravoTextMesh>();
-	}
-
-	internal static GameObject Child(string _name, Transform _parent)
-	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent;
-		return go;
-	}
-
 	/// <summary>A touch down and up on the control, as the InputManager hands them on to a control it can hit.</summary>
 	internal static void Tap(UIControl _control)
 	{
@@ -73,47 +50,6 @@ public class EconomyTests : GameTest
 	static RunbotShopItem[] Rows(ScrollList _list)
 	{
 		return _list.scrollableElements.Select(e => e.GetComponent<RunbotShopItem>()).ToArray();
-	}
-
-	static ScrollList List(GameObject _section, Camera _camera)
-	{
-		GameObject go = Child("List", _section.transform);
-		go.AddComponent<BoxCollider>();
-		ScrollList list = go.AddComponent<ScrollList>();
-		list.inputCamera = _camera;
-		list.scrollableRoot = Child("Root", go.transform).transform;
-		list.upperLimit = Child("Upper", go.transform).transform;
-		list.lowerLimit = Child("Lower", go.transform).transform;
-		list.scrollListLayer = "ScrollList";
-		list.scrollableElements = new GameObject[0];
-		return list;
-	}
-
-	/// <summary>The row the menu copies for each upgrade.</summary>
-	static RunbotShopItem Row(Transform _parent)
-	{
-		GameObject go = Child("UpgradeRow", _parent);
-		Child("BaseColorVariation", go.transform);
-		RunbotShopItem row = go.AddComponent<RunbotShopItem>();
-		Child("Buy", go.transform).AddComponent<BoxCollider>();
-		row.buyButton = go.transform.Find("Buy").gameObject.AddComponent<MeshButton>();
-		row.itemPrice = Text("Price", go.transform);
-		row.oldPriceWhenSale = Text("OldPrice", Child("Sale", go.transform).transform);
-		row.buyText = Text("BuyText", go.transform);
-		row.unlockAtText = Text("UnlockAt", go.transform);
-		row.rankNumber = Text("RankNumber", go.transform);
-		row.itemDescription = Text("Description", go.transform);
-		row.itemTitle = Text("Title", go.transform);
-		row.buttonBuyBorder = Child("Border", go.transform).AddComponent<exSpriteBorder>();
-		row.itemIcon = Child("Icon", go.transform).AddComponent<exSprite>();
-		row.itemIcon.atlas = ScriptableObject.CreateInstance<exAtlas>();
-		row.bateryCellsIcon = Child("BatteryIcon", go.transform);
-		row.bravoCoinsIcon = Child("CoinsIcon", go.transform);
-		row.buyEnableItem = Child("Affordable", go.transform);
-		row.particleEffectOnBuy = Child("BuyParticles", go.transform);
-		row.lockPad = Child("LockPad", go.transform);
-		row.upgradeLevels = Enumerable.Range(0, 6).Select(i => Child("Level" + i, go.transform)).ToArray();
-		return row;
 	}
 
 	/// <summary>The upgrades menu as the main menu scene holds it, with the shop manager it asks.</summary>
@@ -136,9 +72,9 @@ public class EconomyTests : GameTest
 			m.sectionDefense = Child("DefenseSection", t);
 			m.sectionWeapons = Child("WeaponsSection", t);
 			m.sectionSystems = Child("SystemsSection", t);
-			m.energyScrollList = List(m.sectionEnergy, camera);
-			m.defenseScrollList = List(m.sectionDefense, camera);
-			m.systemsScrollList = List(m.sectionSystems, camera);
+			m.energyScrollList = List(m.sectionEnergy.transform, camera);
+			m.defenseScrollList = List(m.sectionDefense.transform, camera);
+			m.systemsScrollList = List(m.sectionSystems.transform, camera);
 			GameObject recharge = Child("RechargePopUp", t);
 			recharge.SetActive(false);
 			RechargeItemPopUp popUp = m.rechargeItemPopUp = recharge.AddComponent<RechargeItemPopUp>();
@@ -155,7 +91,7 @@ public class EconomyTests : GameTest
 			m.particleOnPartMount = Child("MountParticles", t);
 			m.particleOnUpgrade = Child("UpgradeParticles", t);
 			m.particleOnUpgrade.AddComponent<ParticleSystem>();
-			m.referenceItem = Row(t);
+			m.referenceItem = UpgradeRow(t);
 		}).GetComponent<UpgradesMenu>();
 	}
 

@@ -3,6 +3,7 @@
 // holds under its HUD camera, and the kept services the scene holds (Facebook, videos, upgrades).
 using System.Linq;
 using UnityEngine;
+using static Screens;
 using Xunit;
 
 public class GameOverTests : GameTest, System.IDisposable
@@ -22,114 +23,6 @@ public class GameOverTests : GameTest, System.IDisposable
 	}
 
 	#region Scene
-	static GameObject Child(string _name, Component _parent, float _x = 0, float _y = 0)
-	{
-		GameObject go = new GameObject(_name);
-		if (_parent != null) go.transform.parent = _parent.transform;
-		go.transform.localPosition = new Vector3(_x, _y, 0);
-		return go;
-	}
-
-	static T Add<T>(string _name, Component _parent, float _x = 0, float _y = 0) where T : Component
-	{
-		return Child(_name, _parent, _x, _y).AddComponent<T>();
-	}
-
-	static SpriteBorderButton Button(string _name, Component _parent, float _x, float _y)
-	{
-		GameObject go = Child(_name, _parent, _x, _y);
-		go.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(2, 2) { name = _name };
-		go.AddComponent<exSpriteBorder>();
-		go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
-		return go.AddComponent<SpriteBorderButton>();
-	}
-
-	static BravoTextMesh Text(string _name, Component _parent)
-	{
-		GameObject go = Child(_name, _parent);
-		go.AddComponent<MeshRenderer>();
-		go.AddComponent<TextMesh>();
-		return go.AddComponent<BravoTextMesh>();
-	}
-
-	static ExperienceBar Bar(Component _parent)
-	{
-		ExperienceBar bar = Add<ExperienceBar>("Bar", _parent);
-		bar.spriteBorder = Add<exSpriteBorder>("Fill", bar);
-		bar.spriteBorder.width = 100;
-		bar.particleEffect = Add<ParticleSystem>("Particles", bar).transform;
-		return bar;
-	}
-
-	/// <summary>An object made inactive: a screen of the scene hidden until opened.</summary>
-	static T Hidden<T>(string _name, Component _parent, float _x = 0, float _y = 0) where T : Component
-	{
-		GameObject go = Child(_name, _parent, _x, _y);
-		go.SetActive(false);
-		return go.AddComponent<T>();
-	}
-
-	static GameOverMissionsPanel MissionsPanel(Component _parent)
-	{
-		GameOverMissionsPanel p = Hidden<GameOverMissionsPanel>("MissionsPanel", _parent);
-		p.title = Text("Title", p);
-		p.previousMultiplier = Text("Previous", p);
-		p.nextMultiplier = Text("Next", p);
-		p.progressBar = Bar(p);
-		p.missionRows = new MissionsMenuRow[3];
-		for (int i = 0; i < 3; i++) {
-			MissionsMenuRow r = p.missionRows[i] = Add<MissionsMenuRow>("Row" + i, p, 0, -3 * i);
-			r.missionDescriptionText = Text("Description", r);
-			r.skipButton = Button("Skip", r, 5, 0);
-			r.getRewardButton = Button("Reward", r, 7, 0);
-			r.rewardQuantityText = Text("Reward", r);
-			r.skipQuantityText = Text("SkipCost", r);
-			r.batteryIconReward = Child("BatteryIcon", r);
-			r.bravoCoinIconReward = Child("CoinIcon", r);
-			r.progressBar = Bar(r);
-			r.bordersToChangeColor = new exSpriteBorder[0];
-			r.spritesToChangeColor = new exSprite[0];
-			r.completedParticles = Add<ParticleSystem>("Completed", r);
-		}
-		return p;
-	}
-
-	/// <summary>The upgrade row that the panels and the rank window copy or show.</summary>
-	static RunbotShopItem Row(Component _parent, string _name = "UpgradeRow")
-	{
-		RunbotShopItem row = Hidden<RunbotShopItem>(_name, _parent);
-		Child("BaseColorVariation", row);
-		row.buyButton = Child("Buy", row).AddComponent<MeshButton>();
-		row.itemPrice = Text("Price", row);
-		row.oldPriceWhenSale = Text("OldPrice", Child("Sale", row).transform);
-		row.buyText = Text("BuyText", row);
-		row.unlockAtText = Text("UnlockAt", row);
-		row.rankNumber = Text("Rank", row);
-		row.itemDescription = Text("Description", row);
-		row.itemTitle = Text("Title", row);
-		row.buttonBuyBorder = Add<exSpriteBorder>("Border", row);
-		row.itemIcon = Add<exSprite>("Icon", row);
-		row.itemIcon.atlas = ScriptableObject.CreateInstance<exAtlas>();
-		row.bateryCellsIcon = Child("BatteryIcon", row);
-		row.bravoCoinsIcon = Child("CoinIcon", row);
-		row.particleEffectOnBuy = Child("BuyParticles", row);
-		row.lockPad = Child("LockPad", row);
-		row.upgradeLevels = Enumerable.Range(0, 6).Select(i => Child("Level" + i, row)).ToArray();
-		return row;
-	}
-
-	static ScrollList List(Component _parent, Camera _camera)
-	{
-		ScrollList list = Add<ScrollList>("List", _parent);
-		list.inputCamera = _camera;
-		list.scrollableRoot = Child("Root", list).transform;
-		list.upperLimit = Child("Upper", list).transform;
-		list.lowerLimit = Child("Lower", list).transform;
-		list.scrollListLayer = "ScrollList";
-		list.scrollableElements = new GameObject[0];
-		return list;
-	}
-
 	static T Panel<T>(string _name, Component _parent) where T : GameOverPanel
 	{
 		T p = Hidden<T>(_name, _parent);
@@ -141,7 +34,7 @@ public class GameOverTests : GameTest, System.IDisposable
 	T RowsPanel<T>(string _name, Component _parent) where T : GameOverPanel
 	{
 		T p = Panel<T>(_name, _parent);
-		RunbotShopItem row = Row(p);
+		RunbotShopItem row = UpgradeRow(p);
 		row.gameObject.SetActive(true);
 		ScrollList list = List(p, s.hudCamera);
 		CustomSoftClip clip = Add<CustomSoftClip>("Clip", p);
@@ -280,7 +173,7 @@ public class GameOverTests : GameTest, System.IDisposable
 			RowsPanel<GameOverSalesPanel>("SalesPanel", pp), Panel<GameOverHacksPanel>("HacksPanel", pp),
 		};
 		// The rank window shows the upgrade of the rank reached through its own upgrade row.
-		RunbotShopItem rankRow = Row(_hud, "NewRankWindow");
+		RunbotShopItem rankRow = UpgradeRow(_hud, "NewRankWindow");
 		rankRow.transform.localPosition = new Vector3(0, 0, 5);
 		NewRankWindow w = _hud.rankReatchedUpgradeAvailible = rankRow.gameObject.AddComponent<NewRankWindow>();
 		w.windowTitle = Text("Title", Child("TitleBox", w).transform);

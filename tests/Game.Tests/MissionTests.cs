@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Screens;
 using Xunit;
 using static EconomyTests;
 
@@ -20,49 +21,6 @@ public class MissionTests : GameTest
 		BravoMissionsDataModel model = new BravoMissionsDataModel { assignedMissions = _assigned };
 		foreach (var m in _missions) model.missions[m.id] = new BravoMissionsDataModel.MissionData { currentValue = m.value, lockedLevel = m.locked, timesAssigned = 1 };
 		new DataStore<BravoMissionsDataModel>().Store(model, "Missions");
-	}
-
-	static ExperienceBar Bar(Transform _parent)
-	{
-		GameObject go = Child("Bar", _parent);
-		ExperienceBar bar = go.AddComponent<ExperienceBar>();
-		bar.spriteBorder = go.AddComponent<exSpriteBorder>();
-		bar.spriteBorder.width = 100;
-		bar.particleEffect = Child("Sparks", go.transform).transform;
-		bar.particleEffect.gameObject.AddComponent<ParticleSystem>();
-		return bar;
-	}
-
-	static MissionsMenuRow Row(string _name, Transform _parent)
-	{
-		GameObject go = Child(_name, _parent);
-		MissionsMenuRow row = go.AddComponent<MissionsMenuRow>();
-		row.missionDescriptionText = Text("Description", go.transform);
-		row.skipButton = Button("Skip", go.transform);
-		row.getRewardButton = Button("Claim", go.transform);
-		row.rewardQuantityText = Text("Reward", go.transform);
-		row.skipQuantityText = Text("SkipCost", go.transform);
-		row.batteryIconReward = Child("BatteryIcon", go.transform);
-		row.bravoCoinIconReward = Child("CoinIcon", go.transform);
-		row.progressBar = Bar(go.transform);
-		row.completedParticles = Child("Particles", go.transform).AddComponent<ParticleSystem>();
-		row.bordersToChangeColor = new exSpriteBorder[0];
-		row.spritesToChangeColor = new exSprite[0];
-		return row;
-	}
-
-	/// <summary>The missions panel with its three rows, kept hidden until opened.</summary>
-	static GameOverMissionsPanel Panel()
-	{
-		GameObject go = new GameObject("MissionsPanel");
-		go.SetActive(false);
-		GameOverMissionsPanel panel = go.AddComponent<GameOverMissionsPanel>();
-		panel.title = Text("Title", go.transform);
-		panel.missionRows = new[] { Row("Row0", go.transform), Row("Row1", go.transform), Row("Row2", go.transform) };
-		panel.progressBar = Bar(go.transform);
-		panel.previousMultiplier = Text("Previous", go.transform);
-		panel.nextMultiplier = Text("Next", go.transform);
-		return panel;
 	}
 
 	static bool Claimable(MissionsMenuRow _row)
@@ -123,7 +81,7 @@ public class MissionTests : GameTest
 		foreach (string id in missions.GetListByCategory(BravoMission.GLOBAL_DIFFICULTY.BASIC).Select(m => m.missionUniqueId)) missions.SavedData.missions[id].timesAssigned = 9;
 		missions.IncreaseValue("GET_BATTERIES", 50);
 		missions.IncreaseValue("JUMP_OVER_OBSTACLE", 4);
-		GameOverMissionsPanel panel = Panel();
+		GameOverMissionsPanel panel = MissionsPanel(null);
 		panel.Open();
 		Loop.Run(1f, Frame);
 		MissionsMenuRow completed = panel.missionRows[0], inProgress = panel.missionRows[1];
@@ -164,7 +122,7 @@ public class MissionTests : GameTest
 		RunbotSaveGame save = Player(1, 0, 2);
 		BravoMissionManager missions = BravoMissionManager.Instance;
 		foreach (string id in missions.SavedData.missions.Keys.Except(missions.SavedData.assignedMissions)) missions.SavedData.missions[id].timesAssigned = 9;
-		GameOverMissionsPanel panel = Panel();
+		GameOverMissionsPanel panel = MissionsPanel(null);
 		panel.Open();
 		Loop.Run(1f, Frame);
 		MissionsMenuRow row = panel.missionRows[0];
@@ -185,7 +143,7 @@ public class MissionTests : GameTest
 		Player();
 		Make("BackButtonManager", go => go.AddComponent<BackButtonManager>());
 		BravoMissionManager.Instance.InitializeOnPlayStart();
-		GameOverMissionsPanel template = Panel();
+		GameOverMissionsPanel template = MissionsPanel(null);
 		List<string> listed = new List<string>();
 		System.Action<GameOverMissionsPanel> listen = p => { foreach (MissionsMenuRow r in p.missionRows) r.NewMissionAssignedEvent += m => listed.Add(m.missionUniqueId); };
 
