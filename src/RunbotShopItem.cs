@@ -426,13 +426,14 @@ public class RunbotShopItem : MonoBehaviour
 
 		#region Buy with Battery
 		// PurchaseSuccesfull runs before the bank is charged. The bank change event then refreshes
-		// the item, which by then shows the next level.
+		// the item, which by then shows the next level, so the price paid is kept first.
 		if (this.currentBatteryCost > 0 && this.currentBatteryCost <= Blackboard.Instance.saveData.batteryCells)
 		{
+			int paid = this.currentBatteryCost;
 			PurchaseSuccesfull();
-			Blackboard.Instance.saveData.SetBankData (RunbotSaveGame.COIN_TYPES.Soft, -this.currentBatteryCost);
+			Blackboard.Instance.saveData.SetBankData (RunbotSaveGame.COIN_TYPES.Soft, -paid);
 
-			BravoMissionManager.Instance.IncreaseValue("SPEND_BATTERIES_ON_UPGRADES", currentBatteryCost);		
+			BravoMissionManager.Instance.IncreaseValue("SPEND_BATTERIES_ON_UPGRADES", paid);		
 		}
 		#endregion
 		#region Buy with BravoCoins

@@ -142,8 +142,10 @@ public class EconomyTests : GameTest
 	[Fact]
 	public void SalesRanksMoneyRechargesAndPartsFollowTheUpgradeRules()
 	{
-		RunbotSaveGame save = Player(6, 450, 10);
+		RunbotSaveGame save = Player(6, 750, 10);
 		save.onSalePrices["EnergyBateryCells"] = 0.5f;
+		BravoMission spent = BravoMissionManager.Instance.Get("SPEND_BATTERIES_ON_UPGRADES");
+		spent.enabled = true;
 		Shop(new InAppRunbotShopItem[0]);
 		ConfigureRobotParts robot = Make("Robot", go => {
 			go.tag = "Player";
@@ -154,10 +156,14 @@ public class EconomyTests : GameTest
 		Loop.Step(Frame);
 		RunbotShopItem[] energy = Rows(menu.energyScrollList);
 
-		// On sale: shown and charged at the sale price.
+		// On sale: shown and charged at the sale price. The mission counts what was paid, not the next level's 1000.
 		Assert.Equal("150", energy[1].itemPrice.GetText());
 		Tap(energy[1].buyButton);
+		Assert.Equal(600, save.batteryCells);
+		Tap(energy[0].buyButton);
 		Assert.Equal(300, save.batteryCells);
+		Assert.Equal("1000", energy[0].itemPrice.GetText());
+		Assert.Equal(150 + 300, spent.GetAccumulatedQuantity());
 
 		// Above the player's rank: refused.
 		Tap(energy[4].buyButton);
