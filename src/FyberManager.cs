@@ -32,6 +32,12 @@ public class FyberManager : MonoBehaviour {
 
     void OnDestroy() {
         Instance = null;
+        // The plug-in outlives the scene: let go of what Start subscribed, so only the live manager answers.
+        if (sponsorPayPlugin == null) return;
+        sponsorPayPlugin.OnNativeExceptionReceived -= HandleOnNativeExceptionReceived;
+        sponsorPayPlugin.OnBrandEngageRequestResponseReceived -= HandleOnBrandEngageRequestResponseReceived;
+        sponsorPayPlugin.OnBrandEngageRequestErrorReceived -= HandleOnBrandEngageRequestErrorReceived;
+        sponsorPayPlugin.OnBrandEngageResultReceived -= HandleOnBrandEngageResultReceived;
     }
 
 	

@@ -95,6 +95,24 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
+	public void AfterARetryOnlyTheGameScenesNewVideoManagerAnswersAndItsVideoPays()
+	{
+		Loop.RegisterScene("Game", () => new GameObject("FyberManager").AddComponent<FyberManager>().requestCoins = true);
+		Application.LoadLevel("Game");
+		Loop.Step(Frame);
+		Application.LoadLevel("Game");
+		Loop.Step(Frame);
+		SponsorPayPluginMonoBehaviour.PluginInstance.coinsPerVideo = 25;
+		List<double> watched = new List<double>();
+		FyberManager.Instance.OnVideoWatched += _coins => watched.Add(_coins);
+		FyberManager.Instance.WatchVideo();
+		Assert.True(Loop.RunUntil(() => watched.Count > 0, 20f, Frame));
+		Assert.Equal(new double[] { 25 }, watched);
+		Assert.Single(log, l => l == "OFFERS AVAILABLE");
+		Assert.DoesNotContain(log, l => l.Contains("[ERROR]"));
+	}
+
+	[Fact]
 	public void AnalyticsSendDesignEventsWithValuesAndAdjustStartsWithItsSettings()
 	{
 		Blackboard.Instance.saveData.totalPlayedSeconds = 300;
