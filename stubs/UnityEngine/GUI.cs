@@ -1,6 +1,6 @@
 // Engine stand-in: the immediate-mode GUI, text and gizmo types as data holders. Nothing is drawn:
 // an OnGUI pass runs each frame after LateUpdate, the texts it draws are listed in GUI.shown, a
-// button answers true in the pass after the host presses it by its text (GUI.Press), and a
+// button answers true (a toggle flips) in the pass after the host presses it by its text (GUI.Press), and a
 // vertical slider follows the held left mouse button.
 using System;
 using System.Collections.Generic;
@@ -72,7 +72,7 @@ namespace UnityEngine
 		public static bool Button(string _text, params GUILayoutOption[] _options) { return GUI.Draw(_text); }
 		public static void Label(string _text, params GUILayoutOption[] _options) { GUI.Draw(_text); }
 		public static void Label(Texture _image, params GUILayoutOption[] _options) { }
-		public static bool Toggle(bool _value, string _text, params GUILayoutOption[] _options) { return _value; }
+		public static bool Toggle(bool _value, string _text, params GUILayoutOption[] _options) { return GUI.Draw(_text) ? !_value : _value; }
 		public static GUILayoutOption Width(float _width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float _height) { return new GUILayoutOption(); }
 	}

@@ -81,11 +81,13 @@ namespace UnityEngine
 			Loop.QuitRequested = true;
 		}
 		public static void RegisterLogCallback(LogCallback _handler) { logCallback = _handler; }
-		public static void CaptureScreenshot(string _fileName, int _superSize) { CaptureScreenshot(_fileName); }
-		public static void CaptureScreenshot(string _fileName)
+		public static void CaptureScreenshot(string _fileName) { CaptureScreenshot(_fileName, 1); }
+		/// <summary>A blank PNG of the screen's size times _superSize (below 1 counts as 1).</summary>
+		public static void CaptureScreenshot(string _fileName, int _superSize)
 		{
+			int scale = Math.Max(1, _superSize);
 			string path = Path.IsPathRooted(_fileName) ? _fileName : Path.Combine(persistentDataPath, _fileName);
-			File.WriteAllBytes(path, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+			File.WriteAllBytes(path, new Texture2D(Screen.width * scale, Screen.height * scale).EncodeToPNG());
 		}
 	}
 

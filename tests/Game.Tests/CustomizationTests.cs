@@ -317,6 +317,11 @@ public class AssetBundleTesterTests : GameTest
 		Press("Armor3");
 		Loop.Step(Frame);
 		Assert.True(HasArmor(body, "Armor3") && !HasArmor(body, "Armor1"));
+		// In armour mode the next skin dresses the armour and leaves the body as it was.
+		Press("BodyMode");
+		Press("Next: 1");
+		Assert.Equal("SolidBlack", body.transform.parent.Find("Spine/Armor3Spine").renderer.sharedMaterial.name);
+		Assert.Equal("SolidBlue", Worn(body));
 		Press("Reset Body Skin");
 		Assert.Equal(SkinsManager.DEFAULT_MATERIAL, Worn(body));
 		Press("Remove armor");

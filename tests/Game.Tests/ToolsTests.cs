@@ -73,12 +73,12 @@ public class ToolsTests : GameTest
 	}
 
 	[Fact]
-	public void TheScreenshotKeyWritesAScreenSizedPngAndTheOtherKeyTogglesPause()
+	public void TheScreenshotKeyWritesAPngOfTheScreenTimesTheMultiplierAndTheOtherKeyTogglesPause()
 	{
-		Make("Screenshots", go => go.AddComponent<ScreenShotTaker>());
+		Make("Screenshots", go => go.AddComponent<ScreenShotTaker>().resolutionMultiplier = 2);
 		Key(KeyCode.Alpha1);
 		string shot = Assert.Single(Directory.GetFiles(dataPath, "Screenshot*.png"));
-		Assert.Equal(new[] { Screen.width, Screen.height }, PngSize(shot));
+		Assert.Equal(new[] { Screen.width * 2, Screen.height * 2 }, PngSize(shot));
 		Key(KeyCode.Alpha2);
 		Assert.Equal(0f, Time.timeScale);
 		Key(KeyCode.Alpha2);
