@@ -81,7 +81,6 @@ namespace UnityEngine
 			Loop.QuitRequested = true;
 		}
 		public static void RegisterLogCallback(LogCallback _handler) { logCallback = _handler; }
-		public static void CaptureScreenshot(string _fileName) { CaptureScreenshot(_fileName, 1); }
 		/// <summary>A blank PNG of the screen's size times _superSize (below 1 counts as 1).</summary>
 		public static void CaptureScreenshot(string _fileName, int _superSize)
 		{
