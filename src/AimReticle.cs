@@ -69,9 +69,10 @@ public class AimReticle : MonoBehaviour
 		// target throws here.
 		myTransform.position 	= _targetToFollow.position;
 		
+		if (lifeModule != null)
+			lifeModule.OnKilled -= TargetKilled;
 		lifeModule		= targetToFollow.GetComponent<LifeModule>();
-		// Each call adds another subscription; the handler is only removed in OnDisable, for the
-		// last module stored.
+		// The previous module's handler is removed above; the current one is removed in OnDisable.
 		if (lifeModule != null)
 			lifeModule.OnKilled += TargetKilled;
 	}
