@@ -14,7 +14,8 @@ public class AirPlay : MonoBehaviour {
 	/// </summary>
 	void  DualDisplay ()
 	{
-		hudCamera = GameObject.Find ("HudCamera").camera;
+		GameObject hudObject = GameObject.Find ("HudCamera");
+		hudCamera = hudObject != null ? hudObject.camera : null;
 		// With a second display the HUD renders there and the main camera stays on display 0;
 		// otherwise both share the main display.
 		if(hudCamera != null && Display.displays.Length > 1)
@@ -28,7 +29,8 @@ public class AirPlay : MonoBehaviour {
 		else
 		{
 			Display.displays[0].SetRenderingResolution(2048, 1536);
-			hudCamera.SetTargetBuffers(Display.main.colorBuffer, Display.main.depthBuffer);
+			if(hudCamera != null)
+				hudCamera.SetTargetBuffers(Display.main.colorBuffer, Display.main.depthBuffer);
 			Camera.main.SetTargetBuffers(Display.main.colorBuffer, Display.main.depthBuffer);
 		}
 	}
