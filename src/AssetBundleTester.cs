@@ -41,6 +41,12 @@ public class AssetBundleTester : MonoBehaviour {
 			
 	}
 	
+	void OnDestroy()
+	{
+		SkinsManager.Instance.BundleDownloadedEvent -= BundlwDownloaded;
+		SkinsManager.Instance.BundleDownloadedStatusChange -= ProgressHandler;
+	}
+	
 	void Awake()
 	{
 		// Keeps the starting textures; Awake runs before Start, so they are read before any skin
