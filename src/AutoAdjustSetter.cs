@@ -1,5 +1,5 @@
 /*
- * Starts Adjust tracking in Awake from a config built with the Android token plus the sibling
+ * Starts Adjust tracking in Awake from a config built with the platform's token plus the sibling
  * Adjust component's environment, log level and buffering settings; Adjust must be set to start
  * manually so that this call is the one that starts it.
  */
@@ -34,7 +34,11 @@ public class AutoAdjustSetter : MonoBehaviour
 
         // Start configurations.
         var appToken = string.Empty;
+#if UNITY_IPHONE
+        appToken = iosToken;
+#else
         appToken = androidToken;
+#endif
 
         AdjustConfig adjustConfig = new AdjustConfig(appToken, adjust.environment);
 
