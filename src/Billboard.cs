@@ -7,7 +7,7 @@ public class Billboard : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	    // Falls back to the main camera; if there is none then, the billboard stays still.
-	    if (cameraTransform == null) {
+	    if (cameraTransform == null && Camera.main != null) {
             this.cameraTransform = Camera.main.transform;
 	    }
 	    this.myTransform = this.transform;
