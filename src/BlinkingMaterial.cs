@@ -29,6 +29,13 @@ public class BlinkingMaterial : MonoBehaviour {
 		originalColor = myMaterial.color;
 	}
 	
+	void OnDestroy()
+	{
+		if(myMaterial != null){
+			Destroy(myMaterial);
+		}
+	}
+	
 	void Update () 
 	{
 		// A new speed is drawn every frame; the default min and max are equal, which gives a
