@@ -274,10 +274,10 @@ public abstract class BravoCamera : MonoBehaviour {
 			shakeParent.position = originalPositionBeforeShake + Random.insideUnitSphere * shakeIntensity;
 			
 			if(shakeRotation){
-				shakeParent.localRotation = new Quaternion(myTransform.localRotation.x + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
-				                                     	  myTransform.localRotation.y + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
-					                                      myTransform.localRotation.z + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
-					                                      myTransform.localRotation.w + Random.Range(-shakeIntensity, shakeIntensity) * .1f);
+				shakeParent.localRotation = new Quaternion(cameraRotationBeforeShake.x + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
+				                                     	  cameraRotationBeforeShake.y + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
+					                                      cameraRotationBeforeShake.z + Random.Range(-shakeIntensity, shakeIntensity) * .1f,
+					                                      cameraRotationBeforeShake.w + Random.Range(-shakeIntensity, shakeIntensity) * .1f);
 			}
 			
 			shakeIntensity -= shakeDecay;
