@@ -138,8 +138,12 @@ public class BravoFacebookManager : MonoBehaviour {
 			return;
 		}
 		
-		// Each enable adds another subscription, and it is never removed.
+		// Each enable adds a subscription; OnDisable removes it.
 		FacebookManager.sessionOpenedEvent += TestA;
+	}
+	
+	void OnDisable() {
+		FacebookManager.sessionOpenedEvent -= TestA;
 	}
 	
 	private void TestA() {
@@ -219,9 +223,11 @@ public class BravoFacebookManager : MonoBehaviour {
 				
 				if (data.ContainsKey("birthday")) {
 					DateTime birthday = DateTime.Parse(data["birthday"].ToString());
-					// Year difference only, so the age is one too high before this year's
-					// birthday.
+					// Year difference, less one before this year's birthday.
 					int age = DateTime.UtcNow.Year - birthday.Year;
+					if (DateTime.UtcNow.Date < birthday.Date.AddYears(age)) {
+						age--;
+					}
 					BravoAnalytics.Instance.LogGAEvent("Facebook:User:Age", (float)age);
 					BravoAnalytics.Instance.SocialAge(age);
 				}
@@ -247,7 +253,7 @@ public class BravoFacebookManager : MonoBehaviour {
 			this.accesToken = FacebookCombo.getAccessToken();
 			HasAccesToken = !string.IsNullOrEmpty(accesToken);
 			Debug.Log("[FACEBOOK] Access token: " + (HasAccesToken ? "received" : "missing"));
-			if (!string.IsNullOrEmpty(UserId)) {
+			if (HasAccesToken && !string.IsNullOrEmpty(UserId)) {
 				SetAllInfoReady();
 			}
 		}
@@ -267,8 +273,8 @@ public class BravoFacebookManager : MonoBehaviour {
 			Debug.Log("USER LOGOUT");
 		}
 		
-		// Re-subscribes so the next login runs the permission flow again; repeated logouts add
-		// duplicate handlers.
+		// Re-subscribes so the next login runs the permission flow again.
+		FacebookManager.sessionOpenedEvent -= LoginReadPermissionsSucceded;
 		FacebookManager.sessionOpenedEvent += LoginReadPermissionsSucceded;
 		
 		IsLogged = false;
