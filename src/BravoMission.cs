@@ -174,6 +174,9 @@ public class BravoMission : ScriptableObject {
             // reached; the nested call sees the next level and does not unlock again unless that
             // target is already met.
             LockMission(previousDifficulty);
+            if (IsLocked()) {
+                _quantity = currentQuantity;
+            }
 		}
 
         // Non-persistent missions are only written to saved data when they unlock a level.
@@ -270,7 +273,7 @@ public class BravoMission : ScriptableObject {
         if (!isAchievement && GetRewardAt(_difficulty) != null) {
             lockedDifficulty = _difficulty;
 			BravoMissionManager.Instance.SavedData.missions[missionUniqueId].lockedLevel = lockedDifficulty;
-			SetCurrentQuantity(GetTargetQuantity(_difficulty));
+			SetCurrentQuantity(accumulable ? GetTargetQuantity(_difficulty) : GetAccumulatedQuantity(_difficulty) + GetTargetQuantity(_difficulty));
         } else {
             lockedDifficulty = -1;
         }
