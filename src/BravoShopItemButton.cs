@@ -42,7 +42,7 @@ public class BravoShopItemButton : MonoBehaviour {
         if (BravoShop.Instance != null)
         {
             BravoShop.Instance.onPurchaseSuccesfull -= ItemPurchase;
-            GetInstancedShopitem().OnStatusChangeEvent -= ShopitemStatusChange;
+            if (instancedShopitem != null) instancedShopitem.OnStatusChangeEvent -= ShopitemStatusChange;
 
         }
 		
@@ -116,6 +116,8 @@ public class BravoShopItemButton : MonoBehaviour {
 
     public void ChangeIgtem(BravoShopItem _item)
     {
+        if (instancedShopitem != null) instancedShopitem.OnStatusChangeEvent -= ShopitemStatusChange;
+        instancedShopitem = null;
         shopitemTarget = _item;
         Initialize();
     }
