@@ -187,6 +187,8 @@ public abstract class BravoText : MonoBehaviour
 	public void SetKey( string _newKey )
 	{		
 		originalText = _newKey;
+		tags = null;
+		values = null;
 		TranslateText();
 	}
 	
@@ -320,7 +322,7 @@ public abstract class BravoText : MonoBehaviour
 				
 				// Existing line breaks are flattened so the text is rewrapped from scratch each
 				// time.
-				textToCheck = GetText().Replace (System.Environment.NewLine, " ");
+				textToCheck = GetText().Replace (System.Environment.NewLine, " ").Replace ("\n", " ");
 				words = textToCheck.Split ( new char[] {' '});
 				space = " ";
 				
