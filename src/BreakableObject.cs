@@ -27,7 +27,9 @@ public class BreakableObject : MonoBehaviour {
 	/// </summary>
 	void Awake() {
 		breakedObject.SetActive(false);
-		particleEffect.SetActive(false);
+		if (particleEffect != null) {
+			particleEffect.SetActive(false);
+		}
 		lifeModule = GetComponent<LifeModule>();
 
 		if (lifeModule != null) {
@@ -56,6 +58,10 @@ public class BreakableObject : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		normalObject.SetActive(true);
+		breakedObject.SetActive(false);
+		if (particleEffect != null) {
+			particleEffect.SetActive(false);
+		}
 		collider.enabled = true;
 		if (lifeModule != null) {
 			lifeModule.Reset();
