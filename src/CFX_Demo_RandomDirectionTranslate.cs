@@ -13,7 +13,7 @@ public class CFX_Demo_RandomDirectionTranslate : MonoBehaviour {
 	public Vector3 axis = Vector3.forward;
 
 	void Start () {
-		dir = new Vector3 (Random.Range (0f, 360f), Random.Range (0f, 360f), Random.Range (0f, 360f)).normalized;
+		dir = new Vector3 (Random.Range (-360f, 360f), Random.Range (-360f, 360f), Random.Range (-360f, 360f)).normalized;
 		dir.Scale(axis);
 		dir += baseDir;
 	}
