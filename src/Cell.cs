@@ -136,7 +136,7 @@ public class Cell
             bool successAdd = false;
 
             // If not initialized, initialize array values
-            if (floatValues.Length == 0f)
+            if (floatValues == null || floatValues.Length == 0f)
                 floatValues = new CellFloatValues[6];
 
             for (int i = 0; i < floatValues.Length; i++)
@@ -192,13 +192,23 @@ public class Cell
         disabled = _sourceCell.disabled;
         obstacle = _sourceCell.obstacle;
 
-        // CopyTo copies the entry references, not the entries, so both cells share them; a source
-        // longer than the target array throws.
+        // Entries are duplicated so the two cells do not share them; a source longer than the
+        // target array throws.
         if (_sourceCell.vectorValues != null)
+        {
             _sourceCell.vectorValues.CopyTo(vectorValues, 0);
+            for (int i = 0; i < _sourceCell.vectorValues.Length; i++)
+                if (vectorValues[i] != null)
+                    vectorValues[i] = new CellVector3Values { name = vectorValues[i].name, fieldValue = vectorValues[i].fieldValue };
+        }
 
         if (_sourceCell.floatValues != null)
+        {
             _sourceCell.floatValues.CopyTo(floatValues, 0);
+            for (int i = 0; i < _sourceCell.floatValues.Length; i++)
+                if (floatValues[i] != null)
+                    floatValues[i] = new CellFloatValues { name = floatValues[i].name, fieldValue = floatValues[i].fieldValue };
+        }
 
         cellIndex = _sourceCell.cellIndex;
     }
