@@ -54,7 +54,7 @@ public class CloudInfiniteGenerator : MonoBehaviour {
 			Vector3 newPosition = this.transform.position + Random.insideUnitSphere * Random.Range (minJitter, maxJitter);
 			// Halving the sphere to non-negative height keeps every cloud at or above the
 			// generator, on the side they drift toward.
-			newPosition = new Vector3(newPosition.x, Mathf.Abs(newPosition.y) * 0.4f, newPosition.z);
+			newPosition = new Vector3(newPosition.x, myTransform.position.y + Mathf.Abs(newPosition.y - myTransform.position.y) * 0.4f, newPosition.z);
 			// Stacking by index spreads the start heights, e.g. cloud 5 starts 5 units higher, so
 			// they reach maxDistance at different times.
 			newPosition = newPosition + myTransform.up * i;				// Upper cloud
@@ -138,9 +138,9 @@ public class CloudInfiniteGenerator : MonoBehaviour {
 			// Skipped on the first frame after attaching, because there is no previous player
 			// position yet.
 			if(previousPosition != Vector3.zero){
-				// Follows the player's vertical change and pushes the generator forward each
-				// frame; the y term is previous minus current generator height.
-				myTransform.position = myTransform.position + new Vector3(0, (previousPosition - myTransform.position).y, 0)
+				// Follows the player and keeps the generator the same distance ahead of him each
+				// frame.
+				myTransform.position = playerTransform.position
 					+ playerTransform.forward * (maxDistance - 2);
 			}
 
