@@ -71,10 +71,15 @@ public class CoinsQuantityUpdate : MonoBehaviour
 			number = Blackboard.Instance.saveData.bravoCoins;
 		}
 		
-		// Handlers are removed on scene load rather than in OnDisable, so enabling the object
-		// again adds a second subscription.
+		// Handlers are removed on scene load and in OnDisable, so enabling the object again
+		// subscribes only once.
 		Blackboard.Instance.onSceneISGoingToBeLoaded += new Blackboard.SceneISGoingToBeLoaded(UnSubscribe);
 		GetComponent<BravoText>().SetText(number.ToString());
+	}
+	
+	private void OnDisable()
+	{
+		UnSubscribe();
 	}
 	
 	private void UpdateText(int _currentMoney, int _operationQuantity)
