@@ -67,7 +67,7 @@ public class Column
         if (columnIndex > 0)
         {
         }
-        else if (posInLocal.magnitude <= 0)
+        else if (Vector3.Dot(GetColumnWorldDirection(_module), _globalPosition - _module.transform.position) <= 0)
         {
             Debug.Log("A");
             overrideDefaultClamp = true;
@@ -75,7 +75,7 @@ public class Column
         }
 
         // Because the distance is a magnitude it is never negative, so a point behind the origin
-        // gives a positive offset.
+        // gives a positive offset for any column but the first.
         if (!overrideDefaultClamp)
             columnAxisOffset = posInLocal.magnitude;
 
