@@ -110,7 +110,7 @@ public class CreditsGenerator : MonoBehaviour
         scrollElements.position = initialListPosition;
 
 
-        origin = lastListElement.transform.position + lastListElement.bounds.min;
+        origin = lastListElement.bounds.min;
         lastListPosition = origin - scrollElements.position;
         // The end height is the start plus the last line's depth below the parent, less the first
         // line's offset, so the list stops once the last line has passed.

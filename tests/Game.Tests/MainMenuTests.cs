@@ -315,6 +315,7 @@ public class MainMenuTests : GameTest
 		Tap(menu.creditsButton);
 		CreditsGenerator shown = UnityEngine.Object.FindObjectOfType<CreditsGenerator>();
 		Assert.True(hud.GetComponent<InputManager>().ignoreInput);
+		Loop.Step(Frame);
 		float y = shown.scrollElements.position.y;
 		Loop.Run(1f, Frame);
 		Assert.True(shown.scrollElements.position.y > y);
