@@ -48,7 +48,8 @@ public class CustomSoftClip : MonoBehaviour {
 					if(!materialList.Contains(rend.sharedMaterial))
 						materialList.Add(rend.sharedMaterial);
 					
-					objectToChangeMaterial.Add(trans.gameObject);
+					if(!objectToChangeMaterial.Contains(trans.gameObject))
+						objectToChangeMaterial.Add(trans.gameObject);
 				}				
 			}
 		}
@@ -79,7 +80,7 @@ public class CustomSoftClip : MonoBehaviour {
 		// material.
 		foreach(GameObject obj in objectToChangeMaterial)
 		{
-			if(obj == null)
+			if(obj == null || obj.renderer.sharedMaterial == null)
 				continue;
 			
 			obj.renderer.sharedMaterial = dictionaryMaterial[obj.renderer.sharedMaterial];
