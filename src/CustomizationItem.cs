@@ -80,8 +80,9 @@ public class CustomizationItem : MonoBehaviour {
     {
         bool isInUse = false;
 
-        // Each call adds one more touch handler without removing the older ones, so calls build up
-        // handlers.
+        // Older touch handlers are removed first, so each call leaves exactly one handler.
+        button.onTouch -= GoToCategory;
+        button.onTouch -= PreviewSkin;
         if (element.type == SkinsManager.ElementType.CATEGORY)
         {
             button.onTouch += GoToCategory;
