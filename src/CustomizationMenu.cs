@@ -176,13 +176,8 @@ public class CustomizationMenu : MonoBehaviour {
 		armorsCategoryButton.onTouch += ArmosCategoryButtonPressed;
 		skinsCategoryButton.onTouch += SkinsCategoryButtonPressed;
 		
-		// The anonymous delegate cannot be removed in OnDisable. Each enable adds one more, so one
-		// touch can open the shop several times.
-		openShopButton.onTouch +=
-			delegate(InputManager.TouchCollision _collisionInfo)
-		{
-			BravoShop.Instance.Open("CustomizationMenu");
-		};
+		// The handler is removed again in OnDisable, so one touch opens the shop once.
+		openShopButton.onTouch += OpenShopButtonTouch;
 
 		armorSelected.gameObject.SetActive(false);
 		downloadingBundlePopUp.gameObject.SetActive(false);
@@ -214,8 +209,15 @@ public class CustomizationMenu : MonoBehaviour {
 		
 		shareButton.onTouch -= ShareButtonTouch;
 		
+		openShopButton.onTouch -= OpenShopButtonTouch;
+		
 		Prime31.FacebookManager.sessionOpenedEvent -= LoginSucceed;
 		BravoFacebookManager.Instance.LogOutEvent -= LogoutSucceed;
+	}
+	
+	private void OpenShopButtonTouch(InputManager.TouchCollision _collisionInfo)
+	{
+		BravoShop.Instance.Open("CustomizationMenu");
 	}
 	
 	private void LoginSucceed()
@@ -1139,6 +1141,7 @@ public class CustomizationMenu : MonoBehaviour {
 				customizationChanger.animation["CustomizerChangerIn"].speed = 2;
 				customizationChanger.animation.Play("CustomizerChangerIn");
 				
+				customizationChanger.HitFloorEvent -= HitFloorHandler;
 				customizationChanger.HitFloorEvent += HitFloorHandler;
 			}
 		}
