@@ -21,6 +21,11 @@ public class FacebookFriendMark : MonoBehaviour
 	{
 	}
 
+	void OnDestroy ()
+	{
+		if(BravoFacebookManager.Instance != null)	BravoFacebookManager.Instance.PictureReadyEvent -= this.PictureReady;
+	}
+
 	/// <summary>
 	/// Only colliders tagged "Player" set off the burst, so other objects passing through leave the
 	/// marker untouched.
@@ -62,8 +67,11 @@ public class FacebookFriendMark : MonoBehaviour
 
 			// The handler is added before the request so that a picture delivered straight away is
 			// still caught.
-			if(BravoFacebookManager.Instance != null)	BravoFacebookManager.Instance.PictureReadyEvent += this.PictureReady;
-			BravoFacebookManager.Instance.RequestProfilePicture( _profile.id );
+			if(BravoFacebookManager.Instance != null)
+			{
+				BravoFacebookManager.Instance.PictureReadyEvent += this.PictureReady;
+				BravoFacebookManager.Instance.RequestProfilePicture( _profile.id );
+			}
 		}
 		else
 		{
@@ -73,8 +81,11 @@ public class FacebookFriendMark : MonoBehaviour
 			explodeParticles.gameObject.SetActive(false);
 			photo.gameObject.SetActive(false);
 
-			if(BravoFacebookManager.Instance != null)	BravoFacebookManager.Instance.PictureReadyEvent += this.PictureReady;
-			BravoFacebookManager.Instance.RequestProfilePicture( _profile.id );
+			if(BravoFacebookManager.Instance != null)
+			{
+				BravoFacebookManager.Instance.PictureReadyEvent += this.PictureReady;
+				BravoFacebookManager.Instance.RequestProfilePicture( _profile.id );
+			}
 		}
 	}
 
@@ -128,7 +139,7 @@ public class FacebookFriendMark : MonoBehaviour
 				collPoints.Add( hit.point );
 			}
 
-			direction = Quaternion.Euler(transform.forward * angleBetweenPoints) * direction;
+			direction = Quaternion.AngleAxis(angleBetweenPoints, transform.forward) * direction;
 
 		}
 
