@@ -140,7 +140,7 @@ public class Blackboard : MonoBehaviour{
 		}
 		BravoMissionManager.Instance.MissionUnlockedEvent += MissionUnlocked;
 		
-		lastFacebookPopUpTimeShown = DateTime.UtcNow.AddDays(999);
+		lastFacebookPopUpTimeShown = DateTime.UtcNow.AddDays(-999);
 		// Needs saveData, so it must run after LoadGame.
 		CheckDailyRewardData();
 	}

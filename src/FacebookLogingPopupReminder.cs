@@ -55,11 +55,11 @@ public class FacebookLogingPopupReminder : MonoBehaviour {
 
 	void EnablePopUp(){
 
-		Debug.Log ("LoginReward : " + PlayerPrefs.HasKey("loginReward") + "Time" + (Blackboard.Instance.lastFacebookPopUpTimeShown.AddMinutes(timeBetweenPopUps) > System.DateTime.UtcNow) + "  FirstTime " + Blackboard.Instance.firstTime);
+		Debug.Log ("LoginReward : " + PlayerPrefs.HasKey("loginReward") + "Time" + (Blackboard.Instance.lastFacebookPopUpTimeShown.AddMinutes(timeBetweenPopUps) <= System.DateTime.UtcNow) + "  FirstTime " + Blackboard.Instance.firstTime);
 
-		// Note the comparison is "last shown plus interval is later than now", and all three
+		// Note the comparison is "last shown plus interval is not later than now", and all three
 		// conditions must hold.
-		if(Blackboard.Instance.lastFacebookPopUpTimeShown.AddMinutes(timeBetweenPopUps) > System.DateTime.UtcNow  && !PlayerPrefs.HasKey("loginReward") && !Blackboard.Instance.firstTime){
+		if(Blackboard.Instance.lastFacebookPopUpTimeShown.AddMinutes(timeBetweenPopUps) <= System.DateTime.UtcNow  && !PlayerPrefs.HasKey("loginReward") && !Blackboard.Instance.firstTime){
 
 			BackButtonManager.Instance.ChangeState( BackButtonManager.Instance.facebookPopUpMainMenuState);
 
