@@ -28,8 +28,10 @@ public class FacebookPost : FacebookCommonButton
 
         FacebookCombo.showFacebookShareDialog(dicParams);
 
-        // These subscriptions are added on every press and removed only when a result arrives, so
-        // each open dialog waits for its own result.
+        // Any earlier subscriptions are removed before adding them again, so each result is
+        // reported once; they are removed again when a result arrives.
+        Prime31.FacebookManager.shareDialogSucceededEvent -= this.DialogCompletedOK;
+        Prime31.FacebookManager.shareDialogFailedEvent -= this.DialogDidNotCompletedError;
         Prime31.FacebookManager.shareDialogSucceededEvent += this.DialogCompletedOK;
         Prime31.FacebookManager.shareDialogFailedEvent += this.DialogDidNotCompletedError;
     }
