@@ -61,6 +61,7 @@ public class FacebookPostImageButton : FacebookPost {
 		RenderTexture.active = null;
 		Destroy (cropped);
 		byte[] bytes = image.EncodeToPNG ();
+		Destroy (image);
 
 		PostFacebookImage (bytes);
 	}
