@@ -50,6 +50,8 @@ public class FacebookReward : MonoBehaviour {
 		
 		if(rewardType == ACTION_TO_REWARD.DIALOG){
 			// Handlers are added per tap and removed on the first success or failure.
+			FacebookManager.shareDialogSucceededEvent -= OkHandler;
+			FacebookManager.shareDialogFailedEvent -= DialogDidNotCompletedError;
 			FacebookManager.shareDialogSucceededEvent += OkHandler;
 			FacebookManager.shareDialogFailedEvent += DialogDidNotCompletedError;
 		}
