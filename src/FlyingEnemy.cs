@@ -23,6 +23,7 @@ public class FlyingEnemy : EnemyAbstract {
 	Vector3 relativePosition;
 	Vector3 initialPosition;
 	bool weaponActivePreviousState;
+	bool countedInEnabled = false;
 	/// <summary>
 	/// Physics step time summed since the last Update, used as the smoothing factor and cleared
 	/// after each frame.
@@ -60,13 +61,17 @@ public class FlyingEnemy : EnemyAbstract {
 			initialPosition = GetAppearingPosition();
 			targetPosition = playerTransform.up * 4f;
 			enabledEnemies++;
+			countedInEnabled = true;
 		} else {
 			Debug.LogError("Enemy not spawning because there is too many enemies");
 		}
 	}
 
 	private void HandleLifeModuleOnKilled(GameObject _killed) {
-		enabledEnemies--;
+		if(countedInEnabled) {
+			enabledEnemies--;
+			countedInEnabled = false;
+		}
 		weapon.Stop();
 		BravoMissionManager.Instance.IncreaseValue("KILL_DRONE", 1f);
 	}
@@ -161,13 +166,17 @@ public class FlyingEnemy : EnemyAbstract {
 	private void DelayedDisable() {
 		gameObject.SetActive(false);
 		weapon.Stop();
-		enabledEnemies--;
+		if(countedInEnabled) {
+			enabledEnemies--;
+			countedInEnabled = false;
+		}
 	}
 
 	#region HANDLERS
 	private void OnLifeModified(float _currentValue, GameObject _source) {
 		if(state == FlyingEnemyStates.SHOOTING) {
 			weapon.Reset();
+			weaponActivePreviousState = false;
 			state = FlyingEnemyStates.CHASING;
 		}
 	}
