@@ -37,7 +37,12 @@ public class GAdsLibManager : MonoBehaviour
     {
         if (_instance == null)
         {
-            _instance = new GAdsLibManager();
+            _instance = FindObjectOfType(typeof(GAdsLibManager)) as GAdsLibManager;
+            if (_instance == null)
+            {
+                _instance = new GameObject("GAdsLibManager").AddComponent<GAdsLibManager>();
+            }
+            _instance.Init();
         }
 
         return _instance;
@@ -221,6 +226,9 @@ public class GAdsLibManager : MonoBehaviour
     
     public static void ShowCachedInterstitial (string gameObjectName)
     {
+		#if UNITY_IPHONE
+		GAdsLibBinding.ShowCachedInterstitial ();
+		#endif
 		#if UNITY_ANDROID && !UNITY_AMAZON
         Debug.Log ("[GAdsLibManager] Show cached interstitial with feedback");
         GAdsLibBindingAndroid.ShowCachedInterstitial (gameObjectName);
