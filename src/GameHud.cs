@@ -276,7 +276,7 @@ public class GameHud : MonoBehaviour
 			timeBetweenRandoms				+= Time.deltaTime;
 		}
 
-		if (Input.GetKeyDown(KeyCode.Space))
+		if (Application.isEditor && Input.GetKeyDown(KeyCode.Space))
 		{
 			runbotPlayer.Kill(gameObject);
 		}

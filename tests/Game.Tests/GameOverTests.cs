@@ -228,10 +228,12 @@ public class GameOverTests : GameTest, System.IDisposable
 		s.Enter(s.director.lastModule);
 	}
 
-	/// <summary>The player dies (the HUD's key for it) and the pre-game-over screen comes up.</summary>
+	/// <summary>The player dies (the HUD's key for it in the editor) and the pre-game-over screen comes up.</summary>
 	void Die()
 	{
+		Application.isEditor = true;
 		Key(KeyCode.Space);
+		Application.isEditor = false;
 		Assert.True(Loop.RunUntil(() => pre.gameObject.activeSelf || over.gameObject.activeSelf, 3f, Frame));
 	}
 

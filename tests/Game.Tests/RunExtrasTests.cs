@@ -45,6 +45,10 @@ public class RunExtrasTests : GameTest
 		s.Enter(s.startModule);
 		s.player.transform.position += s.player.transform.forward * 40;
 		Loop.Step(Frame);
+		// The kill key is a debug key: on a device it does nothing.
+		Key(KeyCode.Space);
+		Assert.Equal(GameMode.GAME_STATE.RUNNING, s.gameMode.gameState);
+		Application.isEditor = true;
 		Key(KeyCode.Space);
 		Assert.Equal(RunbotPlayer.CHARACTER_STATES.Dead, s.player.currentState);
 		Assert.Equal(GameMode.GAME_STATE.GAME_OVER, s.gameMode.gameState);
