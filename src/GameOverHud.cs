@@ -242,6 +242,8 @@ public class GameOverHud : MonoBehaviour
 	private void NotInLastPanel()
 	{
 		nextButton.GetComponentInChildren<BravoText>().SetKey(nextKey);
+		customizeButton.gameObject.SetActive(false);
+		exitButton.gameObject.SetActive(false);
 	}
 
 	/// <summary>
