@@ -85,15 +85,14 @@ public class GameOverMissionsPanel : GameOverPanel
 		BravoMission.GLOBAL_DIFFICULTY category = BravoMission.GLOBAL_DIFFICULTY.BASIC;
 		int playerRank = (int) Blackboard.Instance.GetComponent<ExperienceModule>().GetRank(Blackboard.Instance.saveData.playerExperience);
 
-		// The checks run in this order, so a rank that meets levelForNormalMissions never reaches
-		// the ADVANCED branch.
-		if (playerRank >= levelForNormalMissions)
-		{
-			category = BravoMission.GLOBAL_DIFFICULTY.NORMAL;
-		}
-		else if (playerRank >= levelForAdvancedMissions)
+		// The higher ADVANCED threshold is checked first, then the NORMAL one.
+		if (playerRank >= levelForAdvancedMissions)
 		{
 			category = BravoMission.GLOBAL_DIFFICULTY.ADVANCED;
+		}
+		else if (playerRank >= levelForNormalMissions)
+		{
+			category = BravoMission.GLOBAL_DIFFICULTY.NORMAL;
 		}
 
 		return category;
