@@ -163,7 +163,7 @@ public class Helicopter : EnemyAbstract {
 
 		private IEnumerator DelayedMethod(float _delay) {
 			yield return new WaitForSeconds(_delay);
-			owner.fsm.ChangeState(owner.attackingState);
+			if(owner.fsm.GetCurrentState() == owner.appearState) owner.fsm.ChangeState(owner.attackingState);
 		}
 
 		public override void Exit() {
@@ -399,7 +399,7 @@ public class Helicopter : EnemyAbstract {
 			owner.rightCannon.Stop();
 			yield return new WaitForSeconds(1f);
 			state = STATES.exit;
-			owner.fsm.ChangeState(owner.attackingState);
+			if(owner.fsm.GetCurrentState() == owner.attackFromBehind) owner.fsm.ChangeState(owner.attackingState);
 		}
 
 		public override void Exit() {
@@ -446,6 +446,7 @@ public class Helicopter : EnemyAbstract {
 				// Exit is called directly rather than through a state change. It resets the camera
 				// and calls owner.Kill, which finds dyingState current and only forces another
 				// zone change.
+				timeCounter = float.MaxValue;
 				Exit();
 			}
 		}
