@@ -14,6 +14,7 @@ public class LaserFollowBullet : LaserStraightBullet
 	public override void Shoot (Transform _target, Transform _origin, float _damage, GameObject _source)
 	{
 		base.Shoot (_target, _origin, _damage, _source);
+		hitpointDisplacement = Vector3.zero;
 		// The offset stays zero when the ray does not pass through the target.
 		Ray ray = new Ray( _origin.position, origin.forward );
 		
