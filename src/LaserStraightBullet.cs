@@ -261,7 +261,7 @@ public class LaserStraightBullet : BulletAbstract
 					}
 					else
 					{
-						HitShield(_target);
+						player.DamageShield(transform.position);
 					}
 				}
 				else
