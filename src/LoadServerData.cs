@@ -82,6 +82,7 @@ public class LoadServerData : MonoBehaviour {
         yield return www;
 
         string downloadedData = www.text;
+        www.Dispose();
         var savedDataAux = dataStore.RetrieveDirecltyFormTextFile(downloadedData);
         bool saveNewFile = false;
         if (savedDataAux != null) {
