@@ -206,11 +206,13 @@ public class LocalizationManager : ScriptableObject {
 				}
 			}
 			else{//The current language does not appear on the string table, so it is not supported load the default language instead
-				Debug.LogWarning("Language: " + language + " not found, loading enlgish as default");
+				Debug.LogWarning("Language: " + language + " not found, loading " + defaultLanguage + " as default");
 				// The fallback always targets the main table through the one-argument overload,
 				// whichever table was passed in. Its result is not passed up, so this call returns
 				// false and does not raise the event itself.
-				LoadLanguage(SystemLanguage.English);
+				if (language != defaultLanguage){
+					LoadLanguage(defaultLanguage);
+				}
 			}
 			sr.Close();
 			theFile = null;
