@@ -112,6 +112,12 @@ public class MainMenu : MonoBehaviour
 		SkinsManager.Instance.BundleDownloadError += new SkinsManager.BundleDownloadErrorHandler(BundleError);
 	}
 	
+	private void OnDestroy()
+	{
+		SkinsManager.Instance.BundleDownloadedEvent -= new SkinsManager.BundleDownloadedHandler(BundleDownloaded);
+		SkinsManager.Instance.BundleDownloadError -= new SkinsManager.BundleDownloadErrorHandler(BundleError);
+	}
+	
 	/// <summary>
 	/// Runs once per scene: both handlers unsubscribe here or in BundleError, whichever fires
 	/// first, so a later download event does not reach this menu.
@@ -174,16 +180,15 @@ public class MainMenu : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The upgrades flag is cleared before ChangeState, so ChangeState takes the immediate path
-	/// only when entered from Awake/Start via Upgrades' own check; here it is already false and the
-	/// animated path runs.
+	/// The upgrades flag is cleared after ChangeState, so ChangeState takes the immediate path
+	/// when the flag was set before this scene loaded.
 	/// </summary>
 	private void Start()
 	{
 		if(goDirectlyToUpgrades)
 		{
-			goDirectlyToUpgrades = false;
 			ChangeState(MAIN_MENU_STATE.ShowingUpgrades);
+			goDirectlyToUpgrades = false;
 		}
 		else
 		{
@@ -862,6 +867,11 @@ public class MainMenu : MonoBehaviour
 	private IEnumerator ToggleMainMenuButtons(bool _option, float _time)
 	{
 		yield return new WaitForSeconds(_time);
+
+		if(!_option && currentState == MAIN_MENU_STATE.ShowingMainMenu)
+		{
+			yield break;
+		}
 
 		playButton.gameObject.SetActive(_option);
 		upgradesButton.gameObject.SetActive(_option);
