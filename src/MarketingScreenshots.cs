@@ -170,10 +170,11 @@ public class MarketingScreenshots : MonoBehaviour
 						continue;
 					}
 
-					// Per-size enable flags are not checked here, so disabled sizes are still
-					// captured.
+					// Per-size enable flags are checked here, so disabled sizes are skipped.
 					foreach (var screenshotProperties in platform.platformScreenshots) {
-						
+						if (!screenshotProperties.enable) {
+							continue;
+						}
 						yield return StartCoroutine (TakeScreenshot (screenshotProperties, platform, screenshot, languages [j], _path, _callback));
 					}
 				}
@@ -215,6 +216,7 @@ public class MarketingScreenshots : MonoBehaviour
 		Camera.main.targetTexture = null;
 		RenderTexture.active = null;
 		Destroy (targetRender);
+		Destroy (screenShotTexture);
 		bytes = null;
 		Debug.Log (string.Format ("Took screenshot to: {0}", filename));
 
@@ -263,9 +265,26 @@ public class MarketingScreenshots : MonoBehaviour
 	{
 		int count = 0;
 		if (ThereAreMasters () && ThereAreScreenshots ()) {
-			// Counts one per master per platform; languages and per-platform sizes are not
-			// multiplied in.
-			count = masters.Length * publishingPlatforms.Length;
+			// Counts one per enabled master per language per enabled size of every enabled
+			// platform.
+			int enabledMasterCount = 0;
+			for (int i = 0; i < masters.Length; i++) {
+				if (enabledMasters [i]) {
+					enabledMasterCount++;
+				}
+			}
+			int enabledSizeCount = 0;
+			foreach (var platform in publishingPlatforms) {
+				if (!platform.enabled) {
+					continue;
+				}
+				foreach (var screenshotProperties in platform.platformScreenshots) {
+					if (screenshotProperties.enable) {
+						enabledSizeCount++;
+					}
+				}
+			}
+			count = enabledMasterCount * languages.Count * enabledSizeCount;
 		}
 		return count;
 	}
