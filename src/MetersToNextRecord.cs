@@ -86,7 +86,7 @@ public class MetersToNextRecord : MonoBehaviour
     /// </summary>
     private string GetFloatFormated(float _float)
     {
-        string floatString = _float.ToString();
+        string floatString = _float.ToString(System.Globalization.CultureInfo.InvariantCulture);
         if (floatString.Contains("."))
         {
             floatString = floatString.Substring(0, floatString.IndexOf("."));
