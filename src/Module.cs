@@ -506,10 +506,9 @@ public class Module : MonoBehaviour {
 			}
 
             // SPAWN score multiplier
-            if (GameDirector.Instance.SpawnMultiplierXpRaffle())
+            if (GameDirector.Instance.SpawnMultiplierXpRaffle() && items.Count > 0)
             {
-                // These raffles index items, so when no items were placed this range is empty and
-                // the index throws.
+                // These raffles index items, so they are skipped when no items were placed.
                 int productIndex = UnityEngine.Random.Range(0, items.Count);
                 AbstractItem itemTarget = items[productIndex];
                 PowerUp spawnMagnet = ModulesManager.Instance.GetPowerUp(PowerUp.POWERUP_TYPE.ScoreMultiplier);
@@ -525,7 +524,7 @@ public class Module : MonoBehaviour {
             }
 
             // SPAWN Milestone item
-            if (GameDirector.Instance.SpawnBravoCoinRaffle())
+            if (GameDirector.Instance.SpawnBravoCoinRaffle() && items.Count > 0)
             {
                 int productIndex = UnityEngine.Random.Range(0, items.Count);
                 AbstractItem itemTarget = items[productIndex];
@@ -609,7 +608,7 @@ public class Module : MonoBehaviour {
                     }
                 }
                 
-				if (spawnMagnet != null)
+				if (spawnMagnet != null && items.Count > 0)
 				{
                     int productIndex = UnityEngine.Random.Range(0, items.Count);
                     AbstractItem itemTarget = items[productIndex];
@@ -645,10 +644,11 @@ public class Module : MonoBehaviour {
 	public Preset AddNewPreset(Vector3 _localDirection, int _rows, Preset _oldPreset)
 	{
 		Preset newPreset = AddNewPreset(_localDirection, _rows, _oldPreset.columns.Count);
+		int addedIndex = presets.IndexOf(newPreset.name);
 		newPreset.name = _oldPreset.name + "Copy";
-		// This overwrites the entry added just before it, which after the sort may not be the new
-		// preset's own entry.
-		presets[presets.Count-1] = newPreset.name;
+		// This renames the entry added just before it, then sorts the list again.
+		presets[addedIndex] = newPreset.name;
+		presets.Sort();
 
 		if (_oldPreset != null)
 		{
