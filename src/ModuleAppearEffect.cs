@@ -15,6 +15,8 @@ public class ModuleAppearEffect : MonoBehaviour {
 
 	private List<Shader> originalShaders = new List<Shader>();
 
+	private List<Texture> originalTextures = new List<Texture>();
+
 	private List<Material> materialsToChange = new List<Material>();
 
 	private bool enableColorAnim = false;
@@ -25,6 +27,7 @@ public class ModuleAppearEffect : MonoBehaviour {
 			// Renderer.material gives a per-renderer instance, so both lists hold the same
 			// material and index i pairs a material with its original shader.
 			originalShaders.Add(renderer.material.shader);
+			originalTextures.Add(renderer.material.HasProperty("_MainTex") ? renderer.material.mainTexture : null);
 			materialsToChange.Add(renderer.material);
 		}
 	}
@@ -43,8 +46,8 @@ public class ModuleAppearEffect : MonoBehaviour {
 			}else if(material.shader.name == "Bravo/Transparent/Cubemap (unlit)")
 			{
 				material.shader = materialShaderOnAppearTransparentReflective.shader;
-				// The transparent reflective swap clears the main texture, and restoring the
-				// shader later does not bring it back.
+				// The transparent reflective swap clears the main texture; it is put back
+				// from the copy captured in Awake when the shader is restored.
 				material.mainTexture = null;
 			}else if(material.shader.name == "Bravo/Reflective (unlit)"){
 				material.shader = materialShaderOnAppearReflective.shader;
@@ -69,6 +72,8 @@ public class ModuleAppearEffect : MonoBehaviour {
 				if(materialsToChange[i].GetFloat("_echoMix") < 0.2f)
 				{
 					materialsToChange[i].shader = originalShaders[i];
+					if(originalTextures[i] != null)
+						materialsToChange[i].mainTexture = originalTextures[i];
 					// The first material under 0.2 stops the animation for all of them; the rest
 					// keep their mix value and dissolve shader, and the loop continues through
 					// this frame's remaining materials.
