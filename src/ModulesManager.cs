@@ -210,7 +210,7 @@ public class ModulesManager : MonoBehaviour {
 			// filtered out.
 			if(failSafeCounter == 0)
 			{
-				Debug.LogWarning("Avoiding infinite loop, no different module found to this one : " + _currentModule.gameObject.name + " Selecting another one to avoid a blocking error: " + module );
+				Debug.LogWarning("Avoiding infinite loop, no different module found to this one : " + (_currentModule != null ? _currentModule.gameObject.name : "null") + " Selecting another one to avoid a blocking error: " + module );
 				foreach( Module m in _availbileModules)
 				{
 					Debug.LogWarning("Availible module: " + m.moduleId + " " + m.transform.name);
@@ -289,6 +289,7 @@ public class ModulesManager : MonoBehaviour {
 		{
 			if(_module == null){
 				Debug.LogError("[ERROR] _module can not be null");
+				return null;
 			}
 			// Requires a pool registered for this prefab, which Awake does for every zone module.
 			Poolable p = (PoolManager.Instance.GetPool(_module.gameObject, false).GetElement());
@@ -331,9 +332,10 @@ public class ModulesManager : MonoBehaviour {
 			if(pool == null)
 			{
 				Debug.LogError("[ERROR] No pool found for obstacle: " + _obstacle.name + " add it to Availible Obstacles in ModulesManager");
+				return null;
 			}
 			
-			// A null pool or empty pool throws here after logging.
+			// An empty pool throws here.
 			module = pool.GetElement().GetComponent<AbstractTrackElement>();
 			if(module == null){ 
 				Debug.LogError("No obstacles availibles in pool");
