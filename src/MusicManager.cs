@@ -60,6 +60,11 @@ public class MusicManager : MonoBehaviour
             //set the volume to whatever you saved
             ChangeVolume(Blackboard.Instance.saveData.musicVolume);
 		}
+		else if (instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		
 		// Cool stuff, this will persist between scenes. SUCH AWESOME!
 		DontDestroyOnLoad(gameObject);
@@ -169,13 +174,13 @@ public class MusicManager : MonoBehaviour
 	 **/
 	public void Stop()
 	{
-		// A source paused by zero volume is not playing, so stopped stays false and raising the
-		// volume later resumes it.
+		// A source paused by zero volume is not playing, but it is still marked stopped so raising
+		// the volume later does not resume it.
 		if(audio.isPlaying)
 		{
 			audio.Stop();
-			stopped = true;
 		}
+		stopped = true;
 	}
 
 	private void ChangeVolume(float _newVolume)
