@@ -52,6 +52,7 @@ public class Obstacle : AbstractTrackElement {
 	/// </summary>
 	public override void Initialize() {
 		gameObject.SetActive (true);
+		enabled = true;
 		used = false;
 
 		if (collider != null) {
@@ -213,7 +214,7 @@ public class Obstacle : AbstractTrackElement {
 
             Transform _obstacleTransform = transform;
 
-            if (transform.parent.GetComponent<MultiObstacle>() != null) {
+            if (transform.parent != null && transform.parent.GetComponent<MultiObstacle>() != null) {
                 _obstacleTransform = transform.parent;
             }
 
