@@ -24,7 +24,7 @@ public class Obstacle : AbstractTrackElement {
 	private bool used;
 	
 	
-	void Awake() {
+	protected void Awake() {
 		
 
 		if (transform.parent != null && transform.parent.GetComponent<MultiObstacle>() != null) {

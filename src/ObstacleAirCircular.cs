@@ -12,6 +12,7 @@ public class ObstacleAirCircular : Obstacle {
 	private Transform myTransform;
 	
 	void Awake() {
+		base.Awake();
 		myTransform = transform;
 	}
 	
