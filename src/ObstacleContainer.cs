@@ -28,6 +28,6 @@ public class ObstacleContainer : AbstractTrackElement
 		// container.
 		instancedObstacle.transform.parent = transform;
 		instancedObstacle.transform.localPosition = Vector3.zero;
-		instancedObstacle.transform.localRotation = transform.localRotation;
+		instancedObstacle.transform.localRotation = Quaternion.identity;
 	}
 }
