@@ -11,10 +11,11 @@ public class OnGUIConsole : MonoBehaviour
 	{
 		// Keeps only the newest console: any other existing OnGUIConsole object is destroyed when
 		// this one wakes.
-		Object instance = FindObjectOfType(typeof(OnGUIConsole));
-		
-		if (instance != null && (instance as OnGUIConsole).gameObject != gameObject)
-			Destroy((instance as OnGUIConsole).gameObject);
+		foreach (Object instance in FindObjectsOfType(typeof(OnGUIConsole)))
+		{
+			if (instance != null && (instance as OnGUIConsole).gameObject != gameObject)
+				Destroy((instance as OnGUIConsole).gameObject);
+		}
 		
 		// Every Debug log message is appended without a limit until Clear is pressed.
 		Application.RegisterLogCallback(HandleHandleLogCallbackhandler);
@@ -45,9 +46,9 @@ public class OnGUIConsole : MonoBehaviour
 		
 		if (!hide)
 		{
-			// Content height is fixed at 3500 pixels, so at 95 pixels per entry only about 36 logs
-			// are reachable by scrolling.
-			scrollPosition = GUI.BeginScrollView(new Rect(0, 0,Screen.width, Screen.height/ 2f), scrollPosition, new Rect(0, 0, Screen.width, 3500));
+			// Content height is at least 3500 pixels and grows by 95 pixels per entry so every log
+			// is reachable by scrolling.
+			scrollPosition = GUI.BeginScrollView(new Rect(0, 0,Screen.width, Screen.height/ 2f), scrollPosition, new Rect(0, 0, Screen.width, Mathf.Max(3500, 32 + logs.Count * 95)));
 			for (int i = 0; i < logs.Count; i++)
 			{
 				MyLog log = logs[i];
