@@ -176,7 +176,7 @@ public class PauseMenu : MonoBehaviour
     {
         // Cuts to one decimal without rounding, e.g. 2.87 shows as 2.8; a whole number has no
         // point and shows as is.
-        string f = _float.ToString();
+        string f = _float.ToString(System.Globalization.CultureInfo.InvariantCulture);
         if (f.Contains("."))
             f = f.Substring(0, f.IndexOf(".") + 2);
         return f;
