@@ -49,6 +49,7 @@ public class PowerItem : AbstractItem {
 	/// </summary>
 	void OnEnable() {
 		taken = false;
+		speedModifierByTime = 10f;
 	}
 
 	//-----------------------------------------------------
