@@ -34,6 +34,7 @@ public class PreGameOver : MonoBehaviour
     /// waiting, the countdown resumes.
     /// </summary>
     float waitingVideoCountDOwn = 10f;
+    FyberManager.VideoWatchedHandler videoWatchedHandler = null;
 	
 	public GameObject noVideoAvailable;
 	public SpriteBorderButton noVideoAvailableCloseButton;
@@ -113,6 +114,7 @@ public class PreGameOver : MonoBehaviour
         {
             FyberManager.Instance.OnNoVideosAvailable -= HandleOnNoVideosAvailable;
             FyberManager.Instance.OnVideoAborted -= HandleOnVideoAborted;
+            FyberManager.Instance.OnVideoWatched -= videoWatchedHandler;
         }
         
         if (BravoShop.Instance != null)
@@ -259,10 +261,13 @@ public class PreGameOver : MonoBehaviour
         BravoAnalytics.Instance.LogGAEvent("Game Over:Revive Watch Video:Clicked");
         FyberManager.Instance.WatchVideo();
         waitingVideo = true;
+        waitingVideoCountDOwn = 10f;
         paused = true;
         
-        // Declared before assignment so the lambda can unsubscribe itself after it first fires.
-        FyberManager.VideoWatchedHandler videoWatchedHandler = null;
+        // Kept in a field so the lambda can unsubscribe itself after it first fires, and so an
+        // earlier handler that never fired is removed here.
+        if (videoWatchedHandler != null)
+            FyberManager.Instance.OnVideoWatched -= videoWatchedHandler;
          	videoWatchedHandler = (_coinsDelta)=>
             {
                 FyberManager.Instance.OnVideoWatched -= videoWatchedHandler;
@@ -340,7 +345,7 @@ public class PreGameOver : MonoBehaviour
  
     string GetFloatFormated(float _float)
     {
-        string f = _float.ToString();
+        string f = _float.ToString(System.Globalization.CultureInfo.InvariantCulture);
         if (f.Contains("."))
             f = f.Substring(0, f.IndexOf(".") + 2);
         return f;
