@@ -95,10 +95,9 @@ public class RobotInput : MonoBehaviour
 		{
 			validGestureDistanceChoosen = 0.00075f;
 		}
-		// Screen.width and Screen.height are both ints, so this is integer division: a 1920x1080
-		// screen gives 1, not 1.78, and a portrait screen gives 0, which zeroes gestureVector.x on
-		// line 140.
-		aspectRationAngleModifier = Screen.width / Screen.height;
+		// Screen.width and Screen.height are divided as floats, so a 1920x1080 screen gives 1.78
+		// and a portrait screen gives a ratio below 1 that scales gestureVector.x.
+		aspectRationAngleModifier = (float)Screen.width / (float)Screen.height;
 		// These four bounds split the 0-360 circle around the side-gesture angle. With the default
 		// 45 they are 45, 135, 225 and 315, and the bands of width gestureMargin on each side of
 		// them pick the diagonal actions.
@@ -225,7 +224,7 @@ public class RobotInput : MonoBehaviour
 		}
 		else
 		{
-			isShootingEnemy = false;
+			isShootingEnemy = isShootingEnemy && currentTouchCount > 0;
 			ResetGesture();
 		}
 		// A release only counts as a tap after the first 2 seconds of the level, and only if the
