@@ -82,6 +82,7 @@ public class RunBotController : MonoBehaviour
 	RaycastHit floorHitInfo = new RaycastHit();
 	float timeSinceLastFloorTouch;
 	float animChangeSmooth;
+	float animChangeTarget;
 
 	int stateToArrive = 0;
 	bool hasarrivedToState;
@@ -696,6 +697,7 @@ public class RunBotController : MonoBehaviour
 		{
 			anim.SetFloat("AnimationChoosenSlide", _animationToChoose);
 		}else{
+			animChangeTarget = _animationToChoose;
 			StartCoroutine(ChangeAnimationBlendSmooth(_animationToChoose, _time));
 			runbotPlayer.PlaySound(runbotPlayer.sounds.action, Random.Range(0.9f, 1.1f));
 		}
@@ -707,8 +709,10 @@ public class RunBotController : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 		// The blend moves at _time units per second and reschedules itself each end of frame until
-		// it reaches the target exactly. Each call starts its own chain, so a newer change can run
-		// alongside an older one.
+		// it reaches the target exactly. Each call starts its own chain, and a chain stops once a
+		// newer change has set a different target.
+		if(_target != animChangeTarget)
+			yield break;
 		animChangeSmooth = Mathf.MoveTowards(animChangeSmooth, _target, Time.deltaTime * _time);
 
 		if(_target - animChangeSmooth == 0)
