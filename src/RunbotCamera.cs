@@ -457,6 +457,7 @@ public class RunbotCamera : BravoCamera{
 	
 	public void ChangeCameraFromHelicopterToNormal(){
 		ChangeState(CAMERA_STATES.Running);
+		avoidChangePathCameraChange = false;
 		ResetCamera();
 	}
 	
