@@ -13,6 +13,7 @@ public class RunbotFacebookActions : MonoBehaviour {
 	
 	void AllInfoReadyHandler()
 	{
+		GetComponent<BravoFacebookManager>().AllInfoReadyEvent -= AllInfoReadyHandler;
 		//GA
 		BravoAnalytics.Instance.LogGAEvent("Facebook:Login:Scene:" + Application.loadedLevelName);
 		// The rank is sent as a numeric value rather than in the event name.
@@ -25,10 +26,6 @@ public class RunbotFacebookActions : MonoBehaviour {
 		//Facebook expects the score, not the scorePkg if it's the first time we post a score
 		Prime31.Facebook.instance.postScore((int)Blackboard.Instance.saveData.bestRecord , (bool didSucceed) =>
         {		
-			// Unsubscribed only once the post returns, so a second ready event before then can
-			// post again.
-			GetComponent<BravoFacebookManager>().AllInfoReadyEvent -= AllInfoReadyHandler;
-			
 			Debug.Log("[FACEBOOK] Score post suceeded? " + didSucceed);
 			
 			//We have the scores that we will show - reload them to have a return to the FacebookScore scene
