@@ -474,7 +474,7 @@ public class RunbotPlayer : MonoBehaviour
 						DoObstacleAction (_obstacle, _action);
 						GetComponent<RobotInput> ().ObstacleActionDone ();
 						break;
-					} else {
+					} else if (_obstacle == currentAvailableActions [currentAvailableActions.Count - 1]) {
 						DoAction (_action);
 					}
 				}
@@ -1018,8 +1018,7 @@ public class RunbotPlayer : MonoBehaviour
 				runbotCamera.Shake (0.3f, false);
 				shieldUsed = true;
 				GameHud.Instance.DoDamageEffect (true);
-			} else if (robotSpecs.currentAutoShieldCharges != 0) {
-				AutoShieldHit ();
+			} else if (robotSpecs.currentAutoShieldCharges != 0 && AutoShieldHit () == false) {
 				robotParticles.autoArmor.SetActive(true);
 				SoundManager.Instance.Play3DSound (sounds.obstacleExplosion, 30f, 2, myTransform.position);
 				_obstacle.DestroyOnCollision ();
@@ -1402,7 +1401,7 @@ public class RunbotPlayer : MonoBehaviour
 
 	public void AimTarget (Transform _targetTransform, bool _isTargeteable, bool _isAutoShootable)
 	{
-		for (int i = 0; i < currentAdquiredTargets.Count; i ++) {
+		for (int i = currentAdquiredTargets.Count - 1; i >= 0; i --) {
 			if (!currentAdquiredTargets[i].gameObject.activeSelf){
 				currentAdquiredTargets.RemoveAt(i);
 			}
