@@ -337,6 +337,10 @@ public class RunbotShopItem : MonoBehaviour
 			}
 			else
 			{
+				buyText.gameObject.SetActive(true);
+				itemPrice.gameObject.SetActive(true);
+
+                currentBatteryCost = 0;
                 currentBravoCoinsCost = currentUpgradeDefinition.costHard;
 
                 if (currentUpgradeDefinition.costHard > Blackboard.Instance.saveData.bravoCoins)
@@ -448,9 +452,12 @@ public class RunbotShopItem : MonoBehaviour
 			BravoShop.Instance.Open("No enough money");
 			SoundManager.Instance.Play2DSound(this.buyNoMoney);
 			
-			// Expects an UpgradesMenu in the scene; the result is used without a null check.
+			// Expects an UpgradesMenu in the scene; without one nothing more happens.
 			UpgradesMenu upgradeMenu = FindObjectOfType(typeof(UpgradesMenu)) as UpgradesMenu;
-			upgradeMenu.BuyMoreCoins(null);
+			if (upgradeMenu != null)
+			{
+				upgradeMenu.BuyMoreCoins(null);
+			}
 		}
 
     }
