@@ -60,6 +60,7 @@ public class ScoresResume : MonoBehaviour {
 	}
 	
 	private void ScoresInfoReady() {
+		if(!enabled || !gameObject.activeInHierarchy) return;
 		Debug.Log("SCORES READY!");
 		FacebookScores.Profile[]	 	scoreProfiles			= scores.GetScoresProfile();
 		
@@ -115,7 +116,7 @@ public class ScoresResume : MonoBehaviour {
 	/// unchanged.
 	/// </summary>
 	private string GetFloatFormated(float _float) {
-		string		floatString		= _float.ToString();
+		string		floatString		= _float.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		if(floatString.Contains(".")) {
 			floatString				= floatString.Substring(0,(floatString.IndexOf(".")+2));
 		}
