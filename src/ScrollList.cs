@@ -446,6 +446,7 @@ public class ScrollList : UIControl
             base.OnTouchDown(_collisionInfo);
 
             accumulatedDragForce = Vector3.zero;
+            nFrames = 0;
         }
 
         if (OnTouchDownEvent != null)
@@ -626,7 +627,7 @@ public class ScrollList : UIControl
     /// </summary>
     private void Stop()
     {
-        if (disableScroll)
+        if (disableScroll || scrollableElements.Length == 0)
         {
             return;
         }
