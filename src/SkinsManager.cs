@@ -79,9 +79,9 @@ public class SkinsManager : MonoBehaviour {
 			// different named skin replaces one that was already set.
 			if(currentSkin != null) {
 				PreCleanSkin(currentSkin);
-				// Material names are compared, so an instance whose name gained " (Instance)" does
-				// not match the bare asset name and counts as a change.
-				if(currentSkin.name == value.name) {
+				// Material names are compared without the "(Instance)" suffix, so an instance
+				// matches its bare asset name and does not count as a change.
+				if(currentSkin.name.Replace("(Instance)", string.Empty).Trim() == value.name.Replace("(Instance)", string.Empty).Trim()) {
 					skinChanged = false;
 				}
 			} else {
@@ -125,16 +125,22 @@ public class SkinsManager : MonoBehaviour {
 				bool skinChanged = true;
 				if(currentArmorSkin != null) {
 					PreCleanSkin(currentArmorSkin);
-					if(currentArmorSkin.name == value.name) {
+					if(currentArmorSkin.name.Replace("(Instance)", string.Empty).Trim() == value.name.Replace("(Instance)", string.Empty).Trim()) {
 						skinChanged = false;
 					}
 				} else {
 					skinChanged = false;
 				}
 				
-				// Requires at least one armor part in slot 0, so an armor has to be attached
+				// Requires at least one attached armor part, so an armor has to be attached
 				// before its skin is set.
-				Renderer currentRenderer = currentArmorParts[0].renderer;    
+				Renderer currentRenderer = null;
+				foreach (GameObject part in currentArmorParts) {
+					if(part != null) {
+						currentRenderer = part.renderer;
+						break;
+					}
+				}
 				currentRenderer.sharedMaterial = value;
 				currentArmorSkin = currentRenderer.material;
 
@@ -379,10 +385,10 @@ public class SkinsManager : MonoBehaviour {
                 elements.Add(element);
         }
 
-        // Sorts by price ascending. The difference is cast to int, so prices closer than 1, e.g.
-        // 2.4 and 2.9, compare as equal.
+        // Sorts by price ascending. Prices are compared directly, so prices closer than 1, e.g.
+        // 2.4 and 2.9, still keep their order.
         elements.Sort(delegate(ElementDefinition x, ElementDefinition y) {
-            return (int)(x.price - y.price);
+            return x.price.CompareTo(y.price);
         });
         
         return elements.ToArray();
@@ -966,11 +972,11 @@ public class SkinsManager : MonoBehaviour {
 		currentArmorParts = new GameObject[childrens];
         
 		for (; childrens > 0; --childrens) {
-			// Takes child 0 every pass because reparenting a child to a robot bone removes it from
-			// armorGO, so the next remaining child shifts to index 0. When a bone is missing the
-			// child stays under armorGO and is destroyed with it, and the same child 0 is retried
-			// on the next pass.
-			Transform e = armorGO.transform.GetChild(0);
+			// Takes the first child not yet tried, because reparenting a child to a robot bone
+			// removes it from armorGO, so the next remaining child shifts down. When a bone is
+			// missing the child stays under armorGO and is destroyed with it, and the next pass
+			// skips past it.
+			Transform e = armorGO.transform.GetChild(armorGO.transform.childCount - childrens);
 			
 			// The child name minus the armor prefab name gives the bone name, e.g. child
 			// "Armor3Spine" of prefab "Armor3" looks for bone "Spine".
