@@ -89,7 +89,7 @@ public class SurpriseWallMultiObstacle : SurpriseObstacle
 
 	void Update()
 	{
-		if(Input.GetKeyDown(KeyCode.Space))
+		if(Application.isEditor && Input.GetKeyDown(KeyCode.Space))
 		{
 			ResetAnimation(obstacleWall1);
 		}
