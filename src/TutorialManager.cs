@@ -32,9 +32,11 @@ public class TutorialManager : MonoBehaviour {
     /// </summary>
     private ActionTypes.ACTIONS availibleAction = ActionTypes.ACTIONS.None;
     /// <summary>
-    /// Real time of the last UpdateAnimation call, shared by every hint animation that is stepped.
+    /// Real time of the last frame in which UpdateAnimation ran, shared by every hint animation that is stepped.
     /// </summary>
     private float lastRealTime = 0f;
+    private int lastAnimationFrame = -1;
+    private float animationDelta = 0f;
     private bool acelerometerState = false;
     /// <summary>
     /// The horizontal and vertical flags latch true once the tilt passes the threshold, and nothing
@@ -338,11 +340,15 @@ public class TutorialManager : MonoBehaviour {
     void UpdateAnimation(AnimationState _state) {
         _state.weight = 1;
         _state.enabled = true;
-        _state.time += Time.realtimeSinceStartup - lastRealTime;
+        if (Time.frameCount != lastAnimationFrame) {
+            animationDelta = Time.realtimeSinceStartup - lastRealTime;
+            lastRealTime = Time.realtimeSinceStartup;
+            lastAnimationFrame = Time.frameCount;
+        }
+        _state.time += animationDelta;
         if (_state.time >= _state.length) {
             _state.time = 0;
         }
-        lastRealTime = Time.realtimeSinceStartup;
     }
 
     /// <summary>
