@@ -30,6 +30,11 @@ public class UpgradesAvailableBadge : MonoBehaviour {
 		Blackboard.Instance.onSceneISGoingToBeLoaded += UnSubscribe;		
 	}
 	
+	void OnDisable()
+	{
+		UnSubscribe();
+	}
+	
 	/// <summary>
 	/// The two event arguments are ignored; the count is always recomputed from the save data, so
 	/// callers may pass zeros.
@@ -62,7 +67,7 @@ public class UpgradesAvailableBadge : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Runs before a scene load so the save data's events do not keep references to this badge
+	/// Runs on disable and before a scene load so the save data's events do not keep references to this badge
 	/// after it is destroyed.
 	/// </summary>
 	void UnSubscribe()
