@@ -79,9 +79,9 @@ public class UpgradesShopManager : MonoBehaviour {
 			if(nextLevel == null || playerRank < nextLevel.rankRequired)
 				continue;
 			
-			// Uses <=, so an exact balance counts here as not enough money;
-			// GetAllAvailibleUpgrades uses >=, so such an upgrade appears in both lists.
-			if( (nextLevel.costHard != 0 && currentBravoCoins <= nextLevel.costHard) || (nextLevel.costSoft != 0 && currentBatteryPacks <= nextLevel.costSoft) )
+			// Uses <, so an exact balance counts here as enough money,
+			// matching the >= used by GetAllAvailibleUpgrades.
+			if( (nextLevel.costHard != 0 && currentBravoCoins < nextLevel.costHard) || (nextLevel.costSoft != 0 && currentBatteryPacks < nextLevel.costSoft) )
 			{
 				//Instantiate the item
 				RunbotShopItem item = GameObject.Instantiate(_referenceItem, _referenceItem.transform.position, _referenceItem.transform.rotation)as RunbotShopItem;
