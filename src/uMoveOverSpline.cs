@@ -62,6 +62,8 @@ public class uMoveOverSpline : USEventBase
             return;
         }
 
+        accumulatedTime = 0.0f;
+
         // Rotation is saved in local space and position in world space, the same spaces UndoEvent
         // writes them back in.
         sourceRotation = AffectedObject.transform.localRotation;
@@ -149,7 +151,7 @@ public class uMoveOverSpline : USEventBase
 
     void FixedUpdate()
     {
-        if (!updateInPhysicsUpdate)
+        if (!updateInPhysicsUpdate || !moveBezierSpline)
             return;
 
         // The offset comes from the time summed before this step, so the first physics step places
@@ -207,6 +209,12 @@ public class uMoveOverSpline : USEventBase
 
     public override void UndoEvent()
     {
+        if (moveIterator == null)
+            return;
+
+        moveIterator = null;
+        accumulatedTime = 0.0f;
+
         if (!AffectedObject)
             return;
 
@@ -230,7 +238,7 @@ public class uMoveOverSpline : USEventBase
         if (lookAtTarget == null && lookBezierSpline != null)
         {
             lookIterator.SetOffset(0.0f);
-            lookAtPosition = lookIterator.GetPosition() + lookTransform.position;
+            lookAtPosition = lookTransform.TransformPoint(lookIterator.GetPosition());
             lookAtDirection = (lookAtPosition - AffectedObject.transform.position).normalized;
         }
         else if (lookAtTarget != null)
