@@ -74,7 +74,7 @@ public class HudShield : MonoBehaviour
     public string GetSecondsString(float _time)
     {
         // Cuts to one decimal without rounding, so 2.56 shows as "2.5".
-        string time = _time.ToString();
+        string time = _time.ToString(System.Globalization.CultureInfo.InvariantCulture);
         if (time.Contains("."))
         {
             time = time.Substring(0, time.IndexOf(".") + 2);
