@@ -108,13 +108,13 @@ public class DestroyableWall : SurpriseObstacle {
 
 	// Update is called once per frame
 	void Update () {
-		if (Input.GetKeyDown(KeyCode.R)) {
+		if (Application.isEditor && Input.GetKeyDown(KeyCode.R)) {
 			Mine1Killed(gameObject);
 			Mine2Killed(gameObject);
 			Mine3Killed(gameObject);
 		}
 
-		if (Input.GetKeyDown(KeyCode.T)) {
+		if (Application.isEditor && Input.GetKeyDown(KeyCode.T)) {
 			Reset();
 		}
 	}
