@@ -53,7 +53,7 @@ public class MovableWall : Obstacle {
 
 		previousPosition = movableWall.localPosition;
 		
-		if (Input.GetKeyDown(KeyCode.LeftCommand)) {
+		if (Application.isEditor && Input.GetKeyDown(KeyCode.LeftCommand)) {
 			transform.Rotate(Vector3.up * 90.0f);
             Initialize();
 		}
