@@ -103,7 +103,7 @@ public class uMoveOverSpline : USEventBase
         // The value is passed on as an absolute offset along the spline, so deltaTime acts as the
         // running time since the event fired. For example, a spline of length 20, a Duration of 4
         // and a deltaTime of 1 give an offset of 5, a quarter of the way along.
-        float timeDelta = (float)((float)(moveBezierSpline.Spline.Length * deltaTime / (Duration)));
+        float timeDelta = (float)(moveBezierSpline.Spline.Length * deltaTime / Duration);
 
         if (moveIterator == null)
             return;
@@ -119,7 +119,7 @@ public class uMoveOverSpline : USEventBase
         Vector3 lookAtDirection;
         if(lookAtTarget == null && lookBezierSpline != null)
         {
-            timeDelta = (float)((float)(lookBezierSpline.Spline.Length * deltaTime / (Duration)));
+            timeDelta = (float)(lookBezierSpline.Spline.Length * deltaTime / Duration);
             lookIterator.SetOffset(timeDelta);
             // moveIterator was given the spline's transform in FireEvent but lookIterator was not,
             // so its point is turned into world space here.
@@ -156,7 +156,7 @@ public class uMoveOverSpline : USEventBase
 
         // The offset comes from the time summed before this step, so the first physics step places
         // the object at offset 0.
-        float timeDelta = (float)((float)(moveBezierSpline.Spline.Length * accumulatedTime / (Duration)));
+        float timeDelta = (float)(moveBezierSpline.Spline.Length * accumulatedTime / Duration);
 
         if (moveIterator == null)
             return;
@@ -172,7 +172,7 @@ public class uMoveOverSpline : USEventBase
         Vector3 lookAtDirection;
         if (lookAtTarget == null && lookBezierSpline != null)
         {
-            timeDelta = (float)((float)(lookBezierSpline.Spline.Length * accumulatedTime / (Duration)));
+            timeDelta = (float)(lookBezierSpline.Spline.Length * accumulatedTime / Duration);
             lookIterator.SetOffset(timeDelta);
             
             lookAtPosition = lookTransform.TransformPoint(lookIterator.GetPosition());
