@@ -97,7 +97,7 @@ public class RobotInput : MonoBehaviour
 		}
 		// Screen.width and Screen.height are divided as floats, so a 1920x1080 screen gives 1.78
 		// and a portrait screen gives a ratio below 1 that scales gestureVector.x.
-		aspectRationAngleModifier = (float)Screen.width / (float)Screen.height;
+		aspectRationAngleModifier = (float)Screen.width / Screen.height;
 		// These four bounds split the 0-360 circle around the side-gesture angle. With the default
 		// 45 they are 45, 135, 225 and 315, and the bands of width gestureMargin on each side of
 		// them pick the diagonal actions.
