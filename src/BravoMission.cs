@@ -452,7 +452,6 @@ public class BravoMission : ScriptableObject {
 	/// </summary>
 	public int GetCurrentDifficulty() {
         int difficulty = 0;
-        difficulty = 0;
         for ( ; difficulty < GetMaxDifficulty(); difficulty++) {
             
             if (!accumulable) {
