@@ -294,13 +294,14 @@ public class RunDeathTests : GameTest
 		Assert.Equal(hit, Mission("TAKE_ACUCUMALTED_DAMAGE"));
 
 		// A laser ray: the auto-shield comes up and breaks it; once the shield is gone, the next
-		// ray burns the runner and goes out.
+		// ray burns the runner and goes out, though a charge is left, as the shield is recharging.
+		s.player.robotSpecs.currentAutoShieldCharges = 2;
 		System.Action<Obstacle> ray = o => { o.isDestroyable = false; o.destroyWithShield = true; };
 		Obstacle ray1 = Obstacle(s, "Ray", 3, ray);
 		Touch(s, ray1);
 		Assert.True(s.player.IsShieldEnabled());
 		Assert.False(ray1.gameObject.activeSelf);
-		Assert.Equal(0, s.player.robotSpecs.currentAutoShieldCharges);
+		Assert.Equal(1, s.player.robotSpecs.currentAutoShieldCharges);
 		Assert.Equal(life - hit, s.life.GetLife());
 		Loop.Run(1.5f, Frame);
 		Assert.False(s.player.IsShieldEnabled());
