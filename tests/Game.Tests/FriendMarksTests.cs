@@ -87,5 +87,8 @@ public class FriendMarksTests : GameTest, IDisposable
 		Assert.False(reminder.gameObject.activeSelf);
 		Assert.Same(BackButtonManager.Instance.mainMenuState, BackButtonManager.Instance.Fsm.GetCurrentState());
 		Assert.Contains("[GameAnalytics] NewEvent Facebook:Reminder:Close", log);
+		// Back on the main menu within the reminder's minute, it stays away.
+		Application.LoadLevel("MainMenu");
+		Assert.False(FacebookTests.Reminder().Enabled);
 	}
 }
