@@ -81,12 +81,11 @@ namespace UnityEngine
 			Loop.QuitRequested = true;
 		}
 		public static void RegisterLogCallback(LogCallback _handler) { logCallback = _handler; }
-		/// <summary>A blank PNG of the screen's size times _superSize (below 1 counts as 1).</summary>
+		/// <summary>A blank PNG of the screen's size times _superSize.</summary>
 		public static void CaptureScreenshot(string _fileName, int _superSize)
 		{
-			int scale = Math.Max(1, _superSize);
 			string path = Path.IsPathRooted(_fileName) ? _fileName : Path.Combine(persistentDataPath, _fileName);
-			File.WriteAllBytes(path, new Texture2D(Screen.width * scale, Screen.height * scale).EncodeToPNG());
+			File.WriteAllBytes(path, new Texture2D(Screen.width * _superSize, Screen.height * _superSize).EncodeToPNG());
 		}
 	}
 
