@@ -364,17 +364,17 @@ public class Blackboard : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// Compares today's day of the year with the saved one. Difference 0: yesterday's score takes
-	/// today's total and today's is kept. Difference 1: yesterday gets the old total and today
-	/// restarts at 0. Difference 2 or more: both become 0.
+	/// Compares today's day of the year with the saved one. Difference 0: both totals are kept.
+	/// Difference 1: yesterday gets the old total and today restarts at 0. Difference 2 or more:
+	/// both become 0.
 	/// </summary>
 	private void CheckDailyRewardData(){
 		int currentDayNumber = DateTime.UtcNow.DayOfYear;
 		int differenceDay = Mathf.Abs(currentDayNumber - saveData.lastYearDayNumber);
-		if(differenceDay <= 1){
+		if(differenceDay == 1){
 			saveData.lastDayTotalScore = saveData.currentDayTotalScore;
 		}
-		else{
+		else if(differenceDay > 1){
 			saveData.lastDayTotalScore = 0;
 		}
 		if(differenceDay > 0){

@@ -31,7 +31,7 @@ public class BootServicesTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(0, 500, 500)]
+	[InlineData(0, 100, 500)]
 	[InlineData(3, 0, 0)]
 	public void TheDailyTotalKeepsOnTheSameDayAndClearsAfterAGap(int _daysAgo, float _lastDay, float _today)
 	{

@@ -424,6 +424,9 @@ public class EconomyTests : GameTest
 		blackboard.saveData.lastYearDayNumber = today - 1;
 		blackboard.SaveDailyRewardData(2500);
 		Assert.Equal(today, blackboard.saveData.lastYearDayNumber);
+		// The next day the reward counts that score as yesterday's.
+		blackboard.saveData.lastYearDayNumber = today - 1;
+		blackboard.SaveGame();
 
 		Loop.Quit();
 		RunbotSaveGame save = Player().saveData;
