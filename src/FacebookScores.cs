@@ -240,6 +240,9 @@ public class FacebookScores : MonoBehaviour
     /// </summary>
     public void RequestPictures()
     {
+        // Each round counts from zero and keeps a single subscription.
+        readyPictures = 0;
+        BravoFacebookManager.Instance.PictureReadyEvent -= PictureReadyHandler;
         BravoFacebookManager.Instance.PictureReadyEvent += PictureReadyHandler;
         foreach (FacebookScores.Profile profile in profileList)
         {
@@ -250,8 +253,8 @@ public class FacebookScores : MonoBehaviour
 
     private void PictureReadyHandler(string _profileId, Texture2D _pictureTexture)
     {
-        // The handler unsubscribes once the number of pictures received equals the table row
-        // count.
+        // The handler unsubscribes once every requested picture has come: one per listed profile
+        // and the player's own.
         readyPictures++;
         if (friendsLeaderboard.ContainsKey(_profileId))
         {
@@ -262,7 +265,7 @@ public class FacebookScores : MonoBehaviour
             userScoreRow.SetPicture(_pictureTexture);
         }
 
-        if (readyPictures == friendsLeaderboard.Count)
+        if (readyPictures == profileList.Count + 1)
         {
             BravoFacebookManager.Instance.PictureReadyEvent -= PictureReadyHandler;
         }
@@ -313,6 +316,7 @@ public class FacebookScores : MonoBehaviour
         if (BravoFacebookManager.Instance != null)
         {
             BravoFacebookManager.Instance.AllInfoReadyEvent -= AllInfoReadyHandler;
+            BravoFacebookManager.Instance.PictureReadyEvent -= PictureReadyHandler;
         }
 
         BravoFacebookManager.Instance.LogOutEvent -= LogoutSucceed;

@@ -154,10 +154,21 @@ public class FacebookTests : GameTest, IDisposable
 		Assert.Equal("a", scores.GetComponentInChildren<FacebookScoreRow>().renderer.material.mainTexture.name);
 		Assert.True(scores.userScoreRow.gameObject.activeSelf);
 		Assert.Equal("4.", scores.userScoreRow.GetComponent<TextMesh>().text);
+		Assert.Equal(BravoFacebookManager.UserId, scores.userScoreRow.renderer.material.mainTexture.name);
 		scores.PostFacebookScores(1000);
 		Loop.Run(0.2f);
 		Assert.Equal(new[] { Environment.UserName, "Ann", "Bob" }, Names(scores));
 		Assert.False(scores.userScoreRow.gameObject.activeSelf);
+
+		// After another refresh the table goes with its scene; a picture that comes later no longer
+		// reaches it.
+		scores.PostFacebookScores(1000);
+		Loop.Run(0.2f);
+		GameObject.Destroy(scores.gameObject);
+		Loop.Step(Frame);
+		scores.userScoreRow.renderer.material.mainTexture = null;
+		BravoFacebookManager.Instance.RequestProfilePicture(BravoFacebookManager.UserId);
+		Assert.Null(scores.userScoreRow.renderer.material.mainTexture);
 	}
 
 	[Fact]
