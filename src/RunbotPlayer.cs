@@ -1430,21 +1430,13 @@ public class RunbotPlayer : MonoBehaviour
 
 	private void EnemyKilled (GameObject _killer)
 	{
-		GameObject target = null;
-		// A kill by a bullet is attributed to the object that fired it.
-		if (_killer.GetComponent<BulletAbstract>() != null)
-		{
-			target = _killer.GetComponent<BulletAbstract>().GetSource();
-		} else {
-			target = _killer;
-		}
-
-		if (target.GetComponent<LifeModule>() != null)
+		// The event passes the killer, so the target that died is the listed one whose life has
+		// run out.
+		Transform target = currentAdquiredTargets.Find (t => t.GetComponent<LifeModule>().GetLife() <= 0);
+		if (target != null)
 		{
 			target.GetComponent<LifeModule>().OnKilled -= EnemyKilled;
-			currentAdquiredTargets.Remove (target.transform);
-		} else {
-			Debug.LogError("Killer must have a LifeModule attached: " + target.name);
+			currentAdquiredTargets.Remove (target);
 		}
 		runbotController.LookAtTarget(null);
 	}

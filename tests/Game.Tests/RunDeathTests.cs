@@ -561,6 +561,10 @@ public class RunDeathTests : GameTest
 		module.GetComponentInChildren<EnemyObstacle>().gameObject.SendMessage("OnTriggerEnter", s.player.collider);
 		FlyingEnemy drone = Object.FindObjectOfType<FlyingEnemy>();
 		Assert.True(EnemiesManager.Instance.ThereAreEnemiesInTheScreen());
+		drone.isTargeteable = true;
+		AimTrigger aim = Child(s.player.gameObject, "AimTrigger").AddComponent<AimTrigger>();
+		aim.runbotPlayer = s.player;
+		aim.gameObject.SendMessage("OnTriggerEnter", drone.collider);
 		Assert.True(Loop.RunUntil(() => s.life.GetLife() < life, 15f, Frame));
 		Assert.Equal(life - 10, s.life.GetLife());
 
@@ -571,6 +575,12 @@ public class RunDeathTests : GameTest
 		TapOn(drone);
 		Assert.False(drone.gameObject.activeSelf);
 		Assert.Equal(1f, Mission("KILL_DRONE"));
+
+		// The pool sends the same drone again, and the robot takes aim at it anew.
+		EnemiesManager.Instance.SpawnEnemy(gate.enemyToSpawn, s.player.transform.position + Vector3.up * 4);
+		Assert.True(drone.gameObject.activeSelf);
+		aim.gameObject.SendMessage("OnTriggerEnter", drone.collider);
+		Assert.Contains(Object.FindObjectsOfType<AimReticle>(), _reticle => _reticle.gameObject.activeSelf);
 		Assert.Empty(s.errors);
 	}
 
