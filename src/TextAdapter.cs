@@ -83,6 +83,10 @@ public abstract class TextAdapter : MonoBehaviour
                         }
                     }
                 }
+                else
+                {
+                    textLeftover = originalText;
+                }
 
                 // The rewrapped text replaces the original before the width is measured again; if
                 // it still overflows, scaleOffset takes the new ratio, otherwise wrapping alone

@@ -113,6 +113,15 @@ public class ToolsTests : GameTest
 		Assert.Equal(new[] { 480, 320 }, PngSize(Path.Combine(store, "Run__Phone_480x320_Spanish.png")));
 		Assert.Equal(new[] { 300, 400 }, PngSize(Path.Combine(store, "Shop__Tablet_400x300_English.png")));
 		Assert.Null(camera.targetTexture);
+
+		// A caption of one word too wide for its box keeps the word when it may wrap.
+		marketing.instancedScreenshotText = Make("ScreenshotText", go => go.AddComponent<MeshRenderer>()).AddComponent<Unity3DText>();
+		marketing.masterLocalizedTexts = new[] { new MarketingScreenshots.MasterLocalizationData { multiLine = true, originalTextScale = 1, textBoundings = new Vector2(0.5f, 2) } };
+		marketing.AddLanguage("English");
+		marketing.SetTextForMaster(0, "English", "Runbot");
+		marketing.PreviewLanguage(0, 0);
+		Assert.Equal("Runbot", marketing.GetTextForMaster(0, "English"));
+		Assert.Equal("Runbot", marketing.instancedScreenshotText.GetText());
 	}
 
 	[Fact]
