@@ -158,6 +158,8 @@ public class RobotInput : MonoBehaviour
 				// drones are not read as swipes.
 				distanceModifier = 25f;
 			}
+			// Kept for the release, where a touch that never reached it counts as a tap.
+			gestureUmbral = validGestureDistanceChoosen * distanceModifier;
 			DrawGesture(Input.mousePosition);
 			// The threshold is compared against squared viewport distance. For example, 0.0004
 			// means a swipe must cover about 0.02 of the screen.
@@ -232,7 +234,7 @@ public class RobotInput : MonoBehaviour
 		if (Time.timeSinceLevelLoad > 2f && currentTouchCount == 0 && lastFrameTouchCount == 1 && !hasMoved)
 		{
 			hasMadeAction = false;
-			if (gestureVector.sqrMagnitude < validGestureDistanceChoosen && !hasShootEnemy)
+			if (gestureVector.sqrMagnitude < gestureUmbral && !hasShootEnemy)
 			{
 				DoTap();
 			}

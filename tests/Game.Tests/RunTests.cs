@@ -191,6 +191,12 @@ public class RunTests : GameTest
 		Loop.Run(0.3f, Frame);
 		Input.SetTouches();
 		Assert.True(targetLife.GetLife() < 100);
+		// Near the top while an enemy is on screen, a finger that drifts a little still taps.
+		int taps = 0;
+		s.input.OnActionEvent += _action => taps += _action == ActionTypes.ACTIONS.Tap ? 1 : 0;
+		Loop.Step(Frame);
+		s.Swipe(new Vector2(300, 600), new Vector2(330, 600));
+		Assert.Equal(1, taps);
 
 		// The shield button raises the shield for its active time, then waits for its cooldown.
 		Loop.Run(1f, Frame);
